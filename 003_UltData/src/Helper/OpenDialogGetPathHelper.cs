@@ -1,0 +1,9 @@
+namespace UltData.Helper
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    public class OpenDialogGetPathHelper
+    {
+    }
+}

@@ -1,0 +1,23 @@
+using AppService.Service;
+using TS.Foundation.Data.Device;
+using UltData.Manager;
+using UltData.Model;
+using System;
+using System.IO.Pipes;
+using TSEnumNamespace.FlashDestroy;
+using UltData.Helper;
+using log4net;
+using AppService.Repair;
+using AppService.Core;
+
+
+namespace UltData.Helper
+{
+    /// <summary>
+    /// Carries the repair state raised through RepairStatusChangedEvent.
+    /// </summary>
+    public class RepairStatusEventArgs : EventArgs
+    {
+        public RepairSystemStatus Statue { get; set; }
+    }
+}

@@ -1,0 +1,26 @@
+using System.Windows.Controls;
+using TS.ControlLibV2.Bases;
+using UltData.Enum;
+using UltData.Model;
+
+namespace UltData.ViewModels
+{
+    /// <summary>
+    /// Exposes a recovery's result state to the view, and raises a change notification only when
+    /// the value actually differs.
+    /// </summary>
+    public class ProgressBoxVM:NotifyPropertyChangedBase
+    {
+        public RecoverStatus _recoverStaus;
+
+        public RecoverStatus RecoverSucc
+        {
+            get { return _recoverStaus; }
+            set {
+                if (_recoverStaus == value) return;
+                _recoverStaus = value;
+                OnPropertyChanged("RecoverSucc");
+            }
+        }
+    }
+}

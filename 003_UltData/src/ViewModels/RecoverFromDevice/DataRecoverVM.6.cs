@@ -1,0 +1,66 @@
+using AppService.VVM;
+using CommonRegister;
+using DeviceProcessor.Bases;
+using DeviceProcessor.Enum;
+using DeviceProcessor.Models;
+using DeviceProcessor.Models.Converts;
+using DeviceProcessor.Utils;
+using DeviceProcessor.Utils.Logger;
+using Microsoft.WindowsAPICodePack.Shell;
+using System.Drawing.Imaging;
+using System.Windows;
+using System.Windows.Media.Animation;
+using CYSAREX.Preview.Interfaces;
+using TS.Service.Core;
+using TSQuestionnaireLib.Qn;
+using TSQuestionnaireLib.Qn.Model;
+using UltData.Asyncs;
+using UltData.Configs;
+using UltData.Core;
+using UltData.Enum;
+using UltData.Proxy;
+using UltData.Proxy.Advert;
+using UltData.Proxy.HelpCenter;
+using UltData.Proxy.SocialChat;
+using UltData.Resources;
+using UltData.Resources.Conts;
+using UltData.Resources.Svgs;
+using UltData.Resources.Views;
+using UltData.Security;
+using UltData.Services;
+using UltData.Supports;
+using UltData.ViewModels.Manager.Attachments;
+using UltData.ViewModels.Manager.Backup;
+using UltData.ViewModels.Manager.Calculator;
+using UltData.Views;
+using UltData.Views.Viewers;
+using UltData.Wins;
+using UltData.Wins.Manager;
+using UltDataLibs.DataAnalysis;
+
+namespace UltData.ViewModels.RecoverFromDevice
+{
+    internal partial class DataRecoverVM : ViewModelBase, IProgressor
+    {
+        /// <summary>
+        /// Signature for handlers told that a restore has ended; the result argument carries the
+        /// outcome as a RecoverResult value.
+        /// </summary>
+        public delegate void RecoverFinishEventHandler(object sender, RecoverResult result);
+
+        /// <summary>
+        /// Outcome of a restore as reported by the recovery screen. The explicit values are fixed,
+        /// so reordering the members keeps each numeric value, and anything that stores or casts
+        /// them still reads correctly.
+        /// </summary>
+        public enum RecoverResult
+        {
+            /// <summary>
+            /// Zero, so an unassigned RecoverResult reads as Fail.
+            /// </summary>
+            Fail = 0,
+            Success = 1,
+            Complete = 2,
+        }
+    }
+}

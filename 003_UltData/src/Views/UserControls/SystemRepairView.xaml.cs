@@ -1,0 +1,9 @@
+namespace UltData.Views.UserControls {
+    using System.Windows.Controls;
+
+    public partial class SystemRepairView : UserControl {
+        public SystemRepairView() {
+            InitializeComponent();
+        }
+    }
+}
