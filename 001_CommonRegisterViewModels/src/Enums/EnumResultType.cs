@@ -1,0 +1,10 @@
+namespace CommonRegister.Enums
+{
+    /// <summary>
+    /// How a register operation ended.
+    /// </summary>
+    public enum EnumResultType
+    {
+        None
+    }
+}

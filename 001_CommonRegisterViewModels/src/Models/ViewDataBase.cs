@@ -1,0 +1,9 @@
+namespace CommonRegister.Models
+{
+    /// <summary>
+    /// The view data that a register view-model callback carries.
+    /// </summary>
+    public class ViewDataBase
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace DeviceProcessor.Enums.Interlayers
+{
+    /// <summary>
+    /// The kind of media file a chat attachment is.
+    /// </summary>
+    public enum MediaType
+    {
+        None,
+        Image,
+        Video,
+        Audio
+    }
+}
