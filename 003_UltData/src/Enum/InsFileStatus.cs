@@ -3,9 +3,10 @@ using System;
 namespace UltData.Enum
 {
     /// <summary>
-    /// Values keep declaration order, so NotDownload is the default (0).
+    /// Values keep declaration order, so NotDownload is the default (0). UnSelected marks an
+    /// iCloud file that is not chosen for download.
     /// </summary>
-    public enum InsFileStatus
+    public enum DownloadFileStatus
     {
         NotDownload,
         Downloading,
@@ -13,6 +14,7 @@ namespace UltData.Enum
         DownloadFailed,
         FileExpired,
         NetworkError,
-        LackOfSpace
+        LackOfSpace,
+        UnSelected
     }
 }

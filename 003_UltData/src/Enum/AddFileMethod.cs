@@ -1,0 +1,10 @@
+namespace UltData.Enum
+{
+    public enum AddFileMethod
+    {
+        AddFromAddView,
+        AddFromAddButton,
+        AddFromMoreButton,
+        AddFromDragDrop
+    }
+}

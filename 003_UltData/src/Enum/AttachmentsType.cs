@@ -1,0 +1,11 @@
+namespace UltData.Enum
+{
+    public enum AttachmentsType
+    {
+        Photos,
+        Videos,
+        Audios,
+        Documents,
+        Others
+    }
+}

@@ -1,0 +1,9 @@
+namespace UltData.Enum
+{
+    public enum BuyIndirectJumpType
+    {
+        None,
+        ClickBuy_Upgrade,
+        ClickBuy_Coupon
+    }
+}

@@ -1,0 +1,8 @@
+namespace UltData.Enum
+{
+    public enum CloseFmiType
+    {
+        Default,
+        RemoveBackupPassword
+    }
+}

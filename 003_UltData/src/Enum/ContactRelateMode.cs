@@ -1,0 +1,10 @@
+namespace UltData.Enum
+{
+    public enum ContactRelateMode
+    {
+        None,
+        OverView,
+        ShowContact,
+        ShowCall
+    }
+}

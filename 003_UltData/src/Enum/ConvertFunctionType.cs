@@ -1,0 +1,8 @@
+namespace UltData.Enum
+{
+    public enum ConvertFunctionType
+    {
+        HeicToJpg,
+        EpubToPdf
+    }
+}

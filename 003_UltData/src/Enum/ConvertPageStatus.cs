@@ -1,0 +1,12 @@
+namespace UltData.Enum
+{
+    public enum ConvertPageStatus
+    {
+        ConvertBefore,
+        Converting,
+        ConvertAfter,
+        Saving,
+        SaveSuccess,
+        SaveFail
+    }
+}

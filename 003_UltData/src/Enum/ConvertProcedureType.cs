@@ -1,0 +1,11 @@
+namespace UltData.Enum
+{
+    public enum ConvertProcedureType
+    {
+        Ready,
+        QueueWaiting,
+        Converting,
+        ConvertSuccess,
+        ConvertFail
+    }
+}

@@ -1,0 +1,11 @@
+namespace UltData.Enum
+{
+    public enum DataCategory
+    {
+        VideoPhoto,
+        MemOther,
+        SmsCallHistory,
+        ThirdApp,
+        iCloud
+    }
+}

@@ -1,0 +1,55 @@
+namespace UltData.Enum
+{
+    /// <summary>
+    /// Data categories of the data-manage screen; names go into GA labels and file names, so renaming a member changes them.
+    /// </summary>
+    public enum DataManageType
+    {
+        Photos,
+        PhotoVideo,
+        Videos,
+        Music,
+        AppPhotos,
+        AppVideos,
+        AppAudios,
+        AppDocuments,
+        Contacts,
+        Messages,
+        MessagesAttachment,
+        CallHistory,
+        FaceTime,
+        Notes,
+        NotesAttachment,
+        Calendars,
+        CalendarsAttachment,
+        Reminders,
+        RemindersAttachment,
+        Bookmarks,
+        SafariHistory,
+        VoiceMemos,
+        Voicemails,
+        CallRecording,
+        CallRecordingAttachment,
+        Calculator,
+        CalculatorMathNotes,
+        CalculatorAttachement,
+        WhatsApp,
+        WhatsAppAttachment,
+        WeChat,
+        WeChatAttachment,
+        Line,
+        LineAttachment,
+        Kik,
+        KikAttachment,
+        Viber,
+        ViberCall,
+        ViberAttachment,
+        KakaoTalk,
+        KakaoTalkAttachment,
+        Instagram,
+        InstagramAttachment,
+        Messenger,
+        Tango,
+        iCloud
+    }
+}

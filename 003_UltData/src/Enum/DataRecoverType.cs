@@ -1,0 +1,9 @@
+namespace UltData.Enum
+{
+    public enum DataRecoverType
+    {
+        RecoverToPC,
+        RecoverToDevice,
+        Export
+    }
+}

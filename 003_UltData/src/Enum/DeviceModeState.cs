@@ -1,0 +1,10 @@
+namespace UltData.Enum
+{
+    public enum DeviceModeState
+    {
+        RecoveryExitPrepair,
+        RecoveryExitSuccess,
+        RecoveryIsExit,
+        DFU
+    }
+}

@@ -1,0 +1,9 @@
+namespace UltData.Enum
+{
+    public enum DownloadErrorType
+    {
+        NetworkError,
+        LackOfSpace,
+        NoPermissions
+    }
+}

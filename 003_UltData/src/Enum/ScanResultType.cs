@@ -1,0 +1,12 @@
+namespace UltData.Enum
+{
+    public enum ScanResultType
+    {
+        Waiting,
+        Scanning,
+        Completed,
+        Stopped,
+        UserStop,
+        Break
+    }
+}

@@ -1,0 +1,10 @@
+namespace UltData.Enum
+{
+    public enum ShowUpgradePageSource
+    {
+        Recovery,
+        Preview,
+        Repair,
+        Restore
+    }
+}

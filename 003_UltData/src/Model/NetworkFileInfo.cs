@@ -1,0 +1,18 @@
+using SqlSugar;
+
+namespace UltData.Model
+{
+    /// <summary>
+    /// A finished network download: its local path and an optional video still frame.
+    /// </summary>
+    public class NetworkFileInfo
+    {
+        [SugarColumn(IsPrimaryKey = true)]
+        public string DownloadID { get; set; }
+
+        public string Path { get; set; }
+
+        [SugarColumn(IsNullable = true)]
+        public string VideoImage { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace UltData.Model
+{
+    public enum RepairMode
+    {
+        Normal,
+        Advance
+    }
+}

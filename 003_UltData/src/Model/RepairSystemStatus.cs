@@ -1,0 +1,11 @@
+namespace UltData.Model
+{
+    public enum RepairSystemStatus
+    {
+        Start,
+        Preparing,
+        Repairing,
+        Succeed,
+        Failed
+    }
+}
