@@ -70,7 +70,7 @@ namespace UltData.Converters
 					width = (int)(width * rate);
 					height = (int)(height * rate);
 				}
-				image = ImageHelper.Convert(imageBytes, width, height);
+				image = ExImageHelper.Convert(imageBytes, width, height);
 			}
 			catch (Exception)
 			{
@@ -122,7 +122,7 @@ namespace UltData.Converters
 					width = (int)(width * rate);
 					height = (int)(height * rate);
 				}
-				image = ImageHelper.Convert(bytes, width, height);
+				image = ExImageHelper.Convert(bytes, width, height);
 			}
 			catch (Exception e)
 			{
@@ -141,7 +141,7 @@ namespace UltData.Converters
 
 
 		/// <summary>
-		/// Shared loader. It decodes once to read the size, then asks ImageHelper.Convert for a
+		/// Shared loader. It decodes once to read the size, then asks ExImageHelper.Convert for a
 		/// scaled BitmapImage, and returns null on any failure.
 		/// </summary>
 		internal static BitmapImage Transform(byte[] imageBytes, double maxWidth)
@@ -161,7 +161,7 @@ namespace UltData.Converters
 					width = (int)(width * rate);
 					height = (int)(height * rate);
 				}
-				image = ImageHelper.Convert(imageBytes, width, height);
+				image = ExImageHelper.Convert(imageBytes, width, height);
 			}
 			catch (Exception e)
 			{

@@ -227,10 +227,10 @@ namespace UltData.Converters
 
         private static ScrollBar GetScrollBar(Image image)
         {
-            ScrollViewer scrollViewer = image.FindVisualParent<ScrollViewer>("PART_ViewScroll");
+            ScrollViewer scrollViewer = image.GetParentObject<ScrollViewer>("PART_ViewScroll");
             if (scrollViewer != null)
             {
-                ScrollBar scrollBar = scrollViewer.FindVisualTree<ScrollBar>("PART_VerticalScrollBar");
+                ScrollBar scrollBar = scrollViewer.GetChildObject<ScrollBar>("PART_VerticalScrollBar");
                 if (scrollBar != null)
                 {
                     scrollBar.Unloaded -= new RoutedEventHandler(OnScrollBarUnloaded);

@@ -24,8 +24,7 @@ namespace UltData.Converters
                 // size is zero or negative.
                 if(model.Data.filesize>0)
                 {
-                    var storage = new StorageConverterHelper();
-                    model.Size = storage.FromSizeToStorage((ulong)model.Data.filesize);
+                    model.Size = FileSizeHelper.GetFileSize((long)model.Data.filesize);
                 }
                 else  if (model.Data.media_backup.Length > 0 && File.Exists(model.Data.media_backup))
                 {

@@ -1643,7 +1643,7 @@ namespace UltData.ViewModels
         /// <param name="e"></param>
         private void NetworkStatus_AvailabilityChanged(object sender, NetworkStatusChangedArgs e)
         {
-            if (!NetworkStatus.IsAvailable || !NetworkStatus.NetworkPing("www.apple.com"))
+            if (!NetworkStatus.IsAvailable || !NetWorkHelper.NetworkPing("www.apple.com"))
             {
                 iTunesSetUpVM.Instance.SetupState = iTunesSetUpState.NetworkError;
                 Logger.Info("network broken and stop download.");

@@ -860,7 +860,7 @@ namespace UltData.ViewModels
             Instance.IsDownLoadFirmware = true;
 
             // 检查网络状态
-            if (!NetworkStatus.IsAvailable || !NetworkStatus.NetworkPing("www.apple.com"))
+            if (!NetworkStatus.IsAvailable || !NetWorkHelper.NetworkPing("www.apple.com"))
             {
                 // Choosing retry calls this method again, so each further network failure shows
                 // the dialog again until the network is back or the user cancels.
@@ -1008,7 +1008,7 @@ namespace UltData.ViewModels
         /// </summary>
         private void NetworkStatus_AvailabilityChanged(object sender, NetworkStatusChangedArgs e)
         {
-            if (NetworkStatus.IsAvailable && NetworkStatus.NetworkPing("www.apple.com"))
+            if (NetworkStatus.IsAvailable && NetWorkHelper.NetworkPing("www.apple.com"))
             {
                 logger.Info("network IsAvailable.");
             }

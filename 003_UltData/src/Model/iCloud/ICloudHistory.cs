@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using SqlSugar;
 
 namespace UltData.Model.iCloud
@@ -20,5 +21,10 @@ namespace UltData.Model.iCloud
         /// The .rsf archive of the scanned data.
         /// </summary>
         public string SaveFilePath { get; set; }
+
+        /// <summary>
+        /// The scanned groups and their item counts.
+        /// </summary>
+        public Dictionary<ICloudTypeNumber, int> ScanTypes { get; set; }
     }
 }

@@ -45,11 +45,10 @@ namespace UltData.ViewModels.Manager.Voice
                 //-----------音频文件大小处理
                 if (data.filesize > 0)
                 {
-                    StorageConverterHelper convert = new StorageConverterHelper();
                     // When the record's own filesize is used, only the display Size is set.
                     // SortSize stays 0, so FileSize and the running total below get nothing from
                     // this memo.
-                    Size = convert.FromSizeToStorage((ulong)data.filesize);
+                    Size = FileSizeHelper.GetFileSize((long)data.filesize);
                 }
                 else if (data.media_backup.Length > 0 && File.Exists(data.media_backup))
                 {

@@ -1,0 +1,33 @@
+using System;
+
+namespace UltData.Helper
+{
+    public static class TimeHelper
+    {
+        /// <summary>
+        /// Formats a time; without a format it gives "yyyy-MM-dd HH:mm:ss".
+        /// </summary>
+        public static string ToStr(this DateTime time, string format = null)
+        {
+            return time.ToString(string.IsNullOrEmpty(format) ? "yyyy-MM-dd HH:mm:ss" : format);
+        }
+
+        /// <summary>
+        /// Seconds as a duration, e.g. 75 gives "00:01:15".
+        /// </summary>
+        public static string NumberToDuration(int seconds)
+        {
+            var span = TimeSpan.FromSeconds(Math.Max(0, seconds));
+            return string.Format("{0:00}:{1:00}:{2:00}", (int)span.TotalHours, span.Minutes, span.Seconds);
+        }
+
+        /// <summary>
+        /// A Unix time in seconds, as text, to local time in "yyyy-MM-dd HH:mm:ss".
+        /// </summary>
+        public static string TimeStampToDatetimeStr(string timestamp)
+        {
+            long seconds = (long)double.Parse(timestamp, System.Globalization.CultureInfo.InvariantCulture);
+            return DateTimeOffset.FromUnixTimeSeconds(seconds).LocalDateTime.ToStr();
+        }
+    }
+}
