@@ -13,5 +13,9 @@ namespace UltData.ViewModels
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
+
+        public virtual void Dispose()
+        {
+        }
     }
 }

@@ -44,6 +44,17 @@ namespace UltData.ViewModels.Manager.WeChat
             }
         }
 
+        public ChatVM()
+        {
+        }
+
+        public ChatVM(StructWechatSession data, IMType type)
+        {
+            ImType = type;
+            ChatId = Guid.NewGuid().ToString("N");
+            AnalyzeDataToModel(data);
+        }
+
         public IMType ImType { get; set; }
 
         private string _headImage { get; set; }
