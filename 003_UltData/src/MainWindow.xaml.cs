@@ -1576,7 +1576,7 @@ namespace UltData
                         // cached value.
                         if (this.UserEamilAuth == TS.Common.Helper.GoodsAuth.None)
                         {
-                            TS.Common.Helper.PCUpgradeHelper.Instance.Init(new UltData.Helper.HttpRequestHelper(), new UltData.Manager.CommonLogerImpl());
+                            TS.Common.Helper.PCUpgradeHelper.Instance.Init(new UltData.Helper.HttpRequestHelper(), new UltData.Helper.CommonLogImpl());
                             List<int> pids = AgentSupportImpl.Instance().GetAllPIDs();
 
                             // A null argument falls back to the stored user email. If neither is

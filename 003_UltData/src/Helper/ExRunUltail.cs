@@ -416,7 +416,7 @@ namespace UltData.Helper
         public static void Init()
         {
             //购买服务的Log实现
-            TSChinesePurchaseInitHelper.InitLogger(new CommonLogerImpl());
+            TSChinesePurchaseInitHelper.InitLogger(new CommonLogImpl());
             //购买服务的GA实现
             TSChinesePurchaseInitHelper.InitGABase(new CommonGAImpl());
 

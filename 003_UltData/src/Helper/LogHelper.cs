@@ -10,7 +10,7 @@ namespace UltData.Helper
     {
         private static readonly ILog _logger = LogManager.GetLogger("UltData");
 
-        public static void WriteLog(string message)
+        public static void WriteLog(object message)
         {
             _logger.Info(message);
         }

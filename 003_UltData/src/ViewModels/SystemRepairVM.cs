@@ -2470,7 +2470,7 @@ namespace UltData.ViewModels
             if (Instance.RepairMode == RepairMode.Advance)
             {
                 SendGAManager.GetInstance().SendGAReportAsyn(GACategory.SystemRepair, GAction.BeforeVertifyFirmware, "BackupTip");
-                MyChoice res = ShowWindowHelper.ShowDialogWin(
+                WindowDialogResult res = ShowWindowHelper.ShowDialogWin(
                             new BackupTip(
                                 AppService.Component.Components.LanSer.GetString("iOSRepair_SkipBackup"),
                                 "dt_NaviToicarePhoneMainPage")
@@ -2482,14 +2482,14 @@ namespace UltData.ViewModels
                             null,
                             new Tuple<string, bool>(AppService.Component.Components.LanSer.GetString("iOSRepair_SkipBackup"), true),
                             System.Windows.Application.Current.MainWindow);
-                // Only Choice1, continuing without a backup, goes ahead. Cancel and every other
+                // Only True, continuing without a backup, goes ahead. Cancel and every other
                 // result end the repair request.
                 switch (res)
                 {
-                    case MyChoice.Choice1:
+                    case WindowDialogResult.True:
                         SendGAManager.GetInstance().SendGAReportAsyn(GACategory.SystemRepair, GAction.BeforeVertifyFirmware, "NoBackup");
                         break;
-                    case MyChoice.Cancel:
+                    case WindowDialogResult.Cancel:
                         return;
                     default:
                         return;

@@ -603,7 +603,7 @@ namespace UltData.ViewModels.RecoverFromiCloud
                             , GAction.ResultRead
                             , new Dictionary<string, string>()
                             {
-                                { "Label1", SizeStringHelper.ToString((int)(DateTime.Now - _readStart).TotalSeconds ) },
+                                { "Label1", TimeHelper.NumberToDuration((int)(DateTime.Now - _readStart).TotalSeconds ) },
                                 { "Label2", "Success" },
                                 { "Label3", null },
                                 { "Label4", string.Join(",", _icloudTypeDic.Where(p => p.Value.IsSelected).Select(x => $"{ICloudType.GetDataManageType(x.Value.Type)}({x.Value.Number})")) },

@@ -299,7 +299,7 @@ namespace UltData.ViewModels.RecoverFromiCloud
 
                     SendGAManager.GetInstance().SendMultiCoreFuncLabelGAReportAsyn(CoreFunc.Device_iCloud, null, 0, GACategory.DataRecover, GAction.ResultRecover, new Dictionary<string, string>
                     {
-                        ["Label1"] = SizeStringHelper.ToString((int)((DateTime.Now - start).TotalSeconds)),
+                        ["Label1"] = TimeHelper.NumberToDuration((int)((DateTime.Now - start).TotalSeconds)),
                         ["Label2"] = (int)recoveredCount == Files.Count ? "Success" : "Fail",
                         ["Label3"] = result,
                         ["Label4"] = NamedPipeiCloudScan.IsScanHistory ? "History" : "Current"

@@ -10,13 +10,13 @@ using UltData.Modules.BusinessProviders.Device;
 using UltData.Model.SystemRepair.Media;
 using UltData.Manager;
 using UltData.Enum;
-using UltData.Views.RecoverFromDevice;
+using UltData.ViewModels.RecoverFromDevice;
 using UltData.Views.Settings;
 using UltData.Helper;
 using UltData.Views.SystemRepair;
 using TSCommon;
 
-namespace UltData.ViewModels.SystemRepair
+namespace UltData.ViewModels
 {
     /// <summary>
     /// 修复iOS,NotBelieveInVM
