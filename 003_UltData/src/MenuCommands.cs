@@ -14,7 +14,6 @@ using TS.MvvmLight.Messaging;
 using TS.UI.Presentations;
 using UltData.Dialogs;
 using UltData.Enum;
-using UltData.Enums;
 using UltData.Helper;
 using UltData.Manager;
 using UltData.ViewModels;

@@ -18,10 +18,8 @@ using UltData.Views.RecoverFromiTunes;
 using UltData.ViewModels.RecoverFromiTunes;
 using UpdateCom.Services;
 using System.Windows.Threading;
-using UltData.ViewModels.DataRecorverFromDevice.common;
 using TS.PreviewView.Model;
 using AppService.Component;
-using UltData.ViewModels.IDentityCheck;
 
 namespace UltData
 {

@@ -9,9 +9,6 @@ using UltDataLibs.DataAnalysis;
 using UltData.Model;
 using UltData.Enum;
 using TS.ControlLibV2.Extends;
-using UltData.Primitives;
-using UltData.Service.BaseServices.Manage.File;
-using UltData.Lang;
 
 namespace UltData.Controls
 {

@@ -7,7 +7,6 @@ using UltData.Model;
 using UltData.ViewModels;
 using UltData.ViewModels.RecoverFromDevice;
 using UltData.Views.Manager;
-using UltData.Views.RecoverFromDevice;
 using UltData.Views.RecoverFromiCloud;
 
 namespace UltData.Controls

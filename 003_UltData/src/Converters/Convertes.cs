@@ -19,7 +19,6 @@ using UltData.Helper;
 using UltData.ViewModels.Manager.Calendar;
 using UltData.ViewModels.Manager.Contacts;
 using UltData.ViewModels.Manager.Message;
-using UltData.ViewModels.Manager.Notes;
 using UltData.ViewModels.Manager.Photos;
 using UltData.ViewModels.Manager.WeChat;
 namespace UltData.Converters

@@ -19,7 +19,6 @@ using TSCommon;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.Manager;
-using UltData.Manager.IMBackRestore;
 using UltData.ViewModels;
 using UltData.ViewModels.Manager.IMBackRestore;
 using UltData.ViewModels.RecoverFromDevice;

@@ -11,7 +11,6 @@ using AppService.Core;
 using UltData.Views;
 using UltData.Themes.Controls;
 using UltData.Enum;
-using UltData.Manager.BackGoundRestoreManager;
 using UltData.Dialogs.Tip;
 using log4net;
 using System.Windows.Media.Animation;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using UltData.Enum;
-using UltData.Manager.BackGoundRestoreManager;
 using UltData.ViewModels;
 
 namespace UltData.Dialogs

@@ -7,7 +7,6 @@ using TSAccountService.Helper;
 using TSAccountService.Models.Api;
 using TSAccountService.Models.Api.Res;
 using TSAccountService.Models;
-using UltData.Common;
 
 namespace UltData.Helper
 {

@@ -29,11 +29,6 @@ using TS.Common.Helper.TSConfig;
 using TS.UI;
 using TSCommon;
 using UltData.Manager;
-using UltData.Properties;
-using UltData.UI;
-using UltData.UI.Dialog;
-using UltData.UI.Views;
-using UltData.UI.Views.CartPurchaseWindow.ViewModels;
 using UltData.ViewModels;
 using ContentDialogViewModel = CommonRegister.ViewModels.ContentDialogViewModel;
 

@@ -1,5 +1,4 @@
 using UltData.ViewModels.Manager.Photos;
-using UltData.Args;
 using UltData.ViewModels.Manager.Videos;
 using UltData.ViewModels.Manager.Music;
 using UltData.ViewModels.Manager.Attachments;

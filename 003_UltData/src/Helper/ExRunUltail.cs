@@ -6,7 +6,6 @@ using System.Security;
 using System.Text;
 using UltData.Enum;
 using UltData.Manager;
-using UltData.Models;
 
 namespace UltData.Helper
 {
@@ -335,9 +334,6 @@ namespace UltData.Helper
     using System.Windows.Controls;
     using System.Windows.Media;
     using TS.Base;
-    using UltData.I18N;
-    using UltData.Interfaces;
-    using UltData.Services;
     using UltData.ViewModels;
     using TSEmbeddedPurchase.Helpers;
     using CommonRegister.Helpers;

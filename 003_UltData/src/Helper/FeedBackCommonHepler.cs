@@ -7,7 +7,6 @@ using System;
 using System.IO;
 using TS.Base;
 using TSCommon;
-using UltData.ViewModel;
 
 namespace UltData.Helper
 {

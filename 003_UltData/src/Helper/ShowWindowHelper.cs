@@ -8,7 +8,6 @@ using UltData.Enum;
 using UltData.Manager;
 using UltData.ViewModels;
 using UltData.Views;
-using UltDataWin32.Model;
 
 namespace UltData.Helper
 {

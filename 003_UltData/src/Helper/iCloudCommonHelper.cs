@@ -8,7 +8,6 @@ using TS.Common.Helper;
 using TSCommon;
 using UltData.Dialogs;
 using UltData.Manager;
-using UltData.Web.Helpers;
 
 namespace UltData.Helper
 {

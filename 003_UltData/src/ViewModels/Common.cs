@@ -15,7 +15,6 @@ using TSEmbeddedPurchase.Helpers;
 using TSMonitorDog;
 using UltData.Enum;
 using UltData.Helper;
-using UltData.Logger;
 using UltData.Manager;
 using UltData.Views.Manager.Kik;
 using UltData.Views.Manager.Line;
@@ -27,7 +26,6 @@ using UltData.ViewModels.Manager.Attachments;
 using UltData.ViewModels.Manager.IMBackRestore;
 using UltData.ViewModels.Manager.WeChat;
 using UltData.ViewModels.RecoverFromDevice;
-using UltData.Views.Manager.Kakaotalk;
 using UltData.Views.Content;
 
 namespace UltData.ViewModels

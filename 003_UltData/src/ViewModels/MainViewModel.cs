@@ -42,13 +42,10 @@ using TS.Service.Timeline;
 
 using TS.UI.Controls;
 
-using UltData.Consts;
 using UltData.Dialogs;
 using UltData.Enum;
 using UltData.Helper;
-using UltData.Helper.Network;
 using UltData.Manager;
-using UltData.Manager.Common;
 using UltData.Themes.Controls;
 using UltData.Themes.UserConts;
 using UltData.ViewModels.Activity;

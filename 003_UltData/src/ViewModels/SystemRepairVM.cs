@@ -16,7 +16,6 @@ using TS.Foundation.Data.Device;
 using UltData.Manager;
 using UltData.Enum;
 using UltData.Helper;
-using UltData.Helper.Network;
 using UltData.Dialogs;
 using UltData.Themes.Controls;
 using UltData.Model;

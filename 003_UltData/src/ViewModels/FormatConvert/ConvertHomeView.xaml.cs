@@ -5,16 +5,12 @@ namespace UltData.ViewModels.FormatConvert
 	using AppService;
 	using System.Windows;
 	using UltData.Helper;
-	using UltData.Models;
 	using UltData.ViewModels;
 	using UltDataLibs;
 	using UltData.Themes.Controls;
 	using AppService.VVM;
 	using AppService.Component;
-	using UltData.ViewModels.DeviceData;
 	using System.Drawing.Drawing2D;
-	using UltData.Resources;
-	using UltData.Manager.GA;
 	using AppService.Core;
 	using TS.UI.Presentations;
 	using System.Windows.Forms;

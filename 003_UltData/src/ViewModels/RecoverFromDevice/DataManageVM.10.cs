@@ -1,20 +1,13 @@
 using System.Windows;
 using System.Linq;
-using UltData.Views.RecoverFromDevice;
 using TS.UI.Presentations;
 using AppService.VVM;
 using log4net;
-using UltData.Models;
 using TS.Native;
 using TS.Service.DataTypeNew;
 using System.Collections.Generic;
-using UltData.Tools.DataProvide;
-using UltData.Tools;
-using UltData.Global;
 using TempResolver.iCloud;
 using UltData.ViewModels.Manager.Attachments;
-using UltData.ViewModels.Container;
-using UltData.Views.Worker;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

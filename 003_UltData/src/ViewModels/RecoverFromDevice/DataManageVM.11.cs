@@ -9,10 +9,6 @@ using TS.MvvmLight.Command;
 using TS.MvvmLight.Messaging;
 using UltData.Enum;
 using UltData.Model;
-using UltData.Properties;
-using UltData.Service;
-using UltData.Views.RecoverFromDeviceView.DataRecover.Controls;
-using UltData.Views.RecoverFromDeviceView.DataRecover.ViewModes;
 using UltData.ViewModels.Manager.Attachments;
 using UltData.ViewModels.Manager.Call;
 using UltData.ViewModels.Manager.Calculator;
@@ -33,7 +29,6 @@ using UltData.ViewModels.Manager.WeChat;
 using static DeviceProcessor.Api.AnalyzeDataFunc;
 using DeviceProcessor.Api;
 using TS.MvvmLight.Helpers;
-using UltData._3U.Command;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

@@ -15,17 +15,12 @@ using UltData.Enum;
 using UltData.Helper;
 using UltData.Manager;
 using UltData.Model;
-using UltData.Model.iTunes.Itunes;
-using UltData.Model.RestoreUserData;
-using UltData.Resources;
-using UltData.Services;
 using UltData.ViewModels.Manager.Attachments;
 using UltData.ViewModels.Manager.Calculator;
 using UltData.ViewModels.Manager.Call;
 using UltData.ViewModels.Manager.CallRecording;
 using UltData.ViewModels.Manager.Calendar;
 using UltData.ViewModels.Manager.Contacts;
-using UltData.ViewModels.Manager.Documents;
 using UltData.ViewModels.Manager.Message;
 using UltData.ViewModels.Manager.Music;
 using UltData.ViewModels.Manager.Note;
@@ -36,9 +31,7 @@ using UltData.ViewModels.Manager.Safari;
 using UltData.ViewModels.Manager.Videos;
 using UltData.ViewModels.Manager.Voice;
 using UltData.ViewModels.Manager.WeChat;
-using UltData.ViewModels.RecoverFromBackup;
 using UltData.ViewModels.RecoverFromiCloud;
-using UltData.Views.DataRecovery;
 using static UltData.Helper.GAHelper;
 
 namespace UltData.ViewModels.RecoverFromDevice

@@ -20,7 +20,6 @@ using ViewModelBase = AppService.VVM.ViewModelBase;
 using AppService.Component;
 using UltData.ViewModels.RecoverFromiTunes;
 using TS.UI.Presentations;
-using UltData.Presentations;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

@@ -19,7 +19,6 @@ namespace UltData.ViewModels.RecoverFromDevice
     using Microsoft.WindowsAPICodePack.Shell;
     using UltData.ViewModels.Manager.Reminders;
     using UltData.ViewModels.Manager.Calculator;
-    using UltData.ViewModels.Manager.Files;
     using UltData.ViewModels.Manager.Music;
     using UltData.ViewModels.Manager.Photos;
     using UltData.ViewModels.Manager.WeChat;
@@ -27,9 +26,7 @@ namespace UltData.ViewModels.RecoverFromDevice
     using UltData.ViewModels.Manager.Safari;
     using UltData.ViewModels.Manager.Calendar;
     using DeviceProcessor.iCloud.Common;
-    using UltData.Controls.StopLoading;
     using System.Windows.Controls;
-    using UltData.ViewModels.Manager.DataMigration;
 
     public partial class DataManageVM : ViewModelBase
     {

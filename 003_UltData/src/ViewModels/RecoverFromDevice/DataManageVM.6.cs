@@ -14,10 +14,8 @@ using UltData.Dialogs;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.Manager;
-using UltData.Module;
 using UltData.Themes;
 using UltData.Themes.Controls;
-using UltData.Threads;
 using UltData.ViewModels.Manager;
 using UltData.ViewModels.Manager.Attachments;
 using UltData.ViewModels.RecoverFromiCloud;
@@ -25,7 +23,6 @@ using TS.Common.Helper;
 using TS.ControlLibV2.Extends;
 using TS.UI.Presentations;
 using TS.UI.Controls;
-using UltData.Module.iCloudRecovery;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

@@ -3,13 +3,6 @@ using AppService.VVM;
 using System;
 using System.Windows;
 using TS.UI.Presentations;
-using UltData.Models.EntityModels;
-using UltData.Models.UIModelsV3;
-using UltData.Services.RecoverService;
-using UltData.Services.RecoverService.Dtos.param;
-using UltData.Views.UserControls.RecoverFromDevice;
-using static UltData.Models.UIModelsV3.SystemConfigManager;
-using static UltData.ViewModels.RecoverFromDevice.RecoverVM;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

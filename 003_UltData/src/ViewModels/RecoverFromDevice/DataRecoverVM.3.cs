@@ -6,7 +6,6 @@ using System.Windows.Data;
 using TS.Foundation.Data.Message;
 using TS.Service.Core;
 using UltData.Enum;
-using UltData.Common;
 using UltData.Helper;
 using UltData.ViewModels.Manager;
 using UltData.ViewModels.Manager.WeChat;

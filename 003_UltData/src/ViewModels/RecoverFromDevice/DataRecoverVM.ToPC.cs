@@ -37,7 +37,6 @@ using UltData.ViewModels.Manager.Safari;
 using UltData.ViewModels.Manager.Videos;
 using UltData.ViewModels.Manager.Voice;
 using UltData.ViewModels.Manager.WeChat;
-using UltData.ViewModels.SlideLeft.DataManage;
 using UltDataLibs.DataAnalysis;
 using UltDataLibs.HtmlSerial;
 

@@ -23,7 +23,6 @@ using UltData.Manager;
 using UltData.Model;
 using UltData.Themes.Controls;
 using UltData.ViewModels.Manager.Attachments;
-using UltData.ViewModels.RecoverFromDevice.RecoverSetting;
 using UltData.ViewModels.RecoverFromiCloud;
 using UltData.WebHelper;
 

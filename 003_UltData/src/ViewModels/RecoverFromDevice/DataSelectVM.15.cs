@@ -11,12 +11,9 @@ using TS.Foundation;
 using TS.Foundation.Data.Backup;
 using TS.Foundation.Message.iTunesDecrypt;
 using TS.Service.Core;
-using UltData.Await;
 using UltData.Dialogs;
 using UltData.Enum;
-using UltData.Framework;
 using UltData.Helper;
-using UltData.MSG;
 using UltData.ViewModels.RecoverFromiTunes;
 using UltDataLibs.DataAnalysis;
 

@@ -22,7 +22,6 @@ using TS.Service.Core;
 using TS.Service.Tools;
 using UltData.Manager;
 using UltData.Themes.Controls;
-using UltData.Utils;
 using UltDataLibs.DataAnalysis;
 using UpdateCom;
 using static AppService.Core.Singleton<AppService.Core.Execute>;

@@ -27,8 +27,6 @@ namespace UltData.ViewModels.RecoverFromDevice
     using UltData.ViewModels.Manager.Message;
     using UltData.ViewModels.Manager.Photos;
     using UltData.Views;
-    using UltData.Views.RecoverFromDevice;
-    using UltData.Views.Window;
     using UltDataLibs.DataAnalysis;
     using UltDataLibs.Libs;
 

@@ -13,7 +13,6 @@ using UltData.ViewModels.Manager.Photos;
 using UltData.WebHelper;
 using UltDataLibs;
 using UltDataLibs.DataAnalysis;
-using UltData.Helper.Store;
 using System.IO;
 using UltData.Helper;
 using DeviceProcessor.Utils;
@@ -28,7 +27,6 @@ using TS.Foundation.Extensions;
 using UltData.ViewModels.Manager.Message;
 using TS.Foundation.Data;
 using TS.Device;
-using UltData.DeviceProcess;
 using UltDataLibs.Entity;
 using DeviceProcessor.Utils.Contracts;
 using System.Windows.Controls.Primitives;
@@ -36,12 +34,9 @@ using TS.Foundation.Message.iTunesDecrypt;
 using UltData.ViewModels.Manager;
 using TS.Foundation.Data.ModelData;
 using TS.ControlLibV2.Extends;
-using UltData.ViewModels.Recover;
 using UltData.ViewModels;
 using TS.Service.Core;
-using UltData.ViewModels.Manager.WeChat.WeChatWithBusiness;
 using DeviceProcessor.Enums.Device;
-using UltData.ViewModels.Recover.FromBackupFile;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

@@ -17,7 +17,6 @@ using TS.Foundation.Data.Device;
 using TS.UI.Presentations;
 using UltData.Dialogs;
 using UltData.Enum;
-using UltData.Extensions;
 using UltData.Helper;
 using UltData.Manager;
 using UltData.Model;
@@ -31,7 +30,6 @@ using UltData.Views.RecoverFromiTunes;
 using UltData.Views.SystemRepair;
 using static UltData.Helper.GAHelper;
 using static UltData.Helper.DiskSpaceHelper;
-using static UltData.Models.Devices.DeviceExtension;
 using System.IO;
 using TS.IMBackup.Agent.HTTP;
 

@@ -2,10 +2,6 @@ using System.Windows;
 using ICloudRecovery.Enums;
 using TS.Framework.UI.Controls;
 using TS.MvvmLight;
-using UltData.Helper.View.TS;
-using UltData.Resources.i18n;
-using UltData.ViewModels.RecoverFromIosDevice;
-using UltData.Views.RecoverFromICloud;
 using UltData.Views.RecoverFromiTunes;
 
 namespace UltData.ViewModels.RecoverFromiCloud

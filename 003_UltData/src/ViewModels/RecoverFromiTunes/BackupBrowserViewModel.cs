@@ -11,20 +11,15 @@ using System.Globalization;
 
 using System.Threading.Tasks;
 
-using UltData.Utils;
 using UltData.Manager;
 using log4net;
 
 
 using UltData.Model;
 using UltData.ViewModels.RecoverFromDevice;
-using UltData.Resource.Language;
-using UltData.Views.RecoverFromDevice;
 using UltData.Enum;
-using UltData.Freeware;
 using UltData.Base;
 using UltData.Helper;
-using UltData.Helper.RegisterHelper;
 
 using TS.Common.Encrypt;
 using AppService.Core;
@@ -37,8 +32,6 @@ using AppService.Component;
 using UltData.Themes.Controls;
 using UltData.Dialogs;
 using UltData.Views.RecoverFromiTunes;
-using UltData.ViewModels.SKIN;
-using UltData.iOS.ViewModels;
 using Microsoft.WindowsAPICodePack.Dialogs;
 
 namespace UltData.ViewModels.RecoverFromiTunes

@@ -20,8 +20,6 @@ using UltData.Enum;
 using UltData.Helper;
 using UltData.Manager;
 using UltData.Model;
-using UltData.Resources;
-using UltData.UControl;
 using UltData.ViewModels;
 using static UltData.ViewModels.Common;
 using UltData.ViewModels.Manager;

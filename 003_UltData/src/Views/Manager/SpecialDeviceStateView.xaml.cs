@@ -5,7 +5,6 @@ using TS.Foundation.Data.Device;
 using UltData.ViewModels.RecoverFromDevice;
 using UltData.Manager;
 using UltData.Enum;
-using UltData.Views.Manager.Backup;
 using UltData.Views.RecoverFromiTunes;
 
 namespace UltData.Views.Manager

@@ -18,7 +18,6 @@ using TS.UI.Controls;
 using TS.UI.Presentations;
 using UltData.Dialogs;
 using UltData.Enum;
-using UltData.Extension;
 using UltData.Helper;
 using UltData.Manager;
 using UltData.Themes.Controls;

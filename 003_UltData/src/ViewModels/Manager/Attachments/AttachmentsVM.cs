@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using UltData.DataBaseClass;
 using UltData.ViewModels.RecoverFromDevice;
 using UltData.Views.Content;
 using UltData.Views.Manager.Attachments;

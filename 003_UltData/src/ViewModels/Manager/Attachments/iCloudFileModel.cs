@@ -4,9 +4,7 @@ using TS.ControlLibV2.Enums;
 using TS.ControlLibV2.Interfaces;
 using UltData.Enum;
 using UltData.Helper;
-using UltData.Resources;
 using UltDataLibs.iCloudWrapper;
-using UltData.ViewModels.ICloud;
 
 namespace UltData.ViewModels.Manager.Attachments
 {

@@ -11,8 +11,6 @@ using UltData.Views.Manager.Calculator;
 using System.Runtime.CompilerServices;
 using UltData.ViewModels.RecoverFromDevice;
 using TS.ControlLibV2.Extends;
-using UltData.ViewModels.Manager.AboutPageTransfer;
-using UltData.Core;
 using UltData.Enum;
 using UltData.Views.Content;
 using AppService.Component;

@@ -10,7 +10,6 @@ using System.Windows;
 using TS.UI.Presentations;
 using UltData.Enum;
 using UltData.Helper;
-using UltData.Models.CoClass;
 using UltData.Views.Content;
 using UltData.Views.Manager.Call;
 using UltData.ViewModels.Manager;

@@ -11,7 +11,6 @@ using UltData.Enum;
 using UltData.Helper;
 using UltData.Manager;
 using UltData.Model;
-using UltData.ViewModels.Manager.Backup;
 using UltData.Views.Manager.IMBackRestore;
 
 namespace UltData.ViewModels.Manager.IMBackRestore

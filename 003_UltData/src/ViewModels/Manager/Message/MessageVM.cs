@@ -13,8 +13,6 @@ using TS.UI.ControlStyle;
 using TS.UI.Presentations;
 using UltData.Enum;
 using UltData.Helper;
-using UltData.Properties;
-using UltData.Services.DataRecovery;
 using UltData.ViewModels.Manager.Photos;
 using UltData.ViewModels.RecoverFromDevice;
 using UltData.Views.Content;

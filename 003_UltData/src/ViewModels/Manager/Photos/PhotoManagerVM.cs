@@ -16,7 +16,6 @@ using System.Threading.Tasks;
 using CYSAREX.Preview.Enums;
 using CYSAREX.Preview.Interfaces;
 using TS.UI.Presentations;
-using UltData.Cap;
 using UltData.Controls;
 using UltData.Enum;
 using UltData.Helper;

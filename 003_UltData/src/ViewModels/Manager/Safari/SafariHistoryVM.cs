@@ -9,7 +9,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 using UltData.ViewModels.RecoverFromDevice;
-using UltData.Log;
 using System.Windows;
 using UltData.ViewModels.Manager.Photos;
 using UltData.Helper;

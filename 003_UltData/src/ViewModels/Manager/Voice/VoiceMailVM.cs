@@ -1,6 +1,5 @@
 using AppService.Component;
 using UltData.Enum;
-using UltData.Help;
 using UltData.Helper;
 using UltData.ViewModels.Manager.Photos;
 using UltData.ViewModels.RecoverFromDevice;

@@ -1,5 +1,4 @@
 using AppService.VVM;
-using UltData.Globalization;
 using UltData.Helper;
 using UltData.ViewModels.RecoverFromDevice;
 using System;

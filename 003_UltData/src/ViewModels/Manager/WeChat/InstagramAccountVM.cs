@@ -15,7 +15,6 @@ using UltData.Views;
 using UltData.Views.Content;
 using UltData.Views.Manager.Instagram;
 using System;
-using UltData.ViewModels.Backuper;
 using System.Threading.Tasks;
 using UltData.ViewModels.Manager.Message;
 using System.Windows;

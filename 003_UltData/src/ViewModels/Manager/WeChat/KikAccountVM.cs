@@ -14,7 +14,6 @@ using AppService.VVM;
 using TS.UI.Presentations;
 using UltData.Enum;
 using UltData.Helper;
-using UltData.IModels;
 using UltData.ViewModels.Manager.Photos;
 using UltData.ViewModels.RecoverFromDevice;
 using UltData.Views.Content;

@@ -16,12 +16,10 @@ using UltData.ViewModels.RecoverFromDevice;
 using UltDataLibs.DataAnalysis;
 using System.Collections.Concurrent;
 using UltData.Views.Content;
-using UltData.Helper.AnalysisFiles;
 using UltimateData.Libs.Helpers;
 using UltData.Views.Manager.WeChat;
 using UltimateData.Entity;
 using System.Globalization;
-using UltData.ViewModels.Manager.Other;
 using UltData.Views.Manager.Line;
 
 namespace UltData.ViewModels.Manager.WeChat

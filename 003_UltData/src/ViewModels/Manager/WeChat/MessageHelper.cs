@@ -1,7 +1,5 @@
 using System.IO;
 using UltData.Enum;
-using UltData.Log;
-using UltData.Resources;
 using UltDataLibs.DataAnalysis;
 
 namespace UltData.ViewModels.Manager.WeChat

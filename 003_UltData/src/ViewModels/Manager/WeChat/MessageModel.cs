@@ -6,7 +6,6 @@ using CYSAREX.Preview.Enums;
 using CYSAREX.Preview.Interfaces;
 using UltData.Enum;
 using UltData.Model;
-using UltData.Resources;
 using UltData.ViewModels;
 using UltDataLibs.DataAnalysis;
 

@@ -9,7 +9,6 @@ using TS.ControlLibV2.Extends;
 using TS.UI.Presentations;
 using UltData.Enum;
 using UltData.Helper;
-using UltData.Partial;
 using UltData.ViewModels.Manager.Photos;
 using UltData.ViewModels.RecoverFromDevice;
 using UltData.Views.Content;

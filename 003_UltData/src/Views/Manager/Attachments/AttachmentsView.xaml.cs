@@ -11,7 +11,6 @@ using UltData.Helper;
 using UltData.ViewModels;
 using UltData.ViewModels.Manager;
 using UltData.ViewModels.Manager.Attachments;
-using UltData.ViewModels.Manager.Attachments.Instagram;
 
 namespace UltData.Views.Manager.Attachments
 {

@@ -10,7 +10,6 @@ using UltData.ViewModels;
 using UltData.ViewModels.Manager.Attachments;
 using TS.UI.Presentations;
 using TSCommon.Command;
-using UltData.Service;
 using Microsoft.Win32;
 
 namespace UltData.Views.Manager.Attachments

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using UltData.ViewModels.Manager.Messenger;
 
 namespace UltData.Views.Manager.Messenger
 {

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using UltData.Core;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.ViewModels;

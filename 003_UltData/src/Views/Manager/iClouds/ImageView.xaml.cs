@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using UltData.Resources;
-using UltData.ViewModels.Manager.iClouds;
 
 namespace UltData.Views.Manager.iClouds
 {
