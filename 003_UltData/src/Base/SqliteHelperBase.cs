@@ -36,6 +36,14 @@ namespace UltData.Base
                 IsAutoCloseConnection = isAutoClose
             });
         }
+
+        /// <summary>
+        /// Releases the database; the helper is not used after this.
+        /// </summary>
+        public void Close()
+        {
+            Db?.Dispose();
+        }
     }
 
     /// <summary>

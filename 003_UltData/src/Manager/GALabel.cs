@@ -8,6 +8,21 @@ namespace UltData.Manager
 {
     public class GALabel
     {
+        public const string Label1 = "Label1";
+        public const string Label2 = "Label2";
+        public const string PremiumLabel = "Premium";
+        public const string ItunesLabel = "iTunes";
+        public const string SystemRepairLabel = "SystemRepair";
+        public const string iCloudLabel = "iCloud";
+
+        /// <summary>
+        /// Serial numbers for SendGAOnlyOnce beside the literal ones other callers pass.
+        /// </summary>
+        public static class AllCoreFunCount
+        {
+            public const int SendConnectSuccess = 100;
+        }
+
         private static GALabel gALabel;
         private static readonly object _lock = new object();
         private Dictionary<int, bool> mapSendGA = new Dictionary<int, bool>();

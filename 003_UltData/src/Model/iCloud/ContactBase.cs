@@ -54,6 +54,7 @@ namespace UltData.Model.iCloud
         public string State { get; set; }
         public string PostalCode { get; set; }
         public string Country { get; set; }
+        public string CountryCode { get; set; }
     }
 
     public class IMItem
