@@ -1,5 +1,3 @@
-using SqlSugar;
-
 namespace UltData.Model
 {
     /// <summary>
@@ -7,7 +5,6 @@ namespace UltData.Model
     /// </summary>
     public class AttachmentCache
     {
-        [SugarColumn(IsNullable = true)]
         public string TypeName { get; set; }
 
         public string Json { get; set; }

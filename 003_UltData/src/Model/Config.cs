@@ -11,7 +11,6 @@ namespace UltData.Model
         [SugarColumn(IsPrimaryKey = true)]
         public ConfigKey Key { get; set; }
 
-        [SugarColumn(IsNullable = true)]
         public string Value { get; set; }
     }
 }

@@ -16,7 +16,6 @@ namespace UltData.Model
 
         public string FileName { get; set; }
 
-        [SugarColumn(IsNullable = true)]
         public string VideoImage { get; set; }
 
         public DownloadFileStatus Status { get; set; }

@@ -12,7 +12,6 @@ namespace UltData.Model
 
         public string Path { get; set; }
 
-        [SugarColumn(IsNullable = true)]
         public string VideoImage { get; set; }
     }
 }

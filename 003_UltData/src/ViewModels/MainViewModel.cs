@@ -47,7 +47,6 @@ using UltData.Enum;
 using UltData.Helper;
 using UltData.Manager;
 using UltData.Themes.Controls;
-using UltData.Themes.UserConts;
 using UltData.ViewModels.Activity;
 using UltData.ViewModels.FormatConvert;
 using UltData.ViewModels.Manager.IMBackRestore;
