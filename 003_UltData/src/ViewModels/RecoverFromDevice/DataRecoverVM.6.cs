@@ -12,8 +12,6 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using CYSAREX.Preview.Interfaces;
 using TS.Service.Core;
-using TSQuestionnaireLib.Qn;
-using TSQuestionnaireLib.Qn.Model;
 using UltData.Asyncs;
 using UltData.Configs;
 using UltData.Core;
