@@ -13,8 +13,8 @@ namespace CYSAREX.Preview.Controls
     using System.Windows.Input;
     using System.Windows.Media;
 
-    using CYSAREX.ControlLibV2.Commands;
-    using CYSAREX.ControlLibV2.Enums;
+    using TS.ControlLibV2.Commands;
+    using TS.ControlLibV2.Enums;
     using CYSAREX.Preview.Commands;
     using CYSAREX.Preview.Enums;
     using CYSAREX.Preview.EventArgs;
@@ -88,6 +88,11 @@ namespace CYSAREX.Preview.Controls
         /// <param name="sender"> 事件对象 </param>
         /// <param name="e"> 事件数据 </param>
         public delegate void PreviewResultEventHandler(object sender, PreviewResultEventArgs e);
+
+        /// <summary>
+        ///   预览内容切换前(处理者可准备文件, 或置错误拦下预览)
+        /// </summary>
+        public event EventHandler<ContentChangingEventArgs> ContentChanging;
 
         /// <summary>
         ///   用于记录加载文档的时间
@@ -1146,6 +1151,16 @@ namespace CYSAREX.Preview.Controls
         /// <param name="preview"> IPreview </param>
         private void Verify(IPreview preview)
         {
+            var changing = new ContentChangingEventArgs(preview);
+            ContentChanging?.Invoke(this, changing);
+
+            if (changing.IsError)
+            {
+                SetValue(ErrorPropertyKey, changing.Error);
+                RaiseEvent(new PreviewResultEventArgs(PreviewResultEvent, preview, FileLoadedState.LoadFail, changing.Error, _take.ElapsedMilliseconds));
+                return;
+            }
+
             // 视频和音频不需要检查
             if (!IsSupport(preview.Type, preview.Path, preview.FileName))
             {

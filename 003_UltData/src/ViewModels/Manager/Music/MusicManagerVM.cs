@@ -16,6 +16,7 @@ using UltData.Views.Manager.Photo;
 using AppService.VVM;
 using CYSAREX.Preview.Interfaces;
 using TS.ControlLibV2.Extends;
+using RelayCommand = TS.UI.Presentations.RelayCommand;
 namespace UltData.ViewModels.Manager.Music
 {
     /// <summary>
