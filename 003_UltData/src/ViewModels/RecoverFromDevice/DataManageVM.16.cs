@@ -26,7 +26,6 @@ using UltData.ViewModels.Manager.Safari;
 using UltData.ViewModels.Manager.Videos;
 using UltData.ViewModels.Manager.Voice;
 using UltData.ViewModels.Manager.WeChat;
-using UltDataLibs.Utils;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

@@ -49,7 +49,6 @@ using SharpVectors.Converters;
 using System.IO;
 using System.Windows;
 using UltData.ViewModels.RecoverFormDevice.DataSelect.GoogleAuth;
-using UltDataLibs.DataExtractRelevance;
 using Newtonsoft.Json;
 using IOSExtract;
 using UltData.Dependence;

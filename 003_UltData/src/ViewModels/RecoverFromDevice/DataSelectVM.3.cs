@@ -70,13 +70,7 @@ using UltData.ViewModels.RecoverFromAndroid;
 using UltData.ViewModels.RecoverToDevice;
 using UltData.ViewModels.Wizard;
 using UltData.Views.Help;
-using UltDataLibs.DeviceProcess.Asset;
 using UltDataLibs.DataAnalysis;
-using UltDataLibs.DataRepair;
-using UltDataLibs.UlitityData.Phone;
-using UltDataLibs.UlitityData.Phone.ColumnData;
-using UltDataLibs.UlitityData.Phone.FileData;
-using UltDataLibs.UlitityData.Phone.Mode;
 using UltDataProtocols.Aurora;
 using UltDataProtocols.Aurora.Services;
 

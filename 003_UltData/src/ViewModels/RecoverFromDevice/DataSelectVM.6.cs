@@ -30,7 +30,6 @@ namespace UltData.ViewModels.RecoverFromDevice
     using UltData.Views.RecoverFromDevice;
     using UltData.Views.Window;
     using UltDataLibs.DataAnalysis;
-    using UltDataLibs.Libs;
 
     public partial class DataSelectVM : ViewModelBase, IProgressor, 
         IHandle<iTunesBackupDecryptBeginMessage>, 

@@ -29,7 +29,6 @@ using UltData.ViewModels.Manager.Message;
 using TS.Foundation.Data;
 using TS.Device;
 using UltData.DeviceProcess;
-using UltDataLibs.Entity;
 using DeviceProcessor.Utils.Contracts;
 using System.Windows.Controls.Primitives;
 using TS.Foundation.Message.iTunesDecrypt;

@@ -20,7 +20,6 @@ using UltData.ViewModels.RecoverFromDevice;
 using UltData.Views.Content;
 using UltData.Views.Manager.Message;
 using UltDataLibs.DataAnalysis;
-using UltDataLibs.Enumeration;
 
 namespace UltData.ViewModels.Manager.Message
 {

@@ -19,8 +19,6 @@ using UltData.ViewModels.Backuper;
 using System.Threading.Tasks;
 using UltData.ViewModels.Manager.Message;
 using System.Windows;
-using UltDataLibs.Analysis.ClassModel;
-using UltDataLibs.Backup.Model.Instagram;
 
 namespace UltData.ViewModels.Manager.WeChat
 {
