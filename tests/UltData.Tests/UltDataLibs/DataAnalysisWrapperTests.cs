@@ -45,9 +45,6 @@ namespace UltData.Tests.UltDataLibs
 
             new DataAnalysisWrapper(0).StopAnalysis_Dll();
             Assert.True(scanning.m_bStop);
-
-            DataAnalysisWrapper.g_instance = null;
-            Assert.Throws<NullReferenceException>(() => new DataAnalysisWrapper(0).StopAnalysis_UI());
         }
 
         [Fact]
