@@ -11,7 +11,7 @@ using System.Windows;
 using TS.Common;
 using TS.Foundation.Data.Device;
 using TS.MvvmLight.Messaging;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Dialogs;
 using UltData.Enum;
 using UltData.Enums;

@@ -2,9 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Threading.Tasks;
-using TS.Services;
-using TS.Foundation.Service;
-using DevAdapter.Interface.Event;
 using System.Threading;
 using AppService.Core;
 using log4net;
@@ -12,16 +9,11 @@ using TS.Foundation.Extensions;
 using UltData.Dialogs;
 using UltData.Helper;
 using UltData.ViewModels;
-using TS.Foundation.Presentations;
 using UltData.ViewModels.Activity;
 using UltData.Views.RecoverFromiTunes;
 using UltData.ViewModels.RecoverFromiTunes;
-using UpdateCom.Services;
 using System.Windows.Threading;
-using UltData.ViewModels.DataRecorverFromDevice.common;
-using TS.PreviewView.Model;
 using AppService.Component;
-using UltData.ViewModels.IDentityCheck;
 
 namespace UltData
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Data;
 using TS.ControlLibV2.Extends;
+using AppService.VVM;
 using UltData.ViewModels.RecoverFromDevice;
 using System.Collections.Generic;
 using System.Windows;

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using TS.ControlLibV2.Extends;
+using AppService.VVM;
 using UltData.Enum;
 using UltData.ViewModels.RecoverFromDevice;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using TS.MvvmLight;
+using AppService.VVM;
 using TS.MvvmLight.Command;
 using UltData.Manager;
 using AppService.Component;

@@ -9,6 +9,7 @@ using System.Net.NetworkInformation;
 using UltData.Helper;
 using log4net;
 using AppService;
+using AppService.Component;
 using UltData.Manager;
 
 namespace UltData.Dialogs

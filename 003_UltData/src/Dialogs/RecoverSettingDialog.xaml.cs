@@ -6,6 +6,7 @@ namespace UltData.Dialogs
     using UltData.Helper;
     using UltData.ViewModels;
     using AppService;
+    using AppService.Component;
 
     /// <summary>
     /// RecoverySettingDialog.xaml 的交互逻辑

@@ -9,7 +9,7 @@ using System.Windows.Markup;
 using AppService.Component;
 using AppService.Core;
 using TS.Foundation.Data.Device;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using TSCommon;
 using UltData.Enum;
 using UltData.Helper;

@@ -1,5 +1,4 @@
 using AppService;
-using AppService.Agent;
 using AppService.Component;
 using AppService.Core;
 using log4net;
@@ -14,7 +13,7 @@ using System.Windows.Markup;
 using TS.Foundation.Data.Backup;
 using TS.Foundation.Data.Device;
 using TS.Foundation.Data.iCloud;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using TSCommon;
 using UltData.Enum;
 using UltData.Helper;

@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Markup;
 using TS.ControlLibV2.Bases;
+using AppService.Component.Data;
 using UltData.Helper;
 using UltData.Manager;
 using UltData.ViewModels;

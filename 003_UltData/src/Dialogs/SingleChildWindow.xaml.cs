@@ -1,4 +1,5 @@
 using System;
+using AppService.Component;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

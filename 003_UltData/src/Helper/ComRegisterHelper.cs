@@ -1,7 +1,6 @@
 using AppService;
 using AppService.Component;
-using AppService.Component.Components;
-using AppService.Component.Components.Privilege;
+using static AppService.Component.Components;
 using AppService.Core;
 using City.CommonLib.Common;
 using CommonRegister.Helpers;

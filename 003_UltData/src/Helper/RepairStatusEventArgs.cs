@@ -1,4 +1,3 @@
-using AppService.Service;
 using TS.Foundation.Data.Device;
 using UltData.Manager;
 using UltData.Model;
@@ -7,7 +6,6 @@ using System.IO.Pipes;
 using TSEnumNamespace.FlashDestroy;
 using UltData.Helper;
 using log4net;
-using AppService.Repair;
 using AppService.Core;
 
 

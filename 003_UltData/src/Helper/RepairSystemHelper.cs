@@ -1,4 +1,3 @@
-using AppService.Service;
 using TS.Foundation.Data.Device;
 using UltData.Manager;
 using UltData.Model;
@@ -11,7 +10,6 @@ using System.Threading.Tasks;
 using TSEnumNamespace.FlashDestroy;
 using UltData.Helper;
 using log4net;
-using AppService.Repair;
 using AppService.Core;
 
 namespace UltData.Helper

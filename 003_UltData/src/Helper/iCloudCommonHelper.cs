@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using AppService.Component;
-using AppService.Component.Components;
 using CommonRegister.Models;
 using ICloudRecovery.Module.Helper;
 using TS.Common.Helper;

@@ -1,4 +1,3 @@
-using AppService.UpdateCom;
 using System;
 using System.ComponentModel;
 using System.Net.Http;

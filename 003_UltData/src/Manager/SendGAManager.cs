@@ -1,6 +1,4 @@
 using AppService.Component;
-using AppService.Component.Upgrade;
-using AppService.Config;
 using AppService.Core;
 using CommonRegister;
 using CoreDll;

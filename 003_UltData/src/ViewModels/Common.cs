@@ -5,7 +5,7 @@ using DeviceProcessor.Enums.Interlayers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Resources;
-using AppService.Component.Components;
+using static AppService.Component.Components;
 using log4net;
 using TS.Common;
 using TS.Common.Helper;

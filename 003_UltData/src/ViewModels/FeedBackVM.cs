@@ -180,14 +180,14 @@ namespace UltData.ViewModels
         }
         #region 命令
         #region Close
-        private TS.UI.Presentations.RelayCommand _closeCommand;
-        public TS.UI.Presentations.RelayCommand CloseCommand
+        private TS.MvvmLight.Command.RelayCommand _closeCommand;
+        public TS.MvvmLight.Command.RelayCommand CloseCommand
         {
             get
             {
                 if (_closeCommand == null)
                 {
-                    _closeCommand = new TS.UI.Presentations.RelayCommand(CloseWindialog, null);
+                    _closeCommand = new TS.MvvmLight.Command.RelayCommand(CloseWindialog, null);
                 }
                 return _closeCommand;
             }
@@ -238,15 +238,15 @@ namespace UltData.ViewModels
 
 
         #region Ok
-        private TS.UI.Presentations.RelayCommand _okCommand;
-        public TS.UI.Presentations.RelayCommand OkCommand
+        private TS.MvvmLight.Command.RelayCommand _okCommand;
+        public TS.MvvmLight.Command.RelayCommand OkCommand
         {
             get
             {
 
                 if (_okCommand == null)
                 {
-                    _okCommand = new TS.UI.Presentations.RelayCommand(Ok,
+                    _okCommand = new TS.MvvmLight.Command.RelayCommand(Ok,
                         null
                         );
                 }
@@ -278,15 +278,15 @@ namespace UltData.ViewModels
         #endregion
 
         #region Submit
-        private TS.UI.Presentations.RelayCommand _submitCommand;
-        public TS.UI.Presentations.RelayCommand SubmitCommand
+        private TS.MvvmLight.Command.RelayCommand _submitCommand;
+        public TS.MvvmLight.Command.RelayCommand SubmitCommand
         {
             get
             {
 
                 if (_submitCommand == null)
                 {
-                    _submitCommand = new TS.UI.Presentations.RelayCommand(Submit,
+                    _submitCommand = new TS.MvvmLight.Command.RelayCommand(Submit,
                         null
                         );
                 }
@@ -426,15 +426,15 @@ namespace UltData.ViewModels
         #endregion
 
         #region checklog
-        private TS.UI.Presentations.RelayCommand _checklogCommand;
-        public TS.UI.Presentations.RelayCommand ChecklogCommand
+        private TS.MvvmLight.Command.RelayCommand _checklogCommand;
+        public TS.MvvmLight.Command.RelayCommand ChecklogCommand
         {
             get
             {
 
                 if (_checklogCommand == null)
                 {
-                    _checklogCommand = new TS.UI.Presentations.RelayCommand(Checklog,
+                    _checklogCommand = new TS.MvvmLight.Command.RelayCommand(Checklog,
                         null
                         );
                 }

@@ -65,7 +65,7 @@ using UltData.Views.RecoverFromiCloud;
 using UltData.Views.RecoverFromiTunes;
 using UltData.Views.UserControls;
 
-using RelayCommand = TS.UI.Presentations.RelayCommand;
+using TS.MvvmLight.Command;
 using ResultType = TS.UI.Controls.MessageBoxResult;
 
 

@@ -1,5 +1,5 @@
 using AppService.VVM;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 
 namespace UltData.ViewModels
 {

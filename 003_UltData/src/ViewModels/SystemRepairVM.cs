@@ -11,7 +11,7 @@ using log4net;
 using TS.Native;
 using AppService.Core;
 using AppService.Component;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using TS.Foundation.Data.Device;
 using UltData.Manager;
 using UltData.Enum;

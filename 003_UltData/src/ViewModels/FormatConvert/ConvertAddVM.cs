@@ -4,7 +4,7 @@ using AppService.VVM;
 using System;
 using System.IO;
 using TS.ControlLibV2.Interfaces;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Enum;
 using UltData.Manager;
 using UltData.ViewModels.FormatConvert;

@@ -16,7 +16,7 @@ namespace UltData.ViewModels.FormatConvert
 	using UltData.Resources;
 	using UltData.Manager.GA;
 	using AppService.Core;
-	using TS.UI.Presentations;
+	using TS.MvvmLight.Command;
 	using System.Windows.Forms;
 	using UltData.ViewModels.FormatConvert;
 

@@ -12,7 +12,7 @@ using AppService.Component;
 using AppService.Core;
 using AppService.VVM;
 using TS.ControlLibV2.Interfaces;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Dialogs;
 using UltData.Enum;
 using UltData.Helper;

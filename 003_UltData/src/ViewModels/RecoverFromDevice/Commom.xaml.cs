@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 namespace UltData.ViewModels.RecoverFromDevice {
-    public partial class DataSelectVM : AppService.VVM.ViewModelBase, TS.Service.Core.IProgressor, TS.Foundation.IHandle<TS.Foundation.Message.iTunesDecrypt.iTunesBackupDecryptBeginMessage>, TS.Foundation.IHandle, TS.Foundation.IHandle<TS.Foundation.Message.iTunesDecrypt.iTunesBackupDecryptEndMessage>, TS.Foundation.IHandle<TS.Foundation.Message.iTunesDecrypt.iTunesBackupDecryptProgressMessage>, TS.Foundation.IHandle<TS.Foundation.Message.iTunesDecrypt.iTunesBackupDecryptErrorMessage> {
+    public partial class DataSelectVM : AppService.VVM.ViewModelBase, TS.Service.Core.IProgressor, AppService.Core.IHandle<TS.Foundation.Message.iTunesDecrypt.iTunesBackupDecryptBeginMessage>, AppService.Core.IHandle, AppService.Core.IHandle<TS.Foundation.Message.iTunesDecrypt.iTunesBackupDecryptEndMessage>, AppService.Core.IHandle<TS.Foundation.Message.iTunesDecrypt.iTunesBackupDecryptProgressMessage>, AppService.Core.IHandle<TS.Foundation.Message.iTunesDecrypt.iTunesBackupDecryptErrorMessage> {
         /// <summary>
         /// Only a fully checked folder becomes null (partly checked). An unchecked or already
         /// partly checked folder is left as it is.

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Linq;
 using UltData.Views.RecoverFromDevice;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using AppService.VVM;
 using log4net;
 using UltData.Models;

@@ -32,7 +32,6 @@ using TSPreview = CYSAREX.Preview;
 using UltData.ViewModels.Manager.WeChat;
 using static DeviceProcessor.Api.AnalyzeDataFunc;
 using DeviceProcessor.Api;
-using TS.MvvmLight.Helpers;
 using UltData._3U.Command;
 
 namespace UltData.ViewModels.RecoverFromDevice

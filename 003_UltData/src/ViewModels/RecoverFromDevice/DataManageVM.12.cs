@@ -10,7 +10,7 @@ using TS.ControlLibV2.Controls;
 using TS.ControlLibV2.Extends;
 using TS.Foundation.Data.Backup;
 using TS.MvvmLight.Messaging;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Enum;
 using UltData.Helper;
 

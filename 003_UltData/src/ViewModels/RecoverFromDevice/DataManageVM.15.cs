@@ -19,7 +19,6 @@ using UltData.ViewModels.RecoverFromiCloud;
 using ViewModelBase = AppService.VVM.ViewModelBase;
 using AppService.Component;
 using UltData.ViewModels.RecoverFromiTunes;
-using TS.UI.Presentations;
 using UltData.Presentations;
 
 namespace UltData.ViewModels.RecoverFromDevice

@@ -1,4 +1,3 @@
-using AppService.Alert;
 using AppService.Component;
 using AppService.VVM;
 using System;
@@ -23,7 +22,7 @@ using UltData.ViewModels.Manager.Attachments;
 using UltData.ViewModels.RecoverFromiCloud;
 using TS.Common.Helper;
 using TS.ControlLibV2.Extends;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using TS.UI.Controls;
 using UltData.Module.iCloudRecovery;
 

@@ -1,8 +1,7 @@
-using AppService.VSF;
 using AppService.VVM;
 using System;
 using System.Windows;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Models.EntityModels;
 using UltData.Models.UIModelsV3;
 using UltData.Services.RecoverService;

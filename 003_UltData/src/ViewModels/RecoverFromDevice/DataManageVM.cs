@@ -4,7 +4,7 @@ using System;
 using System.Diagnostics;
 using System.Text;
 using System.Threading.Tasks;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using AppService.VVM;
 using UltData.Models;
 using UltData.Common;

@@ -1,5 +1,4 @@
 using AppService.Component;
-using AppService.Utils;
 using AppService.VVM;
 using DeviceProcessor.Enums.Interlayers;
 using DeviceProcessor.Extends;

@@ -15,7 +15,7 @@ using TS.Foundation.Data.Contact;
 using TS.Foundation.Data.Device;
 using TS.Service.Core;
 using TS.Service.Processor.Contact;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Base;
 using UltData.Enum;
 using UltData.Helper;

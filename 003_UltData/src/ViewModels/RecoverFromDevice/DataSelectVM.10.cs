@@ -20,8 +20,6 @@ using UltData.ViewModels.Main;
 using UltData.ViewModels.Manager.Attachments;
 using UltData.ViewModels.Manager.Back;
 using AppService.Component;
-using AppService.Component.Loading;
-using AppService.Component.MessageBox;
 using AppService.Core;
 using AppService.VVM;
 using TS.ControlLibV2.Extends;

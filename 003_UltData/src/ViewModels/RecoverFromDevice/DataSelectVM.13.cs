@@ -1,6 +1,5 @@
 using AppService;
 using AppService.Core;
-using AppService.Language;
 using AppService.VVM;
 using DeviceProcessor;
 using DeviceProcessor.Backups;
@@ -34,7 +33,6 @@ using TS.Foundation.Parsing.Backup;
 using TS.Service.Core;
 using TS.Service.Interface.IBackup;
 using TS.UI.Controls;
-using TS.UI.Presentations;
 using UltData.Base;
 using UltData.Dialogs;
 using UltData.Enum;
@@ -61,7 +59,6 @@ using UltData.Views.Manager.Photo;
 using UltData.Views.Manager.Photo.VideoView;
 using UltData.Views.RecoverFromDevice;
 using UltData.Themes.Events;
-using AppService.Core.Queue;
 using TS.Base.Util;
 using static AppService.Component.Components;
 

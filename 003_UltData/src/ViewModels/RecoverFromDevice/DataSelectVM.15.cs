@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using TS.ControlLibV2.Extends;
 using TS.Foundation;
+using AppService.Core;
 using TS.Foundation.Data.Backup;
 using TS.Foundation.Message.iTunesDecrypt;
 using TS.Service.Core;

@@ -1,6 +1,7 @@
 using AppService.VVM;
 using System.Windows;
 using TS.Foundation;
+using AppService.Core;
 using TS.Foundation.Data.Backup;
 using TS.Foundation.Message.iTunesDecrypt;
 using TS.Service.Core;

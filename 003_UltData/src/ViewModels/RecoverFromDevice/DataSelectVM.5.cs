@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using AppService;
 using TS.Document;
 using TS.Foundation;
+using AppService.Core;
 using TS.Foundation.Data;
 using TS.Foundation.Data.Backup;
 using TS.Service.Core;

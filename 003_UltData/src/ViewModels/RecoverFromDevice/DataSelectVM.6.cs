@@ -12,6 +12,7 @@ namespace UltData.ViewModels.RecoverFromDevice
     using System.Windows;
     using System.Windows.Threading;
     using TS.Foundation;
+    using AppService.Core;
     using TS.Foundation.Data.Backup;
     using TS.Foundation.Message;
     using TS.Foundation.Message.iTunesDecrypt;

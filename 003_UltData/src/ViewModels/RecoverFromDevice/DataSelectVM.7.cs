@@ -2,7 +2,6 @@ using AccountCenterV3.Services;
 using AgentSupportCLR;
 using AppService.Component;
 using AppService.Core;
-using AppService.UI.MiniWindow;
 using AppService.VVM;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Newtonsoft.Json;

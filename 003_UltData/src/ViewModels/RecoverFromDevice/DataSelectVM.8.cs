@@ -7,6 +7,7 @@ using System.Linq;
 using TS.Common.Helper;
 using TS.ControlLibV2.Extends;
 using TS.Foundation;
+using AppService.Core;
 using TS.Foundation.Message.iTunesDecrypt;
 using CYSAREX.Preview.Enums;
 using TS.Service.Core;

@@ -21,6 +21,7 @@ using DeviceProcessor.Interfaces;
 using DeviceProcessor.Enums;
 using DeviceProcessor.Enums.Interlayers;
 using TS.Foundation;
+using AppService.Core;
 using AppService.VVM;
 using UltData.ViewModels.Manager.Reminders;
 using UltData.ViewModels.Manager.WeChat;

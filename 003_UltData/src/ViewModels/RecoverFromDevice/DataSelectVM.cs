@@ -25,7 +25,6 @@ using TS.Foundation.DryRun;
 using TS.Foundation.Message.iTunesDecrypt;
 using TS.Native.Win32;
 using TS.Service.Core;
-using TS.UI.Presentations;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.Libs.ThirdParty;
@@ -55,7 +54,7 @@ using UltData.UpdateUC.Analysis.Voicemail;
 using UltDataLibs.DataAnalysis;
 using UltDataLibs.iCloudWrapper;
 using TS.Foundation.Type;
-using RelayCommand = TS.UI.Presentations.RelayCommand;
+using TS.MvvmLight.Command;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {
@@ -881,11 +880,11 @@ namespace UltData.ViewModels.RecoverFromDevice
         /// Returns a new command object on every read, unlike the cached RelayCommand properties in
         /// this class.
         /// </summary>
-        public TS.ControlLibV2.Commands.RelayCommand BackupHistoryCmd
+        public TS.MvvmLight.Command.RelayCommand BackupHistoryCmd
         {
             get
             {
-                return new TS.ControlLibV2.Commands.RelayCommand(BackupHistory);
+                return new TS.MvvmLight.Command.RelayCommand(BackupHistory);
             }
         }
 

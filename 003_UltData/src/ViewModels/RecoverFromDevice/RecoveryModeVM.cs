@@ -14,7 +14,7 @@ using TS.Common.Helper;
 using TSCommon;
 using TS.Foundation;
 using TS.Foundation.Data.Device;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Dialogs;
 using UltData.Enum;
 using UltData.Extensions;
@@ -910,7 +910,7 @@ namespace UltData.ViewModels.RecoverFromDevice
         /// <summary>
         /// Each read of this property returns a new command object.
         /// </summary>
-        public TS.ControlLibV2.Commands.RelayCommand BackupHistoryCmd => new TS.ControlLibV2.Commands.RelayCommand(BackupHistory);
+        public TS.MvvmLight.Command.RelayCommand BackupHistoryCmd => new TS.MvvmLight.Command.RelayCommand(BackupHistory);
           
         private void BackupHistory()
         {

@@ -1,5 +1,4 @@
 using AppService.Component;
-using AppService.UserExperience.GA;
 using AppService.VVM;
 using DeviceProcessor.Enums.Interlayers;
 using DeviceProcessor.Event.IOSEvent;
@@ -53,7 +52,7 @@ using UltData.ViewModels.Manager.PhotoVideo;
 using UltData.ViewModels.Manager.Photos;
 using UltData.ViewModels.Manager.Reminders;
 using UltData.Views.Common;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using AgentSupportCommon;
 using TSCommon;
 using TSMonitorCLR;

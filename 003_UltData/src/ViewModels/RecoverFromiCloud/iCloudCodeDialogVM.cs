@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using TS.MvvmLight;
+using AppService.VVM;
 using UltData.Helper;
 using UltData.Manager;
 using UltData.Model.iCloud;

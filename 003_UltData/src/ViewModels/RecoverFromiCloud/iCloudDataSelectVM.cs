@@ -13,7 +13,7 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using TS.ControlLibV2.Extends;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Manager;
 using UltData.ViewModels.Activity;
 using UltDataLibs.DataAnalysis;

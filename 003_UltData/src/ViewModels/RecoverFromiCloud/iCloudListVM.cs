@@ -19,7 +19,7 @@ using System.Windows.Threading;
 using TS.Common.Helper;
 using TS.Downloader;
 using TS.Foundation.Data.Backup;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData;
 using UltData.Base;
 using UltData.Enum;

@@ -3,7 +3,7 @@ using System.Net.Mail;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Linq;
-using TS.MvvmLight;
+using AppService.VVM;
 using TS.MvvmLight.Command;
 using TS.MvvmLight.Messaging;
 using TS.MvvmLight.Threading;
@@ -20,7 +20,6 @@ using UltData.Manager;
 using UltData.Views.RecoverFromiCloud;
 using UltData.Views;
 using UltData.ViewModels.RecoverFromDevice;
-using TS.MvvmLight.Extensions;
 using AppService.Component;
 
 namespace UltData.ViewModels.RecoverFromiCloud

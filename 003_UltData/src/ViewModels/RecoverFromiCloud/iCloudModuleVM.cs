@@ -1,7 +1,7 @@
 using System.Windows;
 using ICloudRecovery.Enums;
 using TS.Framework.UI.Controls;
-using TS.MvvmLight;
+using AppService.VVM;
 using UltData.Helper.View.TS;
 using UltData.Resources.i18n;
 using UltData.ViewModels.RecoverFromIosDevice;

@@ -28,7 +28,7 @@ using UltData.Helper.RegisterHelper;
 
 using TS.Common.Encrypt;
 using AppService.Core;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using TS.Common.Helper;
 using TS.Service;
 using TS.Foundation.Data.Backup;

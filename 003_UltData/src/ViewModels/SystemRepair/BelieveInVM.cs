@@ -1,5 +1,4 @@
 using AppService.Component;
-using AppService.Service;
 using AppService.VVM;
 using System;
 using UltData.Helper.Network;
@@ -76,18 +75,18 @@ namespace UltData.ViewModels.SystemRepair
 
 
         #region 全局返回首页
-        private TS.UI.Presentations.RelayCommand _backToHomeCommand;
+        private TS.MvvmLight.Command.RelayCommand _backToHomeCommand;
 
         /// <summary>
         /// 返回按钮事件(返回首页)
         /// </summary>
-        public TS.UI.Presentations.RelayCommand BackToHomeCommand
+        public TS.MvvmLight.Command.RelayCommand BackToHomeCommand
         {
             get
             {
                 if (null == _backToHomeCommand)
                 {
-                    _backToHomeCommand = new TS.UI.Presentations.RelayCommand(param =>BackToHome(param), null);
+                    _backToHomeCommand = new TS.MvvmLight.Command.RelayCommand(param =>BackToHome(param), null);
                 }
                 return _backToHomeCommand;
             }
@@ -123,18 +122,18 @@ namespace UltData.ViewModels.SystemRepair
         #endregion
 
         #region 全局进入设备未识别页面
-        private TS.UI.Presentations.RelayCommand _backDeviceNotRecogCommand;
+        private TS.MvvmLight.Command.RelayCommand _backDeviceNotRecogCommand;
 
         /// <summary>
         /// 返回进入设备未识别页面
         /// </summary>
-        public TS.UI.Presentations.RelayCommand BackDeviceNotRecogCommand
+        public TS.MvvmLight.Command.RelayCommand BackDeviceNotRecogCommand
         {
             get
             {
                 if (null == _backDeviceNotRecogCommand)
                 {
-                    _backDeviceNotRecogCommand = new TS.UI.Presentations.RelayCommand(param=>BackDeviceNotRecog(param), null);
+                    _backDeviceNotRecogCommand = new TS.MvvmLight.Command.RelayCommand(param=>BackDeviceNotRecog(param), null);
                 }
                 return _backDeviceNotRecogCommand;
             }
@@ -151,18 +150,18 @@ namespace UltData.ViewModels.SystemRepair
         #endregion
 
         #region 从download守护进程无点击返回备份还原页
-        private TS.UI.Presentations.RelayCommand _backRestoreBackupViewCommand;
+        private TS.MvvmLight.Command.RelayCommand _backRestoreBackupViewCommand;
 
         /// <summary>
         /// 从download守护进程返回备份还原页
         /// </summary>
-        public TS.UI.Presentations.RelayCommand BackRestoreBackupViewCommand
+        public TS.MvvmLight.Command.RelayCommand BackRestoreBackupViewCommand
         {
             get
             {
                 if (null == _backRestoreBackupViewCommand)
                 {
-                    _backRestoreBackupViewCommand = new TS.UI.Presentations.RelayCommand(param =>BackRestoreBackupView(param), null);
+                    _backRestoreBackupViewCommand = new TS.MvvmLight.Command.RelayCommand(param =>BackRestoreBackupView(param), null);
                 }
                 return _backRestoreBackupViewCommand;
             }
@@ -198,20 +197,20 @@ namespace UltData.ViewModels.SystemRepair
         #region 修复iOS，Normal模式跳转
 
 
-        private TS.UI.Presentations.RelayCommand jump_FixiOSView_Command;
+        private TS.MvvmLight.Command.RelayCommand jump_FixiOSView_Command;
 
 
 
         /// <summary>
         /// 修复iOS
         /// </summary>
-        public TS.UI.Presentations.RelayCommand Jump_FixiOSView_Command
+        public TS.MvvmLight.Command.RelayCommand Jump_FixiOSView_Command
         {
             get
             {
                 if (null == jump_FixiOSView_Command)
                 {
-                    jump_FixiOSView_Command = new TS.UI.Presentations.RelayCommand(param => NaviToSystemRepair(param),null);
+                    jump_FixiOSView_Command = new TS.MvvmLight.Command.RelayCommand(param => NaviToSystemRepair(param),null);
                 }
                 return jump_FixiOSView_Command;
             }
@@ -251,15 +250,15 @@ namespace UltData.ViewModels.SystemRepair
         /// <summary>
         /// 4uKey 链接
         /// </summary>
-        private TS.UI.Presentations.RelayCommand jumpLink_ScreenUnlockerTool_Command;
+        private TS.MvvmLight.Command.RelayCommand jumpLink_ScreenUnlockerTool_Command;
      
-        public TS.UI.Presentations.RelayCommand JumpLink_ScreenUnlockerTool_Command
+        public TS.MvvmLight.Command.RelayCommand JumpLink_ScreenUnlockerTool_Command
         {
             get
             {
                 if (null == jumpLink_ScreenUnlockerTool_Command)
                 {
-                    jumpLink_ScreenUnlockerTool_Command = new TS.UI.Presentations.RelayCommand(param => JumpLink4uKey(param),null);
+                    jumpLink_ScreenUnlockerTool_Command = new TS.MvvmLight.Command.RelayCommand(param => JumpLink4uKey(param),null);
                 }
                 return jumpLink_ScreenUnlockerTool_Command;
             }
@@ -277,15 +276,15 @@ namespace UltData.ViewModels.SystemRepair
 
 
         #region iTunes修复按钮
-        private TS.UI.Presentations.RelayCommand _iTunesFixCommand;
+        private TS.MvvmLight.Command.RelayCommand _iTunesFixCommand;
 
-        public TS.UI.Presentations.RelayCommand iTunesFixCommand
+        public TS.MvvmLight.Command.RelayCommand iTunesFixCommand
         {
             get
             {
                 if (null == _iTunesFixCommand)
                 {
-                    _iTunesFixCommand = new TS.UI.Presentations.RelayCommand(param =>ShowiTunesFix(param), null);
+                    _iTunesFixCommand = new TS.MvvmLight.Command.RelayCommand(param =>ShowiTunesFix(param), null);
                 }
                 return _iTunesFixCommand;
             }

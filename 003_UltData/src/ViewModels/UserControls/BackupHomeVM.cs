@@ -1,5 +1,6 @@
 using UltData.Helper;
 using TS.ControlLibV2.Commands;
+using TS.MvvmLight.Command;
 using System.Windows;
 using UltData.Enum;
 using UltData.Manager;

@@ -1,7 +1,6 @@
 namespace UltData.Views.SystemRepair {
     using System.Windows;
     using System.Windows.Controls;
-    using TS.UI.Presentations;
     using global::UltData.ViewModels;
     public partial class DeepRepairView : UserControl {
         public DeepRepairView() {

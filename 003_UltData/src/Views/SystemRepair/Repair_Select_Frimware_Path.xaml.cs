@@ -4,7 +4,6 @@ namespace UltData.Views.SystemRepair {
     using System.Windows;
     using System.Windows.Controls;
     using TS.Common.Helper;
-    using TS.UI.Presentations;
     using global::UltData.Helper;
     using global::UltData.ViewModels;
 

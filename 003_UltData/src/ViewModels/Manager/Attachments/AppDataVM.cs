@@ -15,7 +15,7 @@ using TS.ControlLibV2.Controls;
 using TS.ControlLibV2.Extends;
 using CYSAREX.Preview.Interfaces;
 using TS.UI.Controls;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Dialogs;
 using UltData.Enum;
 using UltData.Extension;

@@ -23,7 +23,7 @@ using UltData.Views.Manager;
 using UltData.Views.Manager.Attachments;
 using UltData.Helper;
 using UltData.Views.Manager.MainViews;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using CYSAREX.Preview;
 using UltData.Views.Manager.Photo;
 using TS.UI.Presentations.Helper;

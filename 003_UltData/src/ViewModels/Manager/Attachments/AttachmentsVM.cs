@@ -107,15 +107,15 @@ namespace UltData.ViewModels.Manager.Attachments
         public List<AppMediaFilesVM> AppDataItems { get; set; } = new List<AppMediaFilesVM>();
         #endregion
 
-        private TS.UI.Presentations.RelayCommand _switchToDataDisplayCommand;
+        private TS.MvvmLight.Command.RelayCommand _switchToDataDisplayCommand;
 
-        public TS.UI.Presentations.RelayCommand SwitchToDataDisplayCommand
+        public TS.MvvmLight.Command.RelayCommand SwitchToDataDisplayCommand
         {
             get
             {
                 if (this._switchToDataDisplayCommand == null)
                 {
-                    this._switchToDataDisplayCommand = new TS.UI.Presentations.RelayCommand(SwitchToDataDisplay, o => o != null);
+                    this._switchToDataDisplayCommand = new TS.MvvmLight.Command.RelayCommand(SwitchToDataDisplay, o => o != null);
                 }
 
                 return this._switchToDataDisplayCommand;
@@ -282,14 +282,14 @@ namespace UltData.ViewModels.Manager.Attachments
             }
         }
 
-        private TS.UI.Presentations.RelayCommand _selectOrUnSelectCommand;
-        public TS.UI.Presentations.RelayCommand SelectOrUnSelectCommand
+        private TS.MvvmLight.Command.RelayCommand _selectOrUnSelectCommand;
+        public TS.MvvmLight.Command.RelayCommand SelectOrUnSelectCommand
         {
             get
             {
                 if (this._selectOrUnSelectCommand == null)
                 {
-                    this._selectOrUnSelectCommand = new TS.UI.Presentations.RelayCommand(SelectOrUnSelect);
+                    this._selectOrUnSelectCommand = new TS.MvvmLight.Command.RelayCommand(SelectOrUnSelect);
                 }
                 return this._selectOrUnSelectCommand;
             }

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using AppService.VVM;
 using UltData.ViewModels.Manager.Note;
 using System.Linq;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.ViewModels.Manager.Photos;
 using UltData.Views.Manager.Calculator;
 using System.Runtime.CompilerServices;

@@ -1,5 +1,4 @@
 using AppService.Component;
-using AppService.Component.Log;
 using AppService.Core;
 using AppService.VVM;
 using System;
@@ -157,14 +156,14 @@ namespace UltData.ViewModels.Manager.Calculator
             }
         }
 
-        private TS.UI.Presentations.RelayCommand _textChangeFilterCommand;
-        public TS.UI.Presentations.RelayCommand TextChangeFilterCommand
+        private TS.MvvmLight.Command.RelayCommand _textChangeFilterCommand;
+        public TS.MvvmLight.Command.RelayCommand TextChangeFilterCommand
         {
             get
             {
                 if (this._textChangeFilterCommand == null)
                 {
-                    this._textChangeFilterCommand = new TS.UI.Presentations.RelayCommand(TextChangeFilter);
+                    this._textChangeFilterCommand = new TS.MvvmLight.Command.RelayCommand(TextChangeFilter);
                 }
 
                 return this._textChangeFilterCommand;
@@ -199,14 +198,14 @@ namespace UltData.ViewModels.Manager.Calculator
             }
         }
 
-        private TS.UI.Presentations.RelayCommand _clearSearchKeyCommand;
-        public TS.UI.Presentations.RelayCommand ClearSearchKeyCommand
+        private TS.MvvmLight.Command.RelayCommand _clearSearchKeyCommand;
+        public TS.MvvmLight.Command.RelayCommand ClearSearchKeyCommand
         {
             get
             {
                 if (this._clearSearchKeyCommand == null)
                 {
-                    this._clearSearchKeyCommand = new TS.UI.Presentations.RelayCommand(ClearSearchKey);
+                    this._clearSearchKeyCommand = new TS.MvvmLight.Command.RelayCommand(ClearSearchKey);
                 }
 
                 return this._clearSearchKeyCommand;
@@ -221,8 +220,8 @@ namespace UltData.ViewModels.Manager.Calculator
             this.SearchKey = string.Empty;
         }
 
-        private TS.UI.Presentations.RelayCommand _selectionFilterCommand;
-        public TS.UI.Presentations.RelayCommand SelectionFilterCommand
+        private TS.MvvmLight.Command.RelayCommand _selectionFilterCommand;
+        public TS.MvvmLight.Command.RelayCommand SelectionFilterCommand
         {
             get
             {
@@ -230,7 +229,7 @@ namespace UltData.ViewModels.Manager.Calculator
                 {
                     // The can-execute check rejects a null parameter, so SelectionFilter always
                     // gets a non-null object.
-                    this._selectionFilterCommand = new TS.UI.Presentations.RelayCommand(SelectionFilter, o => o != null);
+                    this._selectionFilterCommand = new TS.MvvmLight.Command.RelayCommand(SelectionFilter, o => o != null);
                 }
 
                 return this._selectionFilterCommand;

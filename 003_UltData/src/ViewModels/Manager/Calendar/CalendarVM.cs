@@ -15,7 +15,7 @@ using UltData.Views.Content;
 using UltData.Views.Manager.Calendar;
 using DataManageVM = UltData.ViewModels.RecoverFromDevice.DataManageVM;
 using DataSelectVM = UltData.ViewModels.RecoverFromDevice.DataSelectVM;
-using RelayCommand = TS.UI.Presentations.RelayCommand;
+using TS.MvvmLight.Command;
 
 namespace UltData.ViewModels.Manager.Calendar
 {

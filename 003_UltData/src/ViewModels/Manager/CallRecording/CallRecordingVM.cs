@@ -5,7 +5,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Windows;
 using System.Threading.Tasks;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using TS.ControlLibV2.Extends;
 using UltData.Helper;
 using UltData.Enum;
@@ -194,13 +194,13 @@ namespace UltData.ViewModels.Manager.CallRecording
         /// <summary>
         /// 选中项切换
         /// </summary>
-        public TS.ControlLibV2.Commands.RelayCommand AllCheckedCmd
+        public TS.MvvmLight.Command.RelayCommand AllCheckedCmd
         {
             get
             {
                 // A new command object is built on every read, so bindings that read it twice get
                 // different instances.
-                return new TS.ControlLibV2.Commands.RelayCommand(AllChecked);
+                return new TS.MvvmLight.Command.RelayCommand(AllChecked);
             }
         }
         private void AllChecked()

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Enum;
 using UltData.Views.Manager.Contact;
 using UltData.ViewModels.Manager.Call;

@@ -1,7 +1,6 @@
 using AppService;
 using AppService.Component;
 using AppService.Core;
-using AppService.UI.Controls.SelfDefinedButtons;
 using AppService.VVM;
 using System;
 using System.Collections.Generic;
@@ -11,7 +10,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.ViewModels.Manager.Photos;

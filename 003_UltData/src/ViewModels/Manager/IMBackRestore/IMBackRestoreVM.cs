@@ -6,7 +6,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using TS.Foundation.Data.Backup;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.Manager;

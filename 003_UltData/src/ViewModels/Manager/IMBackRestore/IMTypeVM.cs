@@ -20,7 +20,7 @@ using TS.Common.Helper;
 using TS.Foundation;
 using TS.Foundation.Data.Backup;
 using TS.Foundation.Data.Device;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Dialogs;
 using UltData.Enum;
 using UltData.Helper;

@@ -10,7 +10,7 @@ using System.Windows.Documents;
 using AppService.Component;
 using AppService.VVM;
 using TS.UI.ControlStyle;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.Properties;

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using TS.ControlLibV2.Bases;
 using TS.ControlLibV2.Commands;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Enum;
 using UltData.ViewModels.Manager.Photos;
 using UltData.ViewModels.RecoverFromDevice;

@@ -8,7 +8,7 @@ using UltData.Model;
 using DeviceProcessor.Extends;
 using DeviceProcessor.Utils;
 using UltDataLibs.DataAnalysis;
-using AppService.Component.Components;
+using static AppService.Component.Components;
 using AppService.VVM;
 using TS.ControlLibV2.Extends;
 

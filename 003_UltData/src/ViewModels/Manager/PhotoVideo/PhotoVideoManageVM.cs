@@ -1,7 +1,7 @@
 using AppService.Core;
 using AppService.VVM;
 using AppService.Component;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using TS.ControlLibV2.Extends;
 using System.Collections.Generic;
 using System.Linq;

@@ -15,7 +15,7 @@ using TS.ControlLibV2.Extends;
 using System.Threading.Tasks;
 using CYSAREX.Preview.Enums;
 using CYSAREX.Preview.Interfaces;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Cap;
 using UltData.Controls;
 using UltData.Enum;

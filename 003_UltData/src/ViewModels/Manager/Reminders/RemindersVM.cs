@@ -8,7 +8,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.ViewModels.Manager.Photos;
 using static AppService.Component.Components;
 

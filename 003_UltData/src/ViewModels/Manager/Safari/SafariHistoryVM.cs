@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using System.Text;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;

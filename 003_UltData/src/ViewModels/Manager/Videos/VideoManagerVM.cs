@@ -1,5 +1,4 @@
 using AppService.Component;
-using AppService.Component.Data;
 using AppService.VVM;
 using System.Collections.Generic;
 using System.IO;
@@ -7,7 +6,7 @@ using System.Linq;
 using System;
 using System.Windows;
 using TS.ControlLibV2.Extends;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Enum;
 using UltData.ViewModels.Manager.Photos;
 using UltData.ViewModels.RecoverFromDevice;

@@ -15,7 +15,7 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using AppService.VVM;
 
 namespace UltData.ViewModels.Manager.Voice

@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.ViewModels.Manager.Photos;

@@ -11,7 +11,7 @@ using System.Windows;
 using AppService;
 using AppService.Component;
 using AppService.VVM;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.IModels;

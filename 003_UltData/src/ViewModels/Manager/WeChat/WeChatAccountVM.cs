@@ -6,7 +6,7 @@ using System.Text;
 using System.Windows;
 using AppService.VVM;
 using TS.ControlLibV2.Extends;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.Partial;

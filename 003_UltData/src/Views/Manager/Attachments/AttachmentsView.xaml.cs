@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using AppService.Component;
 using AppService.Core;
-using TS.UI.Presentations;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.ViewModels;

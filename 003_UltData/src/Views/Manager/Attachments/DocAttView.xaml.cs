@@ -8,7 +8,6 @@ using AppService.Core;
 using UltData.Helper;
 using UltData.ViewModels;
 using UltData.ViewModels.Manager.Attachments;
-using TS.UI.Presentations;
 using TSCommon.Command;
 using UltData.Service;
 using Microsoft.Win32;

@@ -1,5 +1,4 @@
 using AppService.Component;
-using AppService.Component.Logger;
 using AppService.Core;
 using log4net;
 using Microsoft.WindowsAPICodePack.Dialogs;

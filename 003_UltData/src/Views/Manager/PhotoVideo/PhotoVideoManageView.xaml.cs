@@ -8,7 +8,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using TS.UI.Presentations;
 using UltData.Controls;
 using UltData.Enum;
 using UltData.Helper;
