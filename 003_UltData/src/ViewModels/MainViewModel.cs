@@ -13,6 +13,7 @@ using System.Windows.Controls;
 
 using AppService;
 using AppService.Component;
+using static AppService.Component.Components;
 
 using AppService.Core;
 using AppService.VVM;

@@ -37,7 +37,7 @@ namespace UltData.ViewModels.Manager.Attachments
     /// </summary>
     public class AttachmentsModelVM : ViewModelBaseOld
     {
-        private ILanguageService LanService = UltData.Locate.LocateService.Instance.GetService<ILanguageService>();
+        private ILanguageService LanService = AppService.Core.IoC.Get<ILanguageService>();
 
         private string _typeName = null;
 
