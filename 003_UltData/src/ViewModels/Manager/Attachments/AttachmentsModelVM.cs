@@ -23,7 +23,7 @@ using UltData.Views.Manager;
 using UltData.Views.Manager.Attachments;
 using UltData.Helper;
 using UltData.Views.Manager.MainViews;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using CYSAREX.Preview;
 using UltData.Views.Manager.Photo;
 using TS.UI.Presentations.Helper;
@@ -37,7 +37,7 @@ namespace UltData.ViewModels.Manager.Attachments
     /// </summary>
     public class AttachmentsModelVM : ViewModelBaseOld
     {
-        private ILanguageService LanService = UltData.Locate.LocateService.Instance.GetService<ILanguageService>();
+        private ILanguageService LanService = AppService.Core.IoC.Get<ILanguageService>();
 
         private string _typeName = null;
 
