@@ -13,7 +13,7 @@ namespace CYSAREX.Preview.Controls
     using System.Windows.Input;
     using System.Windows.Media;
 
-    using TS.ControlLibV2.Commands;
+    using TS.MvvmLight.Command;
     using TS.ControlLibV2.Enums;
     using CYSAREX.Preview.Commands;
     using CYSAREX.Preview.Enums;

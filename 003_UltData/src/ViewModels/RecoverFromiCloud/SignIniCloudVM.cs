@@ -45,7 +45,6 @@ using UltData.Base.ComModule.Models;
 using UltData.Base.ComModule;
 using AccountCenterV3.Models;
 using AccountCenterV3.Services;
-using RelayCommand = TS.UI.Presentations.RelayCommand;
 
 namespace UltData.ViewModels.RecoverFromiCloud
 {

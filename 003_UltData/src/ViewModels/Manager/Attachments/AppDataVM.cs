@@ -28,7 +28,6 @@ using UltData.Views.Manager.Attachments;
 using AttachmentsType = UltData.Enum.AttachmentsType;
 using UltData.Controls;
 using static AppService.Component.Components;
-using RelayCommand = TS.UI.Presentations.RelayCommand;
 
 namespace UltData.ViewModels.Manager.Attachments
 {

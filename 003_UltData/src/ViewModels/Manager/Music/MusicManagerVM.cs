@@ -16,7 +16,6 @@ using UltData.Views.Manager.Photo;
 using AppService.VVM;
 using CYSAREX.Preview.Interfaces;
 using TS.ControlLibV2.Extends;
-using RelayCommand = TS.UI.Presentations.RelayCommand;
 namespace UltData.ViewModels.Manager.Music
 {
     /// <summary>

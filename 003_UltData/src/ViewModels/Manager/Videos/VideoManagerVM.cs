@@ -18,7 +18,6 @@ using TS.ControlLibV2.Commands;
 using CYSAREX.Preview.Interfaces;
 using System.ComponentModel;
 using CYSAREX.Preview.Enums;
-using RelayCommand = TS.UI.Presentations.RelayCommand;
 
 namespace UltData.ViewModels.Manager.Videos
 {
