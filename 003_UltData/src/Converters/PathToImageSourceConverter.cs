@@ -6,8 +6,6 @@ using System.IO;
 using UltData.Helper;
 using System.Windows.Media;
 using UltData.ViewModels;
-using TS.Foundation.MyGA;
-using TS.Foundation.MyGA.Base;
 
 namespace UltData.Converters
 {

@@ -16,8 +16,6 @@ using UltData.Dialogs.Tip;
 using log4net;
 using System.Windows.Media.Animation;
 using TS.Foundation.Data.Backup;
-using TS.Service.Backup.BackupOption;
-using TS.Foundation.Data.PasswordRules;
 using TS.Foundation.Data;
 using TS.Foundation.Data.Device;
 

@@ -5,7 +5,6 @@ using System.IO;
 using TS.Common.Helper;
 using DeviceProcessor.Extends;
 using DeviceProcessor.Utils;
-using ICloudRecovery.ViewModels;
 using UltData.Enum;
 using UltData.Model.iCloud;
 using UltData.ViewModels;

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using TS;
-using TS.Json;
 
 namespace UltData.Helper
 {

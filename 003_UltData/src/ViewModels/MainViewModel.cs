@@ -38,7 +38,6 @@ using TS.Service.Device;
 using TS.Service.Device.Message;
 using TS.Service.iTunes;
 
-using TS.Service.Timeline;
 
 using TS.UI.Controls;
 

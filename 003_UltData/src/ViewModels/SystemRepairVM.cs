@@ -8,7 +8,6 @@ using System.Timers;
 using System.Net.NetworkInformation;
 using System.Diagnostics;
 using log4net;
-using TS.Native;
 using AppService.Core;
 using AppService.Component;
 using TS.UI.Presentations;

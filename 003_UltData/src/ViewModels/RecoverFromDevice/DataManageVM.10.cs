@@ -5,8 +5,6 @@ using TS.UI.Presentations;
 using AppService.VVM;
 using log4net;
 using UltData.Models;
-using TS.Native;
-using TS.Service.DataTypeNew;
 using System.Collections.Generic;
 using UltData.Tools.DataProvide;
 using UltData.Tools;

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using AppService;
 using AppService.VVM;
-using DeviceProcessor.Model;
 using TS.MvvmLight.Command;
 using TS.MvvmLight.Messaging;
 using UltData.Enum;
@@ -30,8 +29,6 @@ using UltData.ViewModels.Manager.Videos;
 using UltData.ViewModels.Manager.Voice;
 using TSPreview = CYSAREX.Preview;
 using UltData.ViewModels.Manager.WeChat;
-using static DeviceProcessor.Api.AnalyzeDataFunc;
-using DeviceProcessor.Api;
 using TS.MvvmLight.Helpers;
 using UltData._3U.Command;
 

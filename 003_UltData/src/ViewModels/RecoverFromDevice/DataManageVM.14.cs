@@ -1,7 +1,5 @@
 using AppService.Component;
 using DeviceProcessor;
-using DeviceProcessor.Model;
-using DeviceProcessor.Model.MapApp;
 using Ipod;
 using log4net;
 using Microsoft.WindowsAPICodePack.Dialogs;

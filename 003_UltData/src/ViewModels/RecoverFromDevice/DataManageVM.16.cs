@@ -1,8 +1,5 @@
 using AgentSupportCLR.Enum;
 using AppService.VVM;
-using DeviceProcessor.Entity;
-using DeviceProcessor.Enum;
-using iCloudRecovery.Enum;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ namespace UltData.ViewModels.RecoverFromDevice
     using AppService.VVM;
     using System.Windows.Media.Effects;
     using TS.MvvmLight.Messaging;
-    using TS.Foundation.Data.OsDb;
     using System.Collections.Concurrent;
     using TS.Downloader;
     using System.Windows.Media.Animation;
@@ -14,7 +13,6 @@ namespace UltData.ViewModels.RecoverFromDevice
     using UltData.ViewModels.Manager.Message;
     using UltData.ViewModels.Manager.Voice;
     using UltData.ViewModels.Manager.Attachments;
-    using DeviceProcessor.iCloud.Enums.Databases.iCloudDrivers;
     using CYSAREX.Preview.Interfaces;
     using Microsoft.WindowsAPICodePack.Shell;
     using UltData.ViewModels.Manager.Reminders;
@@ -26,7 +24,6 @@ namespace UltData.ViewModels.RecoverFromDevice
     using UltData.ViewModels.Manager.Videos;
     using UltData.ViewModels.Manager.Safari;
     using UltData.ViewModels.Manager.Calendar;
-    using DeviceProcessor.iCloud.Common;
     using UltData.Controls.StopLoading;
     using System.Windows.Controls;
     using UltData.ViewModels.Manager.DataMigration;

@@ -32,7 +32,6 @@ using DataBase;
 using UltData.Dialogs;
 using System.Data;
 using TS.Downloader;
-using DeviceProcessor.Processor;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

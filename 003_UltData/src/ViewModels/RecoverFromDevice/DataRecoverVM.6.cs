@@ -1,11 +1,9 @@
 using AppService.VVM;
 using CommonRegister;
 using DeviceProcessor.Bases;
-using DeviceProcessor.Enum;
 using DeviceProcessor.Models;
 using DeviceProcessor.Models.Converts;
 using DeviceProcessor.Utils;
-using DeviceProcessor.Utils.Logger;
 using Microsoft.WindowsAPICodePack.Shell;
 using System.Drawing.Imaging;
 using System.Windows;

@@ -29,23 +29,17 @@ using UltData.ViewModels.Manager.Attachments;
 using UltData.ViewModels.RecoverFromiCloud;
 using AccountCenter.CommonUi;
 using static UltData.Model.DataSelectModel;
-using TS.Foundation.Data.Storage.iOS;
 using UltData.SoftUpdater;
 using AppService.Component.Presenter;
-using TS.UI.MessageDialog;
 using System.Threading;
 using System.Windows.Input;
 using UltData.ViewModels.Settings;
 using TSQuestionnaireLib;
-using DeviceProcessor.ErrolCenter;
 using DeviceProcessor;
-using TS.Monitor;
 using AccountCenter.CommView.AccountShareAppleid;
 using UltData.Utils;
-using TS.Json;
 using Device.UltDataUSBClient;
 using Device.ReportModule;
-using TS.Win32.Manager;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

@@ -4,7 +4,6 @@ namespace UltData.ViewModels.RecoverFromDevice
     using AppService.Component;
     using AppService.VVM;
     using DeviceProcessor.Utils;
-    using MDEV;
     using System;
     using System.ComponentModel.Composition;
     using System.Linq;
@@ -17,10 +16,6 @@ namespace UltData.ViewModels.RecoverFromDevice
     using TS.Foundation.Message.iTunesDecrypt;
     using TS.Service;
     using TS.Service.Core;
-    using TS.Service.Data;
-    using TS.Service.IO;
-    using TS.UI;
-    using TS.UI.Emun;
     using UltData.Base;
     using UltData.Enum;
     using UltData.ViewModels.Manager.Call;

@@ -2,8 +2,6 @@ using AppService;
 using AppService.Component;
 using AppService.Core;
 using AppService.VVM;
-using DeviceProcessor.ContactProcessor;
-using DeviceProcessor.RecordProcessor;
 using MediaToolkit;
 using MediaToolkit.Options;
 using MediaToolkit.Util;
@@ -21,9 +19,7 @@ using TS.ControlLibV2.Extends;
 using TS.Foundation;
 using TS.Foundation.Data.Backup;
 using TS.Foundation.Data.Device;
-using TS.Foundation.DryRun;
 using TS.Foundation.Message.iTunesDecrypt;
-using TS.Native.Win32;
 using TS.Service.Core;
 using TS.UI.Presentations;
 using UltData.Enum;
@@ -54,7 +50,6 @@ using UltData.Manager;
 using UltData.UpdateUC.Analysis.Voicemail;
 using UltDataLibs.DataAnalysis;
 using UltDataLibs.iCloudWrapper;
-using TS.Foundation.Type;
 using RelayCommand = TS.UI.Presentations.RelayCommand;
 
 namespace UltData.ViewModels.RecoverFromDevice

@@ -1,8 +1,6 @@
 using AppService.Component;
 using AppService.Core;
 using AppService.VVM;
-using DeviceProcessor.Modules;
-using DeviceProcessor.iCloud.Models;
 using skuapi;
 using System;
 using System.Collections.Generic;
@@ -33,7 +31,6 @@ using static UltData.Helper.GAHelper;
 using static UltData.Helper.DiskSpaceHelper;
 using static UltData.Models.Devices.DeviceExtension;
 using System.IO;
-using TS.IMBackup.Agent.HTTP;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

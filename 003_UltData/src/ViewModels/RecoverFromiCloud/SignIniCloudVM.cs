@@ -2,13 +2,10 @@ using AppService.Component;
 using AppService.UserExperience.GA;
 using AppService.VVM;
 using DeviceProcessor.Enums.Interlayers;
-using DeviceProcessor.Event.IOSEvent;
 using DeviceProcessor.Factorys;
 using DeviceProcessor.iCloud.Analyses;
 using DeviceProcessor.iCloud.EventArgs;
 using DeviceProcessor.iCloud.Models.Underlyings;
-using DeviceProcessor.iCloud.Wrappers;
-using DeviceProcessor.IOSAppWrapper;
 using DeviceProcessor.Models.Infos.Interlayers;
 using System;
 using System.Collections.Generic;
@@ -18,7 +15,6 @@ using System.Windows;
 using UltData.Dialogs;
 using TS.ControlLibV2.Extends;
 
-using DeviceProcessor.iCloud.Underlyings;
 
 using TS.ControlLibV2.Commands;
 using UltData.Base;

@@ -14,7 +14,6 @@ using UltData.Base;
 using System.Windows;
 using UltData.Enum;
 using System.Data;
-using TS.Threading;
 using System.Threading.Tasks;
 using UltData.Manager;
 using UltData.Views.RecoverFromiCloud;

@@ -1,6 +1,4 @@
 using System.Windows;
-using ICloudRecovery.Enums;
-using TS.Framework.UI.Controls;
 using TS.MvvmLight;
 using UltData.Helper.View.TS;
 using UltData.Resources.i18n;

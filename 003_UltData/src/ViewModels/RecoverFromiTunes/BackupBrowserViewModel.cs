@@ -26,7 +26,6 @@ using UltData.Base;
 using UltData.Helper;
 using UltData.Helper.RegisterHelper;
 
-using TS.Common.Encrypt;
 using AppService.Core;
 using TS.UI.Presentations;
 using TS.Common.Helper;

@@ -1,8 +1,6 @@
 using AgentService.Base;
 using AppService;
 using AppService.Component;
-using PhoneDataControl;
-using PhoneDataControl.Model;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -26,7 +24,6 @@ using UltData.Views.Manager.MainViews;
 using TS.UI.Presentations;
 using CYSAREX.Preview;
 using UltData.Views.Manager.Photo;
-using TS.UI.Presentations.Helper;
 
 namespace UltData.ViewModels.Manager.Attachments
 {

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using AppService.Component;
 using AppService.VVM;
-using TS.UI.ControlStyle;
 using TS.UI.Presentations;
 using UltData.Enum;
 using UltData.Helper;

@@ -20,7 +20,6 @@ namespace UltData.Views.Manager.CallRecording
     using CYSAREX.Preview.Enums;
     using CYSAREX.Preview.Interfaces;
     using TS.UI.Controls;
-    using TS.UI.Data;
 
     using UltData.Dialogs;
     using UltData.Enum;
