@@ -10,6 +10,7 @@ using System.Runtime.InteropServices;
 using System.IO;
 using System.Windows.Interop;
 using System.Collections.Concurrent;
+using DeviceProcessor.Utils;
 using TS.Document;
 using System.Diagnostics;
 using TS.ControlLibV2.Utils;

@@ -8,6 +8,10 @@ namespace DeviceProcessor.Enums.Interlayers
         None,
         Image,
         Video,
-        Audio
+        Audio,
+        Document,
+        Others,
+        Photo = Image,
+        Documents = Document
     }
 }

@@ -204,7 +204,7 @@ namespace UltData.ViewModels.Manager.Note
                         {
                             string tempFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".jpg");
                             CommonVar.VideoImages.TryAdd(path, tempFile);
-                            VideoUtil.GetVideoFirstFrame(path, tempFile);
+                            AnalysisUtil.GetVideoFirstFrame(path, tempFile);
                         }
                         item.Content = path;
                         item.AttachName = filename;

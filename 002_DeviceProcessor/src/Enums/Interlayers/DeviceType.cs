@@ -1,0 +1,10 @@
+namespace DeviceProcessor.Enums.Interlayers
+{
+    /// <summary>
+    /// Where an analysis reads its data from.
+    /// </summary>
+    public enum DeviceType
+    {
+        iCloud
+    }
+}

@@ -1,0 +1,20 @@
+using Newtonsoft.Json;
+
+namespace DeviceProcessor.Utils
+{
+    /// <summary>
+    /// JSON text of the analysis models, for the caches the view models keep on disk.
+    /// </summary>
+    public static class JsonUtil
+    {
+        public static string ToJson(object value)
+        {
+            return JsonConvert.SerializeObject(value);
+        }
+
+        public static T ToObject<T>(string json)
+        {
+            return JsonConvert.DeserializeObject<T>(json);
+        }
+    }
+}
