@@ -22,7 +22,6 @@ using UltData.ViewModels.Manager.File;
 using UltDataLibs.HtmlSerial;
 using AppService.VVM;
 using UltData.Themes.Controls;
-using ST_TOOL = TS.Common.Helper.StorageHelper;
 using System.Threading.Tasks;
 using UltData.Utils;
 using DeviceModel = UltData.Manager.DeviceManager;
