@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Threading;
 using AppService.Core;
 using log4net;
-using TS.Foundation.Extensions;
 using UltData.Dialogs;
 using UltData.Helper;
 using UltData.ViewModels;
