@@ -9,7 +9,7 @@ namespace TS.Service
 {
     public class ApplicationContext
     {
-        private readonly EventAggregatorLink _eventAggregator;
+        private readonly AppService.Core.EventAggregator _eventAggregator = new AppService.Core.EventAggregator();
         private readonly DeviceService _deviceService = new DeviceService();
         private readonly BackupService _backupService = new BackupService();
         private readonly DeviceRestoreService _restoreService = new DeviceRestoreService();
@@ -19,14 +19,13 @@ namespace TS.Service
         private readonly TS.Foundation.Data.Backup.iTunesBackupDecrypter _backupDecrypter;
         private readonly EnvFitManager _envFitManager = new EnvFitManager();
 
-        /// <param name="subscribe">Subscribes a handler to the program's event aggregator, on which the services publish their messages.</param>
-        public ApplicationContext(System.Action<object> subscribe)
+        public ApplicationContext()
         {
-            _eventAggregator = new EventAggregatorLink(subscribe);
             _backupDecrypter = new TS.Foundation.Data.Backup.iTunesBackupDecrypter();
         }
 
-        public EventAggregatorLink GetEventAggregator() => _eventAggregator;
+        /// <summary>The event aggregator on which the services publish their messages.</summary>
+        public AppService.Core.EventAggregator GetEventAggregator() => _eventAggregator;
 
         public IDeviceService GetDeviceService() => _deviceService;
 
@@ -51,23 +50,6 @@ namespace TS.Service
 
         /// <summary>Starts the native iTunes tools; the stand-in has none to start, so it reports success (0).</summary>
         public int iTunesToolInitializer() => 0;
-    }
-
-    /// <summary>The services' way to the program's event aggregator.</summary>
-    public class EventAggregatorLink
-    {
-        private readonly System.Action<object> _subscribe;
-
-        public EventAggregatorLink(System.Action<object> subscribe)
-        {
-            _subscribe = subscribe;
-        }
-
-        /// <summary>Lets <paramref name="subscriber"/> receive the messages it handles.</summary>
-        public void Subscribe(object subscriber)
-        {
-            _subscribe(subscriber);
-        }
     }
 
     /// <summary>Checks and mends the PC's Apple drivers and services; the stand-in has none to check.</summary>
