@@ -38,7 +38,6 @@ using System.Windows.Media.Imaging;
 using System.Text;
 using UltData.Views.Activity;
 using System.Reflection;
-using RegisterAndLog;
 using UltData.Dialogs;
 using System.Windows.Threading;
 using AppService.Component;
@@ -60,7 +59,6 @@ using UltData.ViewModels.Manager.WeChat;
 using UltData.ViewModels.Manager.Photos;
 using UltData.ViewModels.Manager.PhotoVideo;
 using TS.Common;
-using BugSplatDotNet;
 using System.Windows.Media.Imaging;
 using TSCommon;
 using UltData.Views.Manager;
@@ -1298,8 +1296,8 @@ namespace UltData
 
                 UltData.ViewModels.MainViewModel.Instance.iTunesEnvInitializer();
                 //Updater重启
-                TSCommon.DelegateOwner.Instance().UpdaterInstallWillRelanchHandler -= OnUpdaterInstallWillRelanchHandler;
-                TSCommon.DelegateOwner.Instance().UpdaterInstallWillRelanchHandler += OnUpdaterInstallWillRelanchHandler;
+                AgentSupportImpl.Instance().UpdaterInstallWillRelanchHandler -= OnUpdaterInstallWillRelanchHandler;
+                AgentSupportImpl.Instance().UpdaterInstallWillRelanchHandler += OnUpdaterInstallWillRelanchHandler;
                 // The update check prefers the updater PID. It falls back to the app PID when the
                 // updater PID is zero or negative.
                 var pid = AgentSupportImpl.Instance().GetUpdatePID();
@@ -1528,7 +1526,7 @@ namespace UltData
         {
             UltData.ViewModels.MainViewModel.Instance.RegMenuText = UltData.Helper.ComRegisterHelper.GetRegMenuText();
             // The helper gets the new culture before the offer check runs again.
-            DelegateOwner.Instance().ChangedLanguage(e.NewValue.Culture);
+            AgentSupportImpl.Instance().ChangedLanguage(e.NewValue.Culture);
             OnCheckPCUpgrade(null);
             if (ComRegisterHelper.IsUseAccountCenterV3())
             {
@@ -1703,7 +1701,7 @@ namespace UltData
                     NewRegisterBuyHelper.CloseRegisterWin();
                     if (TS.Common.Helper.EmbeddedPurchaseHelper.IsNeedHideEmbeddedPurchase)
                     {
-                        DelegateOwner.Instance().JumpLink(TSCommon.ProductLinkType.ProductPurchase);
+                        AgentSupportImpl.Instance().JumpLink(TSCommon.ProductLinkType.ProductPurchase);
                     }
                     else
                     {
@@ -1712,7 +1710,7 @@ namespace UltData
                 }
                 else
                 {
-                    DelegateOwner.Instance().JumpLink(TSCommon.ProductLinkType.ProductPurchase);
+                    AgentSupportImpl.Instance().JumpLink(TSCommon.ProductLinkType.ProductPurchase);
                 }
             }
             else if( AppService.Component.Components.AppConfig.Site.ToLower().Equals("nxzsw"))
@@ -1722,7 +1720,7 @@ namespace UltData
                     CommonRegister.Helpers.NewRegisterBuyHelper.CloseRegisterWin();
                     if (TS.Common.Helper.EmbeddedPurchaseHelper.IsNeedHideEmbeddedPurchase)
                     {
-                        DelegateOwner.Instance().JumpLink(TSCommon.ProductLinkType.ProductPurchase);
+                        AgentSupportImpl.Instance().JumpLink(TSCommon.ProductLinkType.ProductPurchase);
                     }
                     else
                     {
@@ -1731,19 +1729,19 @@ namespace UltData
                 }
                 else
                 {
-                    DelegateOwner.Instance().JumpLink(TSCommon.ProductLinkType.ProductPurchase);
+                    AgentSupportImpl.Instance().JumpLink(TSCommon.ProductLinkType.ProductPurchase);
                 }
             }
             else
             {
-                DelegateOwner.Instance().JumpLink(TSCommon.ProductLinkType.ProductPurchase);
+                AgentSupportImpl.Instance().JumpLink(TSCommon.ProductLinkType.ProductPurchase);
             }
         }
 
         private void _registerHelper_RegisterSuccessNaviWebUrlAction()
         {
             logger.Info("User email(Register success): " + UltData.Helper.ComRegisterHelper.GetUserEmail());
-            DelegateOwner.Instance().JumpLink(TSCommon.ProductLinkType.RegisterSuccess);
+            AgentSupportImpl.Instance().JumpLink(TSCommon.ProductLinkType.RegisterSuccess);
             SendGAManager.GetInstance().SendGAReportAsyn(GACategory.RegisteredCode, GAction.RegistrationSuccess, "");
             try
             {

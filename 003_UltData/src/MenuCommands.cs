@@ -12,6 +12,7 @@ using TS.Common;
 using TS.Foundation.Data.Device;
 using TS.MvvmLight.Messaging;
 using TS.UI.Presentations;
+using TSCommon;
 using UltData.Dialogs;
 using UltData.Enum;
 using UltData.Enums;
@@ -68,10 +69,10 @@ namespace UltData
                 {
                     // An update PID of zero or below counts as unset, and the product's own PID is
                     // used for the update check instead.
-                    int pid = TSCommon.CommonDllImportHelper.GetInstance().GetUpdatePID();
+                    int pid = TSCommon.AgentSupportImpl.Instance().GetUpdatePID();
                     if (pid <= 0)
                     {
-                        pid = TSCommon.CommonDllImportHelper.GetInstance().GetPID();
+                        pid = TSCommon.AgentSupportImpl.Instance().GetPID();
                     }
                     var service = AppService.Core.IoC.Get<AppService.Component.ILanguageService>();
                    

@@ -16,7 +16,6 @@ using TS.Foundation.Presentations;
 using UltData.ViewModels.Activity;
 using UltData.Views.RecoverFromiTunes;
 using UltData.ViewModels.RecoverFromiTunes;
-using UpdateCom.Services;
 using System.Windows.Threading;
 using UltData.ViewModels.DataRecorverFromDevice.common;
 using TS.PreviewView.Model;

@@ -2,11 +2,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using TSAccountHelper;
-using TSAccountService.Helper;
-using TSAccountService.Models.Api;
-using TSAccountService.Models.Api.Res;
-using TSAccountService.Models;
 using UltData.Common;
 
 namespace UltData.Helper

@@ -35,7 +35,6 @@ using UltData.UI.Dialog;
 using UltData.UI.Views;
 using UltData.UI.Views.CartPurchaseWindow.ViewModels;
 using UltData.ViewModels;
-using ContentDialogViewModel = CommonRegister.ViewModels.ContentDialogViewModel;
 
 namespace UltData.Helper
 {
@@ -97,11 +96,11 @@ namespace UltData.Helper
             ResourceDictionaryHelper.SetSuccessImagePath("/Reiboot;component/Themes/Images/Success.png");
 
             CommonUrlAction.OpenBrowserAction += (url) => TS.Common.Helper.WebSiteHelper.OpenWebSite(url);
-            CommonUrlAction.OrderFAQAction += () => TSCommon.ProductLinkHelper.Instance().JumpLink((ProductLinkType)ProductLink_UltData.Order_FAQ_Link, string.Empty);
+            CommonUrlAction.OrderFAQAction += () => TSCommon.AgentSupportImpl.Instance().JumpLink((ProductLinkType)ProductLink_UltData.Order_FAQ_Link, string.Empty);
             CommonUrlAction.BuyProductAction += CommonUrlAction_BuyProductAction;
-            CommonUrlAction.CustomerCenterAction += () => TSCommon.ProductLinkHelper.Instance().JumpLink((ProductLinkType)ProductLink_UltData.OrderCenter_Link, string.Empty);
-            CommonUrlAction.SupportAction += () => TSCommon.ProductLinkHelper.Instance().JumpLink((ProductLinkType)ProductLink_UltData.Origin_Support_Link, string.Empty);
-            CommonUrlAction.RegisterQueryAction += () => TSCommon.ProductLinkHelper.Instance().JumpLink((ProductLinkType)ProductLink_UltData.Order_Query_Link, string.Empty);
+            CommonUrlAction.CustomerCenterAction += () => TSCommon.AgentSupportImpl.Instance().JumpLink((ProductLinkType)ProductLink_UltData.OrderCenter_Link, string.Empty);
+            CommonUrlAction.SupportAction += () => TSCommon.AgentSupportImpl.Instance().JumpLink((ProductLinkType)ProductLink_UltData.Origin_Support_Link, string.Empty);
+            CommonUrlAction.RegisterQueryAction += () => TSCommon.AgentSupportImpl.Instance().JumpLink((ProductLinkType)ProductLink_UltData.Order_Query_Link, string.Empty);
             CommonUrlAction.ThanksRegisterAction += () =>
             {
                 string email;
@@ -283,7 +282,7 @@ namespace UltData.Helper
                         {
                             // The last argument tells MainWindow what triggered the update: 0 for
                             // a login-state change, 1 for an entitlements change.
-                            mainWindow.NewUpdatePayStatus(e.ResultCode == AccountCenterV3.Services.RegisterResultCode.Success, e.ResultCode, 0);
+                            mainWindow.NewUpdatePayStatus(e.ResultCode == RegisterResult.Success, e.ResultCode, 0);
                         }
                     });
                 };
@@ -335,7 +334,7 @@ namespace UltData.Helper
                         trackingLink = AppendTrackingCode(e.DefaultUrl, e.TrackingCode, version);
                     }
                     else
-                        trackingLink = AppendTrackingCode($"{AppService.Component.Components.ServiceUrl.GetBuyCbsUrl()}/go?pid={TSCommon.CountryCodeHelper.Instance().GetPID()}", e.TrackingCode, version);
+                        trackingLink = AppendTrackingCode($"{AppService.Component.Components.ServiceUrl.GetBuyCbsUrl()}/go?pid={TSCommon.AgentSupportImpl.Instance().GetPID()}", e.TrackingCode, version);
 
                     WebSiteHelper.OpenWebSite(trackingLink);
                 };

@@ -343,7 +343,6 @@ namespace UltData.Helper
     using CommonRegister.Helpers;
     using DllWrapper.Weblog;
     using TSEmbeddedPurchase.Services;
-    using CommonRegister.Services;
     /// <summary>
     /// This class sends analytics events for the embedded purchase module. The overload without ids
     /// does nothing; only the pid/ga-id overload reports.
@@ -391,7 +390,7 @@ namespace UltData.Helper
 
                 var str9 = Assembly.GetExecutingAssembly().GetName().Version.ToString();
                 // A pid of 0 means "use the product's own pid".
-                var str10 = pid == 0 ? TSCommon.Instance().GetPID() : pid;//注意Windows的pid值会转成32位数据类型存储，可能导致结果为负值
+                var str10 = pid == 0 ? TSCommon.AgentSupportImpl.Instance().GetPID() : pid;//注意Windows的pid值会转成32位数据类型存储，可能导致结果为负值
                 // The custom dimensions are positional: cd9 holds the pid and cd10 holds the
                 // assembly version, in reverse order of the str9 and str10 names. Any receiver
                 // depends on this order.
@@ -416,7 +415,7 @@ namespace UltData.Helper
         public static void Init()
         {
             //购买服务的Log实现
-            TSChinesePurchaseInitHelper.InitLogger(new CommonLogerImpl());
+            TSChinesePurchaseInitHelper.InitLogger(new CommonLogImpl());
             //购买服务的GA实现
             TSChinesePurchaseInitHelper.InitGABase(new CommonGAImpl());
 
@@ -428,7 +427,7 @@ namespace UltData.Helper
             {
                 // If the main pid lookup fails, it is only logged, and initialisation carries on
                 // without a minimum pid.
-                TSResourceResetHelper.SetProductMinPid(TSCommon.Instance().GetMainPID());
+                TSResourceResetHelper.SetProductMinPid(TSCommon.AgentSupportImpl.Instance().GetMainPID());
             }
             catch (Exception e)
             {
@@ -446,27 +445,27 @@ namespace UltData.Helper
             // once per call.
             TSChinesePurchaseInitHelper.FeedBackFunc += () =>
             {
-                TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.FeedBack, null);
+                TSCommon.AgentSupportImpl.Instance().JumpLink(TSCommon.ProductLinkType.FeedBack, null);
             };
 
             TSChinesePurchaseInitHelper.JumpWebBuyFunc += () =>
             {
-                TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.Buy, null);
+                TSCommon.AgentSupportImpl.Instance().JumpLink(TSCommon.ProductLinkType.Buy, null);
             };
 
             TSChinesePurchaseInitHelper.UserAgreementFunc += () =>
             {
-                TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.Agreement, null);
+                TSCommon.AgentSupportImpl.Instance().JumpLink(TSCommon.ProductLinkType.Agreement, null);
             };
 
             TSChinesePurchaseInitHelper.PrivacyPolicyFunc += () =>
             {
-                TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.Policy, null);
+                TSCommon.AgentSupportImpl.Instance().JumpLink(TSCommon.ProductLinkType.Policy, null);
             };
 
             TSChinesePurchaseInitHelper.UserRegisterSuccesFunc += () =>
             {
-                TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.RegisterSucces, null);
+                TSCommon.AgentSupportImpl.Instance().JumpLink(TSCommon.ProductLinkType.RegisterSuccess, null);
             };
         }
     }

@@ -25,10 +25,10 @@ namespace UltData.Helper
             ResourceDictionaryHelper.SuccessImagePath = "pack://application:,,,/UltData;component/Themes/Images/FeedBack/OK.png";
             ResourceDictionaryHelper.ErrorImagePath = "pack://application:,,,/UltData;component/Themes/Images/FeedBack/Warn.png";
             CommonAction.CompressLog += () => logPath;
-            CommonAction.SendMailFunc += (p) => TSCommon.GlobalProperty.Instance().SendMail(p.UserEmailAddress, p.MailContent, p.AttachmentPath);
-            CommonAction.CustomerCenterAction += () => GlobalProperty.Instance().JumpLink(ProductLinkType.CustomerCenter, string.Empty);
-            CommonAction.SupportAction += () => GlobalProperty.Instance().JumpLink(ProductLinkType.Support, string.Empty);
-            CommonAction.OrderFAQAction += () => GlobalProperty.Instance().JumpLink(ProductLinkType.ChangeOrder, string.Empty);
+            CommonAction.SendMailFunc += (p) => AgentSupportImpl.Instance().SendMail(p.UserEmailAddress, p.MailContent, p.AttachmentPath);
+            CommonAction.CustomerCenterAction += () => AgentSupportImpl.Instance().JumpLink(ProductLinkType.CustomerCenter, string.Empty);
+            CommonAction.SupportAction += () => AgentSupportImpl.Instance().JumpLink(ProductLinkType.Support, string.Empty);
+            CommonAction.OrderFAQAction += () => AgentSupportImpl.Instance().JumpLink(ProductLinkType.ChangeOrder, string.Empty);
 
         }
 

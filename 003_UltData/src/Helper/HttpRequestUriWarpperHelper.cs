@@ -2,6 +2,7 @@ using log4net;
 using System;
 using System.Net;
 using System.Net.Http;
+using LibcurlCLR;
 using TS.Base;
 
 namespace UltData.Helper

@@ -4,7 +4,6 @@ using UltData.Manager;
 using UltData.Model;
 using System;
 using System.IO.Pipes;
-using TSEnumNamespace.FlashDestroy;
 using UltData.Helper;
 using log4net;
 using AppService.Repair;

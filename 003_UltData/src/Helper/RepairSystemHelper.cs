@@ -8,7 +8,6 @@ using System.IO.Pipes;
 using System.IO;
 using System.Text;
 using System.Threading.Tasks;
-using TSEnumNamespace.FlashDestroy;
 using UltData.Helper;
 using log4net;
 using AppService.Repair;

@@ -2,7 +2,6 @@ using AppService.Core;
 using System;
 using System.Windows;
 using TS.Foundation.Data;
-using TSMonitor.Client;
 using UltData.Dialogs;
 using UltData.Enum;
 using UltData.Manager;

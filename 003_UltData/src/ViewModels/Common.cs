@@ -10,9 +10,7 @@ using log4net;
 using TS.Common;
 using TS.Common.Helper;
 using TSCommon;
-using TSEmbeddedPurchase.Common;
 using TSEmbeddedPurchase.Helpers;
-using TSMonitorDog;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.Logger;
@@ -468,7 +466,7 @@ namespace UltData.ViewModels
             {
                 if (EmbeddedPurchaseHelper.IsNeedHideEmbeddedPurchase)
                 {
-                    TSCommon.Instance().JumpLink(ProductLinkType.BuyDevice);
+                    AgentSupportImpl.Instance().JumpLink(ProductLinkType.BuyDevice);
                     return;
                 }
                 TSChinesePurchaseBaseHelper.ShowPurchaseDialog();
@@ -478,13 +476,13 @@ namespace UltData.ViewModels
             {
                 if (EmbeddedPurchaseHelper.IsNeedHideEmbeddedPurchase)
                 {
-                    TSCommon.Instance().JumpLink(ProductLinkType.BuyDevice);
+                    AgentSupportImpl.Instance().JumpLink(ProductLinkType.BuyDevice);
                     return;
                 }
                 TSChinesePurchaseBaseHelper.ShowPurchaseDialog();
                 return;
             }
-            TSCommon.Instance().JumpLink(ProductLinkType.BuyDevice);
+            AgentSupportImpl.Instance().JumpLink(ProductLinkType.BuyDevice);
         }
         /// <summary>
         /// Drops every recorded message check state. InitMessageChecked must run again before a

@@ -193,7 +193,7 @@ namespace UltData.Views
 
         private void Btn_DDig_Click(object sender, RoutedEventArgs e)
         {
-            TSCommon.__nca5b25da1ca0d18ff8ad9751.Instance().JumpLink(TSCommon.ProductLinkType.DiskDiG, "4DDigProduct");
+            TSCommon.AgentSupportImpl.Instance().JumpLink(TSCommon.ProductLinkType.DiskDiG, "4DDigProduct");
             UltData.Manager.SendGAManager.GetInstance().SendGAReportAsyn(GACategory.RecoverHome, GAction.Click_4DDiG, "null");
             // All three labels are the fixed value "CN".
             UltData.Manager.SendGAManager.GetInstance().SendMultiLabelGAReportAsynNew("RecoverHome", "Result_4DDiG",

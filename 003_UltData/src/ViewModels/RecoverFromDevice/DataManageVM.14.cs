@@ -5,7 +5,6 @@ using DeviceProcessor.Model.MapApp;
 using Ipod;
 using log4net;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using TSMonitorCLR;
 using SharedLib;
 using System;
 using System.Collections.Generic;

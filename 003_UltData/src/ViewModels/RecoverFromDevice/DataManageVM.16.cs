@@ -1,4 +1,3 @@
-using AgentSupportCLR.Enum;
 using AppService.VVM;
 using DeviceProcessor.Entity;
 using DeviceProcessor.Enum;

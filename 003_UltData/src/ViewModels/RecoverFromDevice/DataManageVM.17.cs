@@ -51,7 +51,6 @@ using UltData.Enums;
 using UltData.ViewModels.Manager.Chats;
 using AppService.VVM;
 using DeviceProcessor.Utils;
-using FeedbackCommon.CustomContorls;
 using TS.Native.Encryption;
 using System.Web;
 using UltData.Helpers;

@@ -6,7 +6,6 @@ using DeviceProcessor.Extends;
 using DeviceProcessor.Models.Converts;
 using DeviceProcessor.Models.Infos.Interlayers;
 using DeviceProcessor.Utils;
-using RegisterAndLog;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -45,7 +45,6 @@ using System.ComponentModel.Composition;
 using System.Windows.Threading;
 using UltData.ViewModels.RecoverFromDevice.DataSelect.BackupSolutionManager;
 using CYSAREX.Preview;
-using SharpVectors.Converters;
 using System.IO;
 using System.Windows;
 using UltData.ViewModels.RecoverFormDevice.DataSelect.GoogleAuth;

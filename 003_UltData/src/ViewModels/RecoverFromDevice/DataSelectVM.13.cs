@@ -10,8 +10,6 @@ using DeviceProcessor.Extends;
 using DeviceProcessor.Interfaces;
 using DeviceProcessor.Models;
 using DeviceProcessor.Utils;
-using RegisterAndLog;
-using RegisterAndLog.AccountRegister;
 using System.Timers;
 using System.IO;
 using System.Linq;

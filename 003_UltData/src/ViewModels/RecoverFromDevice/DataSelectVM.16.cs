@@ -2,7 +2,6 @@ using AppService;
 using AppService.Component;
 using AppService.Core;
 using AppService.VVM;
-using MediaToolkit;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

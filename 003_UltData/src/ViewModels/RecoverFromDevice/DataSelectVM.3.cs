@@ -51,7 +51,6 @@ using TS.Foundation.Message.iTunesDecrypt;
 using Ipodios.Model.Artwork;
 using TS.Native.Helper;
 using TS.Task;
-using TSEncrypt;
 using UltData.ViewModels.AccountCenter;
 using UltData.ViewModels.Promotion;
 using UltData.ViewModels.UserControls;

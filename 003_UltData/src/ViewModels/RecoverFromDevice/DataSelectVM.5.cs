@@ -11,7 +11,6 @@ using TS.Foundation;
 using TS.Foundation.Data;
 using TS.Foundation.Data.Backup;
 using TS.Service.Core;
-using UpdateCom.UpdateService;
 using TS.Utilities;
 using TS.Win32;
 using TS.UI.UI;

@@ -1,5 +1,4 @@
 using AccountCenterV3.Services;
-using AgentSupportCLR;
 using AppService.Component;
 using AppService.Core;
 using AppService.UI.MiniWindow;
@@ -7,7 +6,6 @@ using AppService.VVM;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Newtonsoft.Json;
 using ServiceStack.OrmLite;
-using TrialV3.Infrastructure.Create;
 using System;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;

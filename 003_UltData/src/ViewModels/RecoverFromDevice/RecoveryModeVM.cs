@@ -3,7 +3,6 @@ using AppService.Core;
 using AppService.VVM;
 using DeviceProcessor.Modules;
 using DeviceProcessor.iCloud.Models;
-using skuapi;
 using System;
 using System.Collections.Generic;
 using System.Text;

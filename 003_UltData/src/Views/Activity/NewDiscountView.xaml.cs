@@ -77,14 +77,14 @@ namespace UltData.Views.Activity
             SendGAManager.GetInstance().SendMultiCoreFuncLabelGAReportAsyn(GAHelper.GetAllCoreFuncSource(), null, 0, GACategory.AllPurchase, GAction.Click_Buy, new Dictionary<string, string>() { { "Label1", GAHelper.Click_Buy_Label1 }, { "Label2", GAHelper.Click_Buy_Label2 } }, null);
             SendGAManager.GetInstance().SendMultiCoreFuncLabelGAReportAsyn(oriCoreFunc, null, 0, GACategory.Exit, GAction.Click_Buy, new Dictionary<string, string>(), null);
 
-            TSCommon.LinkCommon.JumpLink(TSCommon.ProductLinkType.Buy, "PPCDiscountBuy");
+            TSCommon.AgentSupportImpl.Instance().JumpLink(TSCommon.ProductLinkType.Buy, "PPCDiscountBuy");
         }
 
         private void Help_Click(object sender, RoutedEventArgs e)
         {
             SendGAManager.GetInstance().SendMultiCoreFuncLabelGAReportAsyn(coreFunc, null, 0, GACategory.Exit, GAction.Click_Help, new Dictionary<string, string>(), null);
 
-            TSCommon.LinkCommon.JumpLink(TSCommon.ProductLinkType.Help, "GetHelper");
+            TSCommon.AgentSupportImpl.Instance().JumpLink(TSCommon.ProductLinkType.Help, "GetHelper");
         }
     }
 }

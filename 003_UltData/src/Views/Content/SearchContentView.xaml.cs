@@ -1,4 +1,4 @@
-using AgentServices;
+using UltData.Manager.Agent;
 using AppService.Component;
 using AppService.Core;
 using DeviceProcessor.Enums.Interlayers;

@@ -1,4 +1,3 @@
-using AgentService.Base;
 using AppService;
 using AppService.Component;
 using PhoneDataControl;

@@ -1406,7 +1406,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
         private void Share(object para)
         {
             SendGAManager.GetInstance().SendGAReportAsyn(GACategory.UserOperate, GAction.Share, GALabel.GetInstance().AppFunctionSelect);
-            TSCommon.ToolMgr.Instance().JumpLink(TSCommon.ProductLinkType.OJKHF, "Facebook");
+            TSCommon.AgentSupportImpl.Instance().JumpLink(TSCommon.ProductLinkType.OJKHF, "Facebook");
         }
 
         /// <summary>
@@ -1427,7 +1427,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
 
         private void NaviguidePage(object para)
         {
-            TSCommon.ToolMgr.Instance().JumpLink(TSCommon.ProductLinkType.OJKHF, "NaviFAQ");
+            TSCommon.AgentSupportImpl.Instance().JumpLink(TSCommon.ProductLinkType.OJKHF, "NaviFAQ");
         }
 
         /// <summary>

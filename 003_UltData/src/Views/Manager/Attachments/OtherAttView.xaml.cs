@@ -9,7 +9,6 @@ using UltData.Helper;
 using UltData.ViewModels;
 using UltData.ViewModels.Manager.Attachments;
 using TS.UI.Presentations;
-using TSCommon.Command;
 using UltData.Service;
 using Microsoft.Win32;
 
