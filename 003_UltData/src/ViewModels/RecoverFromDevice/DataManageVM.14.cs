@@ -3,7 +3,6 @@ using DeviceProcessor;
 using Ipod;
 using log4net;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using TSMonitorCLR;
 using SharedLib;
 using System;
 using System.Collections.Generic;

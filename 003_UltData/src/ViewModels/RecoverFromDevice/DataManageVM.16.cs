@@ -1,4 +1,3 @@
-using AgentSupportCLR.Enum;
 using AppService.VVM;
 using System;
 using System.Collections.Generic;

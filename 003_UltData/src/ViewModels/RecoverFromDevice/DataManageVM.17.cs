@@ -45,7 +45,6 @@ using UltData.Enums;
 using UltData.ViewModels.Manager.Chats;
 using AppService.VVM;
 using DeviceProcessor.Utils;
-using FeedbackCommon.CustomContorls;
 using System.Web;
 using UltData.Helpers;
 using Common = UltData.Helper.Common;

@@ -7,8 +7,6 @@ using DeviceProcessor.Enums.Interlayers;
 using DeviceProcessor.Extends;
 using DeviceProcessor.Models;
 using DeviceProcessor.Utils;
-using RegisterAndLog;
-using RegisterAndLog.AccountRegister;
 using System.Timers;
 using System.IO;
 using System.Linq;

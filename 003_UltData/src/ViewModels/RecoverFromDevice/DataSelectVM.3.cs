@@ -34,7 +34,6 @@ using TS.Foundation.Data.Device;
 using TS.Foundation.Message;
 using TS.Foundation.Message.iTunesDecrypt;
 using Ipodios.Model.Artwork;
-using TSEncrypt;
 using UltData.ViewModels.AccountCenter;
 using UltData.ViewModels.Promotion;
 using UltData.ViewModels.UserControls;

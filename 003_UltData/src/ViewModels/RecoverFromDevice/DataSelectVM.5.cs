@@ -12,7 +12,6 @@ using AppService.Core;
 using TS.Foundation.Data;
 using TS.Foundation.Data.Backup;
 using TS.Service.Core;
-using UpdateCom.UpdateService;
 using UltData.Core;
 using UltData.Core.Adapter;
 using UltData.Core.Manager;

@@ -1,7 +1,6 @@
 using AppService.Component;
 using AppService.Core;
 using AppService.VVM;
-using skuapi;
 using System;
 using System.Collections.Generic;
 using System.Text;
