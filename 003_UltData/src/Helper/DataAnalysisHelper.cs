@@ -123,12 +123,12 @@ namespace UltData.Helper
                     int _BackupSolution = DataSelectVM.Instance.BackupSolution;
                     bool _bHaveExportPhoto = DataSelectVM.Instance.m_bHaveExportPhoto;
                     bool _bHaveExportVoiceMemo = DataSelectVM.Instance.m_bHaveExportVoiceMemo;
-                    var mediaType = DataSelectVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == UltDataLibs.DataAnalysis.EnumScanType.ST_Media);
-                    var cameraPhoto = DataSelectVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == UltDataLibs.DataAnalysis.EnumScanType.ST_CameraRoll);
-                    var photosPhoto = DataSelectVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == UltDataLibs.DataAnalysis.EnumScanType.ST_PhotosPhoto);
+                    var mediaType = DataSelectVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == TS.Foundation.Data.Backup.BackupOptionType.PhotoVideo);
+                    var cameraPhoto = DataSelectVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == TS.Foundation.Data.Backup.BackupOptionType.CameraRoll);
+                    var photosPhoto = DataSelectVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == TS.Foundation.Data.Backup.BackupOptionType.VoiceMemos);
                     // FirstOrDefault returns null when no item has that scan type, and reading
                     // IsSelected would then throw. This requires DataTypeItems to contain the
-                    // Media, CameraRoll and PhotosPhoto entries.
+                    // PhotoVideo, CameraRoll and VoiceMemos entries.
                     var isPhotoSelect = mediaType.IsSelected || cameraPhoto.IsSelected;
                     var isMemoSelect = photosPhoto.IsSelected;
 
@@ -233,9 +233,9 @@ namespace UltData.Helper
 
                 bool _bHaveExportPhoto = DataSelectVM.Instance.m_bHaveExportPhoto;
                 bool _bHaveExportVoiceMemo = DataSelectVM.Instance.m_bHaveExportVoiceMemo;
-                var mediaType = DataSelectVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == UltDataLibs.DataAnalysis.EnumScanType.ST_Media);
-                var cameraPhoto = DataSelectVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == UltDataLibs.DataAnalysis.EnumScanType.ST_CameraRoll);
-                var photosPhoto = DataSelectVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == UltDataLibs.DataAnalysis.EnumScanType.ST_PhotosPhoto);
+                var mediaType = DataSelectVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == TS.Foundation.Data.Backup.BackupOptionType.PhotoVideo);
+                var cameraPhoto = DataSelectVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == TS.Foundation.Data.Backup.BackupOptionType.CameraRoll);
+                var photosPhoto = DataSelectVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == TS.Foundation.Data.Backup.BackupOptionType.VoiceMemos);
                 var isPhotoSelect = mediaType.IsSelected || cameraPhoto.IsSelected;
                 var isMemoSelect = photosPhoto.IsSelected;
 

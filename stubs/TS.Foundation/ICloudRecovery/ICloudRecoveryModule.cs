@@ -42,6 +42,12 @@ namespace ICloudRecovery.Module.Helper
         public string LimitValue { get; set; }
         public bool IsClickRecover { get; set; }
         public int DataCount { get; set; }
+        /// <summary>
+        /// Where the upgrade was asked for, and from which page: values of the program's own kinds, which the module
+        /// hands on without knowing their types.
+        /// </summary>
+        public dynamic GetShowUpgradeSource { get; set; }
+        public dynamic GetShowPageSource { get; set; }
     }
 
     /// <summary>The hooks between the program and the module.</summary>

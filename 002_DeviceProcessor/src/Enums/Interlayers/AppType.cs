@@ -17,6 +17,7 @@ namespace DeviceProcessor.Enums.Interlayers
         Photo,
         Notes,
         Calendar,
-        Reminder
+        Reminder,
+        Contact
     }
 }

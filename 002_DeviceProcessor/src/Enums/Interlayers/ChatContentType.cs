@@ -39,6 +39,7 @@ namespace DeviceProcessor.Enums.Interlayers
         MemberRemovedNameNumber,
         NewGroupDiscussionChangeSiri,
         NewGroupDiscussionLinkCreatedSiri,
-        NewGroupDiscussionRenameSiri
+        NewGroupDiscussionRenameSiri,
+        Emoji = Emjo
     }
 }

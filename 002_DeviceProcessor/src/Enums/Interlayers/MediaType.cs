@@ -12,6 +12,7 @@ namespace DeviceProcessor.Enums.Interlayers
         Document,
         Others,
         Photo = Image,
-        Documents = Document
+        Documents = Document,
+        Music = Audio
     }
 }

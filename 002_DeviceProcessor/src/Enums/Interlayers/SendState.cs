@@ -6,6 +6,7 @@ namespace DeviceProcessor.Enums.Interlayers
     public enum SendState
     {
         Normal,
-        Deleted
+        Deleted,
+        Delete = Deleted
     }
 }

@@ -3,6 +3,7 @@ using AppService.Core;
 using DeviceProcessor.Bases;
 using DeviceProcessor.Enums.Interlayers;
 using DeviceProcessor.Models.Converts;
+using DeviceProcessor.Models.Infos.Interlayers;
 using DeviceProcessor.Utils;
 using Newtonsoft.Json;
 using System;

@@ -2,6 +2,7 @@ using DeviceProcessor.iCloud.Enums.Interlayers;
 using DeviceProcessor.Bases;
 using DeviceProcessor.EventArgs;
 using DeviceProcessor.Models.Converts;
+using DeviceProcessor.Models.Infos.Interlayers;
 using DeviceProcessor.Utils;
 using System;
 using System.Collections.Concurrent;

@@ -65,6 +65,10 @@ namespace DeviceProcessor.Models.Infos.Interlayers
         /// </summary>
         public bool IsDelete { get; set; }
         /// <summary>
+        /// Whether the note is locked (iCloud notes come in as sessions).
+        /// </summary>
+        public bool IsLock { get; set; }
+        /// <summary>
         /// 成员信息
         /// </summary>
         public List<AnalysisChatMemberInfo> Members { get; set; } = new List<AnalysisChatMemberInfo>();
@@ -139,7 +143,7 @@ namespace DeviceProcessor.Models.Infos.Interlayers
         /// <summary>
         /// 消息
         /// </summary>
-        public string Message { get; set; }
+        public string Content { get; set; }
         /// <summary>
         /// 网络路径
         /// </summary>
@@ -151,7 +155,7 @@ namespace DeviceProcessor.Models.Infos.Interlayers
         /// <summary>
         /// 相对路径
         /// </summary>
-        public string MediaPath { get; set; }
+        public string RelativePath { get; set; }
         /// <summary>
         /// 名称
         /// </summary>
@@ -196,6 +200,10 @@ namespace DeviceProcessor.Models.Infos.Interlayers
         /// 播放总时间
         /// </summary>
         public long PlayTotalMilliseconds => AnalysisUtil.GetPlayTotalMilliseconds(MediaBackup);
+        /// <summary>
+        /// The play length in seconds.
+        /// </summary>
+        public double Duration => PlayTotalMilliseconds / 1000d;
         /// <summary>
         /// 头像
         /// </summary>
@@ -246,6 +254,18 @@ namespace DeviceProcessor.Models.Infos.Interlayers
         /// 媒体类型
         /// </summary>
         public MediaType MediaType { get; set; }
+        /// <summary>
+        /// The app the media belongs to: a photo, or a note's, calendar's or reminder's attachment.
+        /// </summary>
+        public AppType AppType { get; set; }
+        /// <summary>
+        /// When the media was made, when known.
+        /// </summary>
+        public DateTime? CreateTime { get; set; }
+        /// <summary>
+        /// Whether the media was deleted.
+        /// </summary>
+        public bool IsDeleted { get; set; }
         /// <summary>
         /// 媒体Id
         /// </summary>
@@ -315,5 +335,9 @@ namespace DeviceProcessor.Models.Infos.Interlayers
                 return AnalysisUtil.GetPlayTotalMilliseconds(BackupPath);
             }
         }
+        /// <summary>
+        /// The play length in seconds.
+        /// </summary>
+        public double Duration => PlayTotalMilliseconds / 1000d;
     }
 }
