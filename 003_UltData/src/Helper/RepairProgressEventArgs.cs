@@ -1,13 +1,10 @@
-using AppService.Service;
 using TS.Foundation.Data.Device;
 using UltData.Manager;
 using UltData.Model;
 using System;
 using System.IO.Pipes;
-using TSEnumNamespace.FlashDestroy;
 using UltData.Helper;
 using log4net;
-using AppService.Repair;
 using AppService.Core;
 
 

@@ -1,4 +1,3 @@
-using AppService.Service;
 using TS.Foundation.Data.Device;
 using UltData.Manager;
 using UltData.Model;
@@ -8,10 +7,8 @@ using System.IO.Pipes;
 using System.IO;
 using System.Text;
 using System.Threading.Tasks;
-using TSEnumNamespace.FlashDestroy;
 using UltData.Helper;
 using log4net;
-using AppService.Repair;
 using AppService.Core;
 
 namespace UltData.Helper

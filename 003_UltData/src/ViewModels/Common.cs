@@ -5,14 +5,12 @@ using DeviceProcessor.Enums.Interlayers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Resources;
-using AppService.Component.Components;
+using static AppService.Component.Components;
 using log4net;
 using TS.Common;
 using TS.Common.Helper;
 using TSCommon;
-using TSEmbeddedPurchase.Common;
 using TSEmbeddedPurchase.Helpers;
-using TSMonitorDog;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.Manager;
@@ -466,7 +464,7 @@ namespace UltData.ViewModels
             {
                 if (EmbeddedPurchaseHelper.IsNeedHideEmbeddedPurchase)
                 {
-                    TSCommon.Instance().JumpLink(ProductLinkType.BuyDevice);
+                    AgentSupportImpl.Instance().JumpLink(ProductLinkType.BuyDevice);
                     return;
                 }
                 TSChinesePurchaseBaseHelper.ShowPurchaseDialog();
@@ -476,13 +474,13 @@ namespace UltData.ViewModels
             {
                 if (EmbeddedPurchaseHelper.IsNeedHideEmbeddedPurchase)
                 {
-                    TSCommon.Instance().JumpLink(ProductLinkType.BuyDevice);
+                    AgentSupportImpl.Instance().JumpLink(ProductLinkType.BuyDevice);
                     return;
                 }
                 TSChinesePurchaseBaseHelper.ShowPurchaseDialog();
                 return;
             }
-            TSCommon.Instance().JumpLink(ProductLinkType.BuyDevice);
+            AgentSupportImpl.Instance().JumpLink(ProductLinkType.BuyDevice);
         }
         /// <summary>
         /// Drops every recorded message check state. InitMessageChecked must run again before a

@@ -13,6 +13,7 @@ using System.Windows.Controls;
 
 using AppService;
 using AppService.Component;
+using static AppService.Component.Components;
 
 using AppService.Core;
 using AppService.VVM;
@@ -38,7 +39,6 @@ using TS.Service.Device;
 using TS.Service.Device.Message;
 using TS.Service.iTunes;
 
-using TS.Service.Timeline;
 
 using TS.UI.Controls;
 
@@ -61,7 +61,7 @@ using UltData.Views.RecoverFromiCloud;
 using UltData.Views.RecoverFromiTunes;
 using UltData.Views.UserControls;
 
-using RelayCommand = TS.UI.Presentations.RelayCommand;
+using TS.MvvmLight.Command;
 using ResultType = TS.UI.Controls.MessageBoxResult;
 
 

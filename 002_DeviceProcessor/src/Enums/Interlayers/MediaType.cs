@@ -8,6 +8,11 @@ namespace DeviceProcessor.Enums.Interlayers
         None,
         Image,
         Video,
-        Audio
+        Audio,
+        Document,
+        Others,
+        Photo = Image,
+        Documents = Document,
+        Music = Audio
     }
 }

@@ -12,7 +12,7 @@ namespace UltData.ViewModels.FormatConvert
 	using AppService.Component;
 	using System.Drawing.Drawing2D;
 	using AppService.Core;
-	using TS.UI.Presentations;
+	using TS.MvvmLight.Command;
 	using System.Windows.Forms;
 	using UltData.ViewModels.FormatConvert;
 

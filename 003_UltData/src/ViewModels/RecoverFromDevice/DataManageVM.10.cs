@@ -1,10 +1,8 @@
 using System.Windows;
 using System.Linq;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using AppService.VVM;
 using log4net;
-using TS.Native;
-using TS.Service.DataTypeNew;
 using System.Collections.Generic;
 using TempResolver.iCloud;
 using UltData.ViewModels.Manager.Attachments;

@@ -1,11 +1,8 @@
 using AppService.Component;
 using DeviceProcessor;
-using DeviceProcessor.Model;
-using DeviceProcessor.Model.MapApp;
 using Ipod;
 using log4net;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using TSMonitorCLR;
 using SharedLib;
 using System;
 using System.Collections.Generic;

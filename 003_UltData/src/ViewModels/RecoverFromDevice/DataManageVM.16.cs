@@ -1,8 +1,4 @@
-using AgentSupportCLR.Enum;
 using AppService.VVM;
-using DeviceProcessor.Entity;
-using DeviceProcessor.Enum;
-using iCloudRecovery.Enum;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,7 +22,6 @@ using UltData.ViewModels.Manager.Safari;
 using UltData.ViewModels.Manager.Videos;
 using UltData.ViewModels.Manager.Voice;
 using UltData.ViewModels.Manager.WeChat;
-using UltDataLibs.Utils;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

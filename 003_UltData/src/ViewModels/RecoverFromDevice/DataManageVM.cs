@@ -4,7 +4,7 @@ using System;
 using System.Diagnostics;
 using System.Text;
 using System.Threading.Tasks;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using AppService.VVM;
 using System.Windows;
 using System.Windows.Input;
@@ -26,7 +26,6 @@ using DataBase;
 using UltData.Dialogs;
 using System.Data;
 using TS.Downloader;
-using DeviceProcessor.Processor;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

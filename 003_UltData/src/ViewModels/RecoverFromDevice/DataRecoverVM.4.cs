@@ -1,12 +1,10 @@
 using AppService.Component;
-using AppService.Utils;
 using AppService.VVM;
 using DeviceProcessor.Enums.Interlayers;
 using DeviceProcessor.Extends;
 using DeviceProcessor.Models.Converts;
 using DeviceProcessor.Models.Infos.Interlayers;
 using DeviceProcessor.Utils;
-using RegisterAndLog;
 using System;
 using System.Collections.Generic;
 using System.IO;

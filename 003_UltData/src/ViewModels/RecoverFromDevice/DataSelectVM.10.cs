@@ -16,8 +16,6 @@ using UltData.Manager;
 using UltData.Model;
 using UltData.ViewModels.Manager.Attachments;
 using AppService.Component;
-using AppService.Component.Loading;
-using AppService.Component.MessageBox;
 using AppService.Core;
 using AppService.VVM;
 using TS.ControlLibV2.Extends;

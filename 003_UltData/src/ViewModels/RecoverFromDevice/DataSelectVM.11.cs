@@ -18,30 +18,20 @@ using UltData.Helper;
 using UltData.Manager;
 using UltData.Model;
 using UltData.Themes.Controls;
-using UpdatePro;
 using TS.Foundation.Data.Device;
 using AppService.Core;
 using TS.Downloader;
 using AppService.Component;
 using DeviceProcessor.Utils;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.ViewModels.Manager.Attachments;
 using UltData.ViewModels.RecoverFromiCloud;
-using AccountCenter.CommonUi;
-using TS.Foundation.Data.Storage.iOS;
-using AppService.Component.Presenter;
-using TS.UI.MessageDialog;
 using System.Threading;
 using System.Windows.Input;
 using TSQuestionnaireLib;
-using DeviceProcessor.ErrolCenter;
 using DeviceProcessor;
-using TS.Monitor;
-using AccountCenter.CommView.AccountShareAppleid;
-using TS.Json;
 using Device.UltDataUSBClient;
 using Device.ReportModule;
-using TS.Win32.Manager;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

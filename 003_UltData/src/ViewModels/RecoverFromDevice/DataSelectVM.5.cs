@@ -8,16 +8,11 @@ using System.Windows.Controls;
 using AppService;
 using TS.Document;
 using TS.Foundation;
+using AppService.Core;
 using TS.Foundation.Data;
 using TS.Foundation.Data.Backup;
 using TS.Service.Core;
-using UpdateCom.UpdateService;
-using TS.Utilities;
-using TS.Win32;
-using TS.UI.UI;
-using TS.UI.UIControl;
 using UltData.Enum;
-using DeviceProcessor.Models.Results;
 using UltDataLibs;
 using UltDataLibs.DataAnalysis;
 using UltData.ViewModels.Manager.Calculator;
@@ -26,20 +21,14 @@ using UltData.ViewModels.Manager.Photos;
 using UltData.ViewModels.Manager.Note;
 using UltData.ViewModels.Manager.Safari;
 using UltData.ViewModels.Manager.Call;
-using DeviceProcessor.Enum;
 using DeviceProcessor.Utils;
 using DeviceProcessor.Models;
 using System.Windows.Threading;
 using UltData.ViewModels.Manager.Voice;
-using DeviceProcessor.Models.Options;
 using TS.MvvmLight;
-using ICloudRecovery;
-using ICloudRecovery.ViewModels;
 using TS.Foundation.Message;
-using TS.Foundation.Message.iTunesDataAnalyze;
 using TS.Foundation.Message.iTunesDecrypt;
 using TS.ControlLibV2.Extends;
-using TS.Win32.Native;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

@@ -4,7 +4,6 @@ namespace UltData.ViewModels.RecoverFromDevice
     using AppService.Component;
     using AppService.VVM;
     using DeviceProcessor.Utils;
-    using MDEV;
     using System;
     using System.ComponentModel.Composition;
     using System.Linq;
@@ -12,15 +11,12 @@ namespace UltData.ViewModels.RecoverFromDevice
     using System.Windows;
     using System.Windows.Threading;
     using TS.Foundation;
+    using AppService.Core;
     using TS.Foundation.Data.Backup;
     using TS.Foundation.Message;
     using TS.Foundation.Message.iTunesDecrypt;
     using TS.Service;
     using TS.Service.Core;
-    using TS.Service.Data;
-    using TS.Service.IO;
-    using TS.UI;
-    using TS.UI.Emun;
     using UltData.Base;
     using UltData.Enum;
     using UltData.ViewModels.Manager.Call;
@@ -28,7 +24,6 @@ namespace UltData.ViewModels.RecoverFromDevice
     using UltData.ViewModels.Manager.Photos;
     using UltData.Views;
     using UltDataLibs.DataAnalysis;
-    using UltDataLibs.Libs;
 
     public partial class DataSelectVM : ViewModelBase, IProgressor, 
         IHandle<iTunesBackupDecryptBeginMessage>, 

@@ -16,27 +16,21 @@ using UltDataLibs.DataAnalysis;
 using System.IO;
 using UltData.Helper;
 using DeviceProcessor.Utils;
-using DeviceProcessor.Interfaces;
 using DeviceProcessor.Enums;
 using DeviceProcessor.Enums.Interlayers;
 using TS.Foundation;
+using AppService.Core;
 using AppService.VVM;
 using UltData.ViewModels.Manager.Reminders;
 using UltData.ViewModels.Manager.WeChat;
-using TS.Foundation.Extensions;
 using UltData.ViewModels.Manager.Message;
 using TS.Foundation.Data;
-using TS.Device;
-using UltDataLibs.Entity;
-using DeviceProcessor.Utils.Contracts;
 using System.Windows.Controls.Primitives;
 using TS.Foundation.Message.iTunesDecrypt;
 using UltData.ViewModels.Manager;
-using TS.Foundation.Data.ModelData;
 using TS.ControlLibV2.Extends;
 using UltData.ViewModels;
 using TS.Service.Core;
-using DeviceProcessor.Enums.Device;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

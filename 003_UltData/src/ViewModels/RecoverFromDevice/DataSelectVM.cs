@@ -2,11 +2,6 @@ using AppService;
 using AppService.Component;
 using AppService.Core;
 using AppService.VVM;
-using DeviceProcessor.ContactProcessor;
-using DeviceProcessor.RecordProcessor;
-using MediaToolkit;
-using MediaToolkit.Options;
-using MediaToolkit.Util;
 using Newtonsoft.Json;
 using SqlSugar;
 using System;
@@ -21,11 +16,8 @@ using TS.ControlLibV2.Extends;
 using TS.Foundation;
 using TS.Foundation.Data.Backup;
 using TS.Foundation.Data.Device;
-using TS.Foundation.DryRun;
 using TS.Foundation.Message.iTunesDecrypt;
-using TS.Native.Win32;
 using TS.Service.Core;
-using TS.UI.Presentations;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.Model;
@@ -35,8 +27,7 @@ using UltData.Dialogs;
 using UltData.Manager;
 using UltDataLibs.DataAnalysis;
 using UltDataLibs.iCloudWrapper;
-using TS.Foundation.Type;
-using RelayCommand = TS.UI.Presentations.RelayCommand;
+using TS.MvvmLight.Command;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {
@@ -862,11 +853,11 @@ namespace UltData.ViewModels.RecoverFromDevice
         /// Returns a new command object on every read, unlike the cached RelayCommand properties in
         /// this class.
         /// </summary>
-        public TS.ControlLibV2.Commands.RelayCommand BackupHistoryCmd
+        public TS.MvvmLight.Command.RelayCommand BackupHistoryCmd
         {
             get
             {
-                return new TS.ControlLibV2.Commands.RelayCommand(BackupHistory);
+                return new TS.MvvmLight.Command.RelayCommand(BackupHistory);
             }
         }
 

@@ -1,9 +1,6 @@
 using AppService.Component;
 using AppService.Core;
 using AppService.VVM;
-using DeviceProcessor.Modules;
-using DeviceProcessor.iCloud.Models;
-using skuapi;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -14,7 +11,7 @@ using TS.Common.Helper;
 using TSCommon;
 using TS.Foundation;
 using TS.Foundation.Data.Device;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Dialogs;
 using UltData.Enum;
 using UltData.Helper;
@@ -31,7 +28,6 @@ using UltData.Views.SystemRepair;
 using static UltData.Helper.GAHelper;
 using static UltData.Helper.DiskSpaceHelper;
 using System.IO;
-using TS.IMBackup.Agent.HTTP;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {
@@ -908,7 +904,7 @@ namespace UltData.ViewModels.RecoverFromDevice
         /// <summary>
         /// Each read of this property returns a new command object.
         /// </summary>
-        public TS.ControlLibV2.Commands.RelayCommand BackupHistoryCmd => new TS.ControlLibV2.Commands.RelayCommand(BackupHistory);
+        public TS.MvvmLight.Command.RelayCommand BackupHistoryCmd => new TS.MvvmLight.Command.RelayCommand(BackupHistory);
           
         private void BackupHistory()
         {

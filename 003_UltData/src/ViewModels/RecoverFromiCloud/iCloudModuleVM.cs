@@ -1,7 +1,5 @@
 using System.Windows;
-using ICloudRecovery.Enums;
-using TS.Framework.UI.Controls;
-using TS.MvvmLight;
+using AppService.VVM;
 using UltData.Views.RecoverFromiTunes;
 
 namespace UltData.ViewModels.RecoverFromiCloud

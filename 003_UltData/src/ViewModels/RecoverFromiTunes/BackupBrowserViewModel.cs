@@ -21,9 +21,8 @@ using UltData.Enum;
 using UltData.Base;
 using UltData.Helper;
 
-using TS.Common.Encrypt;
 using AppService.Core;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using TS.Common.Helper;
 using TS.Service;
 using TS.Foundation.Data.Backup;

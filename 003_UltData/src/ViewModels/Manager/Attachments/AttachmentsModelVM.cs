@@ -1,8 +1,5 @@
-using AgentService.Base;
 using AppService;
 using AppService.Component;
-using PhoneDataControl;
-using PhoneDataControl.Model;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -19,10 +16,9 @@ using UltData.Views.Content;
 using UltData.Views.Manager;
 using UltData.Views.Manager.Attachments;
 using UltData.Helper;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using CYSAREX.Preview;
 using UltData.Views.Manager.Photo;
-using TS.UI.Presentations.Helper;
 
 namespace UltData.ViewModels.Manager.Attachments
 {
@@ -33,7 +29,7 @@ namespace UltData.ViewModels.Manager.Attachments
     /// </summary>
     public class AttachmentsModelVM : ViewModelBaseOld
     {
-        private ILanguageService LanService = UltData.Locate.LocateService.Instance.GetService<ILanguageService>();
+        private ILanguageService LanService = AppService.Core.IoC.Get<ILanguageService>();
 
         private string _typeName = null;
 

@@ -9,8 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using AppService.Component;
 using AppService.VVM;
-using TS.UI.ControlStyle;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.ViewModels.Manager.Photos;
@@ -18,7 +17,6 @@ using UltData.ViewModels.RecoverFromDevice;
 using UltData.Views.Content;
 using UltData.Views.Manager.Message;
 using UltDataLibs.DataAnalysis;
-using UltDataLibs.Enumeration;
 
 namespace UltData.ViewModels.Manager.Message
 {

@@ -8,7 +8,7 @@ using UltData.Model;
 using DeviceProcessor.Extends;
 using DeviceProcessor.Utils;
 using UltDataLibs.DataAnalysis;
-using AppService.Component.Components;
+using static AppService.Component.Components;
 using AppService.VVM;
 using TS.ControlLibV2.Extends;
 
@@ -204,7 +204,7 @@ namespace UltData.ViewModels.Manager.Note
                         {
                             string tempFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".jpg");
                             CommonVar.VideoImages.TryAdd(path, tempFile);
-                            VideoUtil.GetVideoFirstFrame(path, tempFile);
+                            AnalysisUtil.GetVideoFirstFrame(path, tempFile);
                         }
                         item.Content = path;
                         item.AttachName = filename;

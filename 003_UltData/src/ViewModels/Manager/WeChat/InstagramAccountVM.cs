@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
-using TS.UI.Presentations;
+using TS.MvvmLight.Command;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.ViewModels.Manager.Photos;
@@ -18,8 +18,6 @@ using System;
 using System.Threading.Tasks;
 using UltData.ViewModels.Manager.Message;
 using System.Windows;
-using UltDataLibs.Analysis.ClassModel;
-using UltDataLibs.Backup.Model.Instagram;
 
 namespace UltData.ViewModels.Manager.WeChat
 {
