@@ -71,7 +71,7 @@ using UltData.Views.Manager.Attachments;
 
 namespace UltData
 {
-    public partial class MainWindow : BaseWindow
+    public partial class MainWindow : Dialogs.BaseWindow
     {
         private ILog logger = LogManager.GetLogger("MainWindow");
 

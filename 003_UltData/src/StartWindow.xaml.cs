@@ -19,7 +19,7 @@ namespace UltData
     /// <summary>
     /// StartWindow.xaml 的交互逻辑
     /// </summary>
-    public partial class StartWindow : BaseWindow
+    public partial class StartWindow : Dialogs.BaseWindow
     {
         public StartWindow()
         {

@@ -964,7 +964,7 @@ namespace UltData.ViewModels
             DownloadingSpeed = (long)args.Speed;
         }
 
-        private void OnDownloadCompletedEventHandle(object obj, DownloadCompletedEventArgs args)
+        private void OnDownloadCompletedEventHandle(object obj, UltData.Manager.DownloadCompletedEventArgs args)
         {
             logger.Info(string.Format("args IsSuccess:{0},args ErrorCode:{1}", args.IsSuccess, args.ErrorCode));
             if (args.IsSuccess)

@@ -25,7 +25,7 @@ using UltData.ViewModels.Manager.WeChat;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {
-    public class DataManageVM : ViewModelBase
+    public partial class DataManageVM : ViewModelBase
     {
         /// <summary>
         /// Loads one data kind from the scan cache into the singleton view model that shows it. The

@@ -46,7 +46,7 @@ using UltData.Views.Manager.WeChat;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {
-    public class DataManageVM : ViewModelBase
+    public partial class DataManageVM : ViewModelBase
     {
         /// <summary>
         /// Handles a data category being picked. It fills the restore targets for the category and

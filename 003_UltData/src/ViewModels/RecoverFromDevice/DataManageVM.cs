@@ -567,7 +567,6 @@ namespace UltData.ViewModels.RecoverFromDevice
         private RelayCommand _recoverCommand;
         private RelayCommand _showSettingsCommand;
         private RelayCommand _switchViewCommand;
-        private RelayCommand _checkedSelectCommand;
         private RelayCommand _closeDataRevCommand;
         private RelayCommand _showiCloudListCmd;
         private RelayCommand _selectAllTypeCommand;

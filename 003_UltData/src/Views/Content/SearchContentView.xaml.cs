@@ -1,4 +1,3 @@
-using UltData.Manager.Agent;
 using AppService.Component;
 using AppService.Core;
 using DeviceProcessor.Enums.Interlayers;
