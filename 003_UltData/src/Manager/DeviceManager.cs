@@ -114,7 +114,7 @@ namespace UltData.Manager
                 // file, the new device gets 3, and that number is sent as Label1.
                 Int32 newDeviceIndex = devicelist.devices.Count + 1;
 
-                UltData.Helper.GAHelper alllabel = UltData.Helper.GAHelper.GetAllCoreFuncSource();
+                CoreFunc alllabel = UltData.Helper.GAHelper.GetAllCoreFuncSource();
                 //发送检测到新设备的GA
                 SendGAManager.GetInstance().SendMultiCoreFuncLabelGAReportAsyn(alllabel, null, 0, GACategory.Device_Connect, GAction.Result_ConnectSuccess, new Dictionary<string, string>
                 {

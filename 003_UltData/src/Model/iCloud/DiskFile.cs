@@ -74,6 +74,17 @@ namespace UltData.Model.iCloud
         public bool IsExist { get; set; }
 
         public FileDecode FileDecode { get; set; }
+
+        /// <summary>
+        /// Recovery state shown in the list: 0 not yet, 1 recovered, 2 failed.
+        /// </summary>
+        public int DownloadStatus
+        {
+            get => _downloadStatus;
+            set { _downloadStatus = value; RaisePropertyChanged(nameof(DownloadStatus)); }
+        }
+
+        private int _downloadStatus;
     }
 
     /// <summary>

@@ -31,7 +31,6 @@ using DeviceProcessor.Enums.Interlayers;
 using AppService.VVM;
 using DeviceProcessor.Utils;
 using System.Web;
-using Common = UltData.Helper.Common;
 namespace UltData.ViewModels.RecoverFromDevice
 {
     public partial class DataManageVM : ViewModelBase
