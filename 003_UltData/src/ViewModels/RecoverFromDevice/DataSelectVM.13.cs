@@ -677,7 +677,7 @@ namespace UltData.ViewModels.RecoverFromDevice
 
                             if (result == TS.UI.Controls.MessageBoxResult.Yes)
                             {
-                                UltData.Common.BuyProduct();
+                                UltData.ViewModels.Common.BuyProduct();
                             }
                             else if (result == TS.UI.Controls.MessageBoxResult.No)
                             {

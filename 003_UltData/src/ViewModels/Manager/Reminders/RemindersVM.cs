@@ -242,7 +242,7 @@ namespace UltData.ViewModels.Manager.Reminders
             item0.SelectedType = RemindersVM.SelectedType;
             //改变 全类型 的选择状态
 
-            UltData.ViewModels.RecoverFromDevice.Common.SelectAllSelecteCtlType();
+            UltData.ViewModels.Common.SelectAllSelecteCtlType();
         }
 
         private RelayCommand _checkedCommand = null;
@@ -297,7 +297,7 @@ namespace UltData.ViewModels.Manager.Reminders
                 Instance.SelectedType = Enum.DataSelectedType.PartSelect;
             }
 
-            UltData.ViewModels.RecoverFromDevice.Common.SelectAllSelecteCtlType();
+            UltData.ViewModels.Common.SelectAllSelecteCtlType();
         }
 
         private RelayCommand _selectionFilterCommand;

@@ -548,7 +548,7 @@ namespace UltData.ViewModels.Manager.WeChat
             {
                 datamodel.SelectedType = DataSelectedType.PartSelect;
             }
-            UltData.Common.SelectAllSelecteCtlType();
+            UltData.ViewModels.Common.SelectAllSelecteCtlType();
         }
 
         public RelayCommand SelectMsgCommand
@@ -632,7 +632,7 @@ namespace UltData.ViewModels.Manager.WeChat
                 {
                     datamodel.SelectedType = DataSelectedType.PartSelect;
                 }
-                UltData.Common.SelectAllSelecteCtlType();
+                UltData.ViewModels.Common.SelectAllSelecteCtlType();
             });
         }
 

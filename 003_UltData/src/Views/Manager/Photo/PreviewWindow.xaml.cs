@@ -177,7 +177,7 @@ namespace UltData.Views.Manager.Photo
         private void Preview_CheckedChanged(object sender, RoutedEventArgs e)
         {
             // 通知AttachmentPhotoViewModel右边Item切换
-            Messenger.Default.Send(true, TypeCheckToken.Checked);
+            TS.MvvmLight.Messaging.Messenger.Default.Send(true, TypeCheckToken.Checked);
             CheckedChanged?.Invoke(sender, e);
         }
 

@@ -1,4 +1,4 @@
-namespace UltData.Model
+namespace UltData.Helper
 {
     public enum RepairSystemStatus
     {
