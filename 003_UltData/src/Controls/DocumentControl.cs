@@ -14,7 +14,7 @@ using DeviceProcessor.Utils;
 using TS.Document;
 using System.Diagnostics;
 using TS.ControlLibV2.Utils;
-using global::Helper.CharsetDetector;
+using UtfUnknown;
 using UltData.Helper;
 using CYSAREX.Preview.Controls;
 using TS.ControlLibV2.Enums;
@@ -159,7 +159,7 @@ namespace UltData.Controls
                 });
             }
         }
-        private Image _img = new Image();
+        private TS.ControlLibV2.Controls.Image _img = new TS.ControlLibV2.Controls.Image();
         Stopwatch sw = Stopwatch.StartNew();
         /// <summary>
         /// 图片预览

@@ -8,7 +8,6 @@ using UltData.ViewModels.Manager.Photos;
 using UltDataLibs.DataAnalysis;
 using UltData.Model;
 using UltData.Enum;
-using TS.ControlLibV2.Extends;
 
 namespace UltData.Controls
 {

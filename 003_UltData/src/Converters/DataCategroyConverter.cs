@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Data;
 using DeviceProcessor.Extends;
 using UltData.ViewModels.RecoverFromDevice;
-using TS.ControlLibV2.Extends;
 using AppService.VVM;
 using UltData.Enum;
 namespace UltData.Converters

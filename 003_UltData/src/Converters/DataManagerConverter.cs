@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Data;
-using TS.ControlLibV2.Extends;
 using AppService.VVM;
 using UltData.ViewModels.RecoverFromDevice;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
-using TS.ControlLibV2.Extends;
 using AppService.VVM;
 using UltData.Enum;
 using UltData.ViewModels.RecoverFromDevice;

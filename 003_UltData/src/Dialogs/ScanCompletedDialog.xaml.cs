@@ -7,7 +7,6 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Markup;
-using TS.ControlLibV2.Bases;
 using AppService.Component.Data;
 using UltData.Helper;
 using UltData.Manager;

@@ -2,7 +2,6 @@ using AppService;
 using AppService.Component;
 using static AppService.Component.Components;
 using AppService.Core;
-using City.CommonLib.Common;
 using CommonRegister.Helpers;
 using CommonRegister.Models;
 using CommonRegister.ViewModels;

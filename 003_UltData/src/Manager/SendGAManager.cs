@@ -1,7 +1,6 @@
 using AppService.Component;
 using AppService.Core;
 using CommonRegister;
-using CoreDll;
 using log4net;
 using Newtonsoft.Json;
 using System;

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using TS.ControlLibV2.Bases;
 using AppService.Component.Data;
 using UltData.Enum;
 using UltData.Model;

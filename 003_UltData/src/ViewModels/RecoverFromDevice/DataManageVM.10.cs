@@ -4,7 +4,6 @@ using TS.MvvmLight.Command;
 using AppService.VVM;
 using log4net;
 using System.Collections.Generic;
-using TempResolver.iCloud;
 using UltData.ViewModels.Manager.Attachments;
 
 namespace UltData.ViewModels.RecoverFromDevice

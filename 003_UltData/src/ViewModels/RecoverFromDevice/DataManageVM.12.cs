@@ -7,7 +7,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using TS.ControlLibV2.Controls;
-using TS.ControlLibV2.Extends;
 using TS.Foundation.Data.Backup;
 using TS.MvvmLight.Messaging;
 using TS.MvvmLight.Command;

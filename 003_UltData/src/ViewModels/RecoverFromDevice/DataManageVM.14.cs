@@ -1,9 +1,7 @@
 using AppService.Component;
 using DeviceProcessor;
-using Ipod;
 using log4net;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using SharedLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;

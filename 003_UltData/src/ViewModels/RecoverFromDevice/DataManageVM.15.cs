@@ -1,6 +1,5 @@
 using AppService;
 using AppService.VVM;
-using TS.ControlLibV2.Extends;
 using TS.Foundation.Data.Backup;
 using UltData.Enum;
 using UltData.Helper;

@@ -25,7 +25,7 @@ using UltData.ViewModels.Manager.Contacts;
 using UltData.ViewModels.Manager.Photos;
 using System.Collections.Generic;
 using System.Text;
-using CoreDataParsingExport.Models.Public;
+using UltData.Manager.Agent;
 using TS.Downloader;
 using DeviceProcessor.Enums.Interlayers;
 using AppService.VVM;

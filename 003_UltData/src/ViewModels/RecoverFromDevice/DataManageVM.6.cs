@@ -19,7 +19,6 @@ using UltData.ViewModels.Manager;
 using UltData.ViewModels.Manager.Attachments;
 using UltData.ViewModels.RecoverFromiCloud;
 using TS.Common.Helper;
-using TS.ControlLibV2.Extends;
 using TS.MvvmLight.Command;
 using TS.UI.Controls;
 

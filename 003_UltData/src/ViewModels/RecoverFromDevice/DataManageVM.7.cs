@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using AppService;
 using AppService.VVM;
-using TS.ControlLibV2.Extends;
 using UltData.Enum;
 using UltData.Manager;
 using UltData.ViewModels.Manager.Attachments;

@@ -20,7 +20,6 @@ using UltData.Helper;
 using UltData.Manager;
 using UltData.Model;
 using UltData.ViewModels.Manager.WeChat;
-using UnionCommData.Constant;
 using UnionCommData.GlobalTypes;
 using UltDataLibs.DataAnalysis;
 using static AppService.Component.Components;

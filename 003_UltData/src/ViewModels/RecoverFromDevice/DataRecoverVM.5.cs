@@ -23,7 +23,6 @@ using AppService.VVM;
 using UltData.Themes.Controls;
 using System.Threading.Tasks;
 using DeviceModel = UltData.Manager.DeviceManager;
-using Ultra.Pages.RecoverPages;
 using TS.Service.ManagerEncaps;
 using TS.Foundation;
 using TS.Foundation.Data.Device;

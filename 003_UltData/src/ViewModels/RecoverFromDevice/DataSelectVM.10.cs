@@ -18,7 +18,6 @@ using UltData.ViewModels.Manager.Attachments;
 using AppService.Component;
 using AppService.Core;
 using AppService.VVM;
-using TS.ControlLibV2.Extends;
 using TS.Foundation;
 using TS.Foundation.Message;
 using TS.Foundation.Message.iTunesDecrypt;

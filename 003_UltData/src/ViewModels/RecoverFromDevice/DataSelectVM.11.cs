@@ -7,7 +7,6 @@ using System.Text;
 using System.Threading.Tasks;
 using AppService.VVM;
 using TS.ControlLibV2.Controls;
-using TS.ControlLibV2.Extends;
 using TS.Foundation;
 using TS.Foundation.Data.Backup;
 using TS.Foundation.Message.iTunesDecrypt;
@@ -30,8 +29,6 @@ using System.Threading;
 using System.Windows.Input;
 using TSQuestionnaireLib;
 using DeviceProcessor;
-using Device.UltDataUSBClient;
-using Device.ReportModule;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

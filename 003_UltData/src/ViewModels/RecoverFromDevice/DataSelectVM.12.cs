@@ -20,7 +20,6 @@ using TS.Foundation.Message;
 using TS.Foundation.Message.iTunesDecrypt;
 using TS.Foundation;
 using AppService.Core;
-using TS.ControlLibV2.Extends;
 using TS.Common.Helper;
 
 using MEF = System.ComponentModel.Composition;
@@ -30,9 +29,7 @@ using CYSAREX.Preview;
 using System.IO;
 using System.Windows;
 using Newtonsoft.Json;
-using IOSExtract;
 using Newtonsoft.Json.Linq;
-using DevicePullFiles;
 using CommonRegister;
 using TS.Common;
 using Array = System.Array;

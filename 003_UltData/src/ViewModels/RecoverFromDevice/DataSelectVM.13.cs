@@ -16,7 +16,6 @@ using TS.Common;
 using TS.Common.Helper;
 using System;
 using System.Collections.Generic;
-using TS.ControlLibV2.Extends;
 using TS.Foundation;
 using TS.Foundation.Data;
 using TS.Foundation.Data.Backup;

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using TS.ControlLibV2.Extends;
 using TS.Foundation;
 using TS.Foundation.Data.Device;
 using TS.Foundation.Message.iTunesDecrypt;

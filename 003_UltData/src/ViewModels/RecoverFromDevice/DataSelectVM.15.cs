@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
-using TS.ControlLibV2.Extends;
 using TS.Foundation;
 using AppService.Core;
 using TS.Foundation.Data.Backup;

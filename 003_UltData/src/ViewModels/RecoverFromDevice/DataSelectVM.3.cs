@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Linq;
 using System.Windows;
-using TS.ControlLibV2.Extends;
-using Core.Commands;
 using UltData.Dialogs;
 using AppService.Component;
 using UltData.Manager;
@@ -15,9 +13,6 @@ using UltData.Helper;
 using System.ComponentModel;
 using TS.Foundation.Data.Backup;
 using System.Windows.Controls;
-using Services18.Directories.CacheData;
-using Services18.Services.Backup;
-using Services18.Services.Backup.RestorePlisit;
 using System.Xml.XPath;
 using UltData.Views.Manager;
 using Newtonsoft.Json.Linq;
@@ -29,12 +24,9 @@ using TS.Common;
 using TS.Foundation.Data.Device;
 using TS.Foundation.Message;
 using TS.Foundation.Message.iTunesDecrypt;
-using Ipodios.Model.Artwork;
 using UltData.ViewModels.UserControls;
 using UltData.Views;
 using UltDataLibs.DataAnalysis;
-using UltDataProtocols.Aurora;
-using UltDataProtocols.Aurora.Services;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

@@ -28,7 +28,6 @@ using UltData.ViewModels.Manager.Voice;
 using TS.MvvmLight;
 using TS.Foundation.Message;
 using TS.Foundation.Message.iTunesDecrypt;
-using TS.ControlLibV2.Extends;
 
 namespace UltData.ViewModels.RecoverFromDevice
 {

@@ -25,7 +25,6 @@ using TSQuestionnaireLib;
 using System.IO.Compression;
 using TS.Foundation.Message;
 using TS.Foundation.Message.iTunesDecrypt;
-using XmlAnalysis;
 using UltDataLibs.DataAnalysis;
 using UltData.Base;
 using static AppService.Component.Components;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TS.Common.Helper;
-using TS.ControlLibV2.Extends;
 using TS.Foundation;
 using AppService.Core;
 using TS.Foundation.Message.iTunesDecrypt;

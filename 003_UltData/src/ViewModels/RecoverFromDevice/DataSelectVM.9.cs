@@ -28,7 +28,6 @@ using TS.Foundation.Data;
 using System.Windows.Controls.Primitives;
 using TS.Foundation.Message.iTunesDecrypt;
 using UltData.ViewModels.Manager;
-using TS.ControlLibV2.Extends;
 using UltData.ViewModels;
 using TS.Service.Core;
 

@@ -12,7 +12,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using TS.ControlLibV2.Commands;
-using TS.ControlLibV2.Extends;
 using TS.Foundation;
 using TS.Foundation.Data.Backup;
 using TS.Foundation.Data.Device;

@@ -12,7 +12,6 @@ using System.Linq;
 using System.Windows;
 
 using UltData.Dialogs;
-using TS.ControlLibV2.Extends;
 
 
 using TS.ControlLibV2.Commands;

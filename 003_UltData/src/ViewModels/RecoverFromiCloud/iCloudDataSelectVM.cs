@@ -13,7 +13,6 @@ using System.Net.NetworkInformation;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
-using TS.ControlLibV2.Extends;
 using TS.MvvmLight.Command;
 using UltData.Manager;
 using UltData.ViewModels.Activity;

@@ -394,7 +394,7 @@ namespace UltData.ViewModels.RecoverFromiCloud
                         category.TypeKey = keyValuePair.Key;
                         category.TypeName = LanSer.GetString(keyValuePair.Key);
                         category.ItemsFilter = new List<object>(keyValuePair.Value);
-                        category.Items = new TS.ControlLibV2.Extends.BindableCollection<object>(keyValuePair.Value);
+                        category.Items = new AppService.VVM.BindableCollection<object>(keyValuePair.Value);
                         appData.AppTypes.Add(category);
                         appData.FilterList.Add(category);
                     }

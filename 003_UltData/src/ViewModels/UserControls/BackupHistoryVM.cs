@@ -13,7 +13,6 @@ using UltData.Manager;
 using UltData.Helper;
 using UltData.ViewModels.RecoverFromDevice;
 using UltData.Themes.Controls;
-using TS.ControlLibV2.Extends;
 using AppService.VVM;
 using TS.ControlLibV2.Commands;
 using TS.MvvmLight.Command;

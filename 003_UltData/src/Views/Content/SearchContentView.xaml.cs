@@ -1,8 +1,7 @@
 using AppService.Component;
 using AppService.Core;
 using DeviceProcessor.Enums.Interlayers;
-using Helper;
-using Manager;
+using UltData.Manager.Agent;
 using System;
 using System.Collections.Generic;
 using System.Linq;

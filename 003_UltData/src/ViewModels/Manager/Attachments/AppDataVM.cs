@@ -12,7 +12,6 @@ using Newtonsoft.Json.Linq;
 using TS.Common.Helper;
 using TS.ControlLibV2.Commands;
 using TS.ControlLibV2.Controls;
-using TS.ControlLibV2.Extends;
 using CYSAREX.Preview.Interfaces;
 using TS.UI.Controls;
 using TS.MvvmLight.Command;

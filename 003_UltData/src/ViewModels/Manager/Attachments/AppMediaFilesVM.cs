@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TS.ControlLibV2.Extends;
 using AppService.VVM;
 using CYSAREX.Preview.Interfaces;
 using TS.MvvmLight.Command;

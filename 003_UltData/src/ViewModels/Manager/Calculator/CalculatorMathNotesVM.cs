@@ -10,7 +10,6 @@ using UltData.ViewModels.Manager.Photos;
 using UltData.Views.Manager.Calculator;
 using System.Runtime.CompilerServices;
 using UltData.ViewModels.RecoverFromDevice;
-using TS.ControlLibV2.Extends;
 using UltData.Enum;
 using UltData.Views.Content;
 using AppService.Component;

@@ -142,8 +142,8 @@ namespace UltData.ViewModels.Manager.Calculator
 
         public List<CalculatorInfo> FilterList { get; set; } = new List<CalculatorInfo>();
 
-        private TS.ControlLibV2.Extends.BindableCollection<CalculatorInfo> _items = new TS.ControlLibV2.Extends.BindableCollection<CalculatorInfo>();
-        public TS.ControlLibV2.Extends.BindableCollection<CalculatorInfo> Items
+        private AppService.VVM.BindableCollection<CalculatorInfo> _items = new AppService.VVM.BindableCollection<CalculatorInfo>();
+        public AppService.VVM.BindableCollection<CalculatorInfo> Items
         {
             get
             {

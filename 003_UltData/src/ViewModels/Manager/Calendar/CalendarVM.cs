@@ -7,7 +7,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
-using TS.ControlLibV2.Extends;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.ViewModels.Manager.Photos;

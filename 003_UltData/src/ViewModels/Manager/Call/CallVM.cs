@@ -7,7 +7,6 @@ using System.Windows;
 using AppService;
 using static AppService.Component.Components;
 using AppService.VVM;
-using TS.ControlLibV2.Extends;
 using TS.MvvmLight.Command;
 using UltData.Enum;
 using UltData.Helper;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Threading.Tasks;
 using TS.MvvmLight.Command;
-using TS.ControlLibV2.Extends;
 using UltData.Helper;
 using UltData.Enum;
 using UltData.ViewModels.RecoverFromDevice;

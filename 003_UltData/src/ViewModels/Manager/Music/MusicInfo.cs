@@ -1,5 +1,4 @@
 using System;
-using TS.ControlLibV2.Bases;
 using AppService.Component.Data;
 using TS.ControlLibV2.Commands;
 using CYSAREX.Preview.Enums;

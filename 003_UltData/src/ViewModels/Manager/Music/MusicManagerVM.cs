@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
-using TS.ControlLibV2.Bases;
 using TS.ControlLibV2.Commands;
 using TS.MvvmLight.Command;
 using UltData.Enum;
@@ -15,7 +14,6 @@ using UltData.ViewModels.RecoverFromDevice;
 using UltData.Views.Manager.Photo;
 using AppService.VVM;
 using CYSAREX.Preview.Interfaces;
-using TS.ControlLibV2.Extends;
 namespace UltData.ViewModels.Manager.Music
 {
     /// <summary>

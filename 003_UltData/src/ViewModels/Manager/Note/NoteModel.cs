@@ -10,7 +10,6 @@ using DeviceProcessor.Utils;
 using UltDataLibs.DataAnalysis;
 using static AppService.Component.Components;
 using AppService.VVM;
-using TS.ControlLibV2.Extends;
 
 namespace UltData.ViewModels.Manager.Note
 {

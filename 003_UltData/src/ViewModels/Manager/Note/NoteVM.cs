@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using UltData.Enum;
 using static AppService.Component.Components;
 using AppService.VVM;
-using TS.ControlLibV2.Extends;
 using TS.MvvmLight.Command;
 using UltData.Helper;
 using UltData.ViewModels.Manager.Photos;

@@ -2,7 +2,6 @@ using AppService.Core;
 using AppService.VVM;
 using AppService.Component;
 using TS.MvvmLight.Command;
-using TS.ControlLibV2.Extends;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

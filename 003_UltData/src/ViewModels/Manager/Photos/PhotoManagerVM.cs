@@ -11,7 +11,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Data;
 using System.ComponentModel;
-using TS.ControlLibV2.Extends;
 using System.Threading.Tasks;
 using CYSAREX.Preview.Enums;
 using CYSAREX.Preview.Interfaces;

@@ -1,6 +1,5 @@
 using AppService.Component.Data;
 using System;
-using TS.ControlLibV2.Bases;
 using CYSAREX.Preview.Enums;
 using CYSAREX.Preview.Interfaces;
 

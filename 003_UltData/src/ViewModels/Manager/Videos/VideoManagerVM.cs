@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System;
 using System.Windows;
-using TS.ControlLibV2.Extends;
 using TS.MvvmLight.Command;
 using UltData.Enum;
 using UltData.ViewModels.Manager.Photos;

@@ -1,4 +1,3 @@
-using CommonService.Models;
 using CYSAREX.Preview.Enums;
 using CYSAREX.Preview.Interfaces;
 using UltData.Helper;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using TS.ControlLibV2.Extends;
 using AppService.VVM;
 using TS.MvvmLight.Command;
 using UltData.Enum;
@@ -17,9 +16,7 @@ using UltData.ViewModels.RecoverFromDevice;
 using UltDataLibs.DataAnalysis;
 using System.Collections.Concurrent;
 using UltData.Views.Content;
-using UltimateData.Libs.Helpers;
 using UltData.Views.Manager.WeChat;
-using UltimateData.Entity;
 using System.Globalization;
 using UltData.Views.Manager.Line;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using AppService.VVM;
-using TS.ControlLibV2.Extends;
 using TS.MvvmLight.Command;
 using UltData.Enum;
 using UltData.Helper;
