@@ -8,11 +8,27 @@ namespace AppService.VVM
 {
     public class BindableCollection<T> : ObservableCollection<T>
     {
-        public void AddRange(IEnumerable<T> items)
+        public BindableCollection()
+        {
+        }
+
+        public BindableCollection(IEnumerable<T> items) : base(items)
+        {
+        }
+
+        /// <summary>Inserts the items at <paramref name="index"/>, or appends them when it is -1.</summary>
+        public void AddRange(IEnumerable<T> items, int index = -1)
         {
             foreach (var item in items)
             {
-                Items.Add(item);
+                if (index < 0)
+                {
+                    Items.Add(item);
+                }
+                else
+                {
+                    Items.Insert(index++, item);
+                }
             }
             Refresh();
         }

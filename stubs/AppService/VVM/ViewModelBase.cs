@@ -14,6 +14,9 @@ namespace AppService.VVM
 
     public class ViewModelBase : GalaSoft.MvvmLight.ViewModelBase, IViewModel
     {
+        /// <summary>The framework's log.</summary>
+        protected log4net.ILog Logger => AppService.Component.Components.Logger;
+
         /// <summary>The last view that loaded with this view model as its data context.</summary>
         public IView View { get; private set; }
 
