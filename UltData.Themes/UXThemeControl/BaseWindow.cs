@@ -7,7 +7,7 @@ namespace UltData.Themes.UXThemeControl
     /// Window base of the program's windows and dialogs; a window drawn without the system frame
     /// is moved by dragging its background.
     /// </summary>
-    public class BaseWindow : Window
+    public class BaseWindow : AppService.Component.BaseWindow
     {
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {

@@ -20,7 +20,7 @@ namespace UltData.Dialogs
     /// <summary>
     /// FormatConvertSaveDialog.xaml 的交互逻辑
     /// </summary>
-    public partial class FormatConvertSaveDialog : BaseWindow
+    public partial class FormatConvertSaveDialog : AppService.Component.BaseWindow
     {
         #region 字段
 

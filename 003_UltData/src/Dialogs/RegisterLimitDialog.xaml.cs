@@ -17,7 +17,7 @@ namespace UltData.Dialogs
     /// <summary>
     /// RegisterLimitDialog.xaml 的交互逻辑
     /// </summary>
-    public partial class RegisterLimitDialog : BaseWindow
+    public partial class RegisterLimitDialog : UltData.Themes.UXThemeControl.BaseWindow
     {
         /// <summary>
         /// Key that selects the dialog text and statistics, such as "ScanDataFromDevice",
