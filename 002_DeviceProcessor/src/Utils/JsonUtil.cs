@@ -7,12 +7,12 @@ namespace DeviceProcessor.Utils
     /// </summary>
     public static class JsonUtil
     {
-        public static string ToJson(object value)
+        public static string ToJson(this object value)
         {
             return JsonConvert.SerializeObject(value);
         }
 
-        public static T ToObject<T>(string json)
+        public static T ToObject<T>(this string json)
         {
             return JsonConvert.DeserializeObject<T>(json);
         }

@@ -390,7 +390,7 @@ namespace UltData.Helper
         /// 获取消息列表
         /// </summary>
         [MethodImpl(MethodImplOptions.Synchronized)]
-        public List<MsgModel> GetList(string para, Type t)
+        public List<MsgModel> GetMessageListByChatId(string para, Type t)
         {
             // ret stays null for an unknown type, so callers get null here, not an empty list.
             string tableName = t.Name;

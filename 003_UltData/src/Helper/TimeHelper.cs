@@ -22,6 +22,14 @@ namespace UltData.Helper
         }
 
         /// <summary>
+        /// Seconds given as text; text that is no whole number counts as 0.
+        /// </summary>
+        public static string NumberToDuration(string seconds)
+        {
+            return NumberToDuration(int.TryParse(seconds, out int value) ? value : 0);
+        }
+
+        /// <summary>
         /// A Unix time in seconds, as text, to local time in "yyyy-MM-dd HH:mm:ss".
         /// </summary>
         public static string TimeStampToDatetimeStr(string timestamp)

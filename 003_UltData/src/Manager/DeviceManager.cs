@@ -207,7 +207,7 @@ namespace UltData.Manager
         /// bNeedDetail is passed straight to GetDiskInfo. It is false when called for the backup
         /// space check.
         /// </summary>
-        public DeviceDiskInfo GetCurDeviceDiskInfo(bool bNeedDetail)
+        public DeviceDiskInfo GetCurDeviceDiskInfo(bool bNeedDetail = false)
         {
             if (deviceMgr != default)
             {
@@ -229,7 +229,7 @@ namespace UltData.Manager
             return default;
         }
     
-        public void ExitRecovery(int iTimeOut, Action<bool> objSucceedAction)
+        public void ExitRecovery(int iTimeOut, Action<bool> objSucceedAction = null)
         {
             if (_DeviceService != default)
             {
@@ -289,6 +289,7 @@ namespace UltData.Manager
 
         public int RestoreMessageToDevice(IProgressor objProgressor, List<TS.Foundation.Data.Message.MessageInfoWrapper> items)
         {
+            _restoreItems = items;
             if (_AppContext == null)
             {
                 _logger.Info("RestoreMessageToDevice: _AppContext is null");
@@ -306,6 +307,18 @@ namespace UltData.Manager
             processor.SetCurrentDevice(GetCurDeviceObj());
             var retValue = _RestoreService.Restore(processor, objProgressor);
             return retValue;
+        }
+
+        private List<TS.Foundation.Data.Message.MessageInfoWrapper> _restoreItems;
+
+        /// <summary>
+        /// Runs the last message restore again with the same messages, as after the user closed
+        /// the device's passcode prompt. bSameUuid false asks for a new backup UUID, which the
+        /// restore service here does not take.
+        /// </summary>
+        public int RestoreMessageToDevice(bool bSameUuid, IProgressor objProgressor)
+        {
+            return RestoreMessageToDevice(objProgressor, _restoreItems);
         }
 
         public void StopRestoreMessageToDevice()
@@ -421,7 +434,7 @@ namespace UltData.Manager
             return -1;
         }
 
-        public String GetCurDeviceModel(int iKind)
+        public String GetCurDeviceModel(int iKind = 1)
         {
             var curDevice = GetCurDeviceObj();
             if (curDevice != default && curDevice.Property != default)
@@ -998,7 +1011,7 @@ namespace UltData.Manager
         /// <summary>
         /// KakaoTalk消息解密
         /// </summary>
-        public Int32 KakaotalkDBMessageDectypt(string backupPath, Int32 iDectyptType)
+        public Int32 KakaotalkDBMessageDectypt(string backupPath, Int32 iDectyptType = 1)
         {
             // -1 is returned when deviceMgr is missing or the call throws, because exceptions are
             // swallowed here.

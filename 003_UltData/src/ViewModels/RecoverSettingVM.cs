@@ -574,7 +574,7 @@ namespace UltData.ViewModels
         /// argument is treated as iCloud categories. Any other argument uses the types listed by
         /// DataManageVM. If an exception is logged, the list may be left partly filled.
         /// </summary>
-        public void SetShowedDataTypes(object datas)
+        public void SetShowedDataTypes(object datas = null)
         {
             try
             {

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Threading;
+using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
 using AppService.Component;
 using AppService.Core;

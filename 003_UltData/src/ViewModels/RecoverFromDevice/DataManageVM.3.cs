@@ -517,7 +517,7 @@ namespace UltData.ViewModels.RecoverFromDevice
                             // account is counted. Otherwise only the chats in the currently shown
                             // account that are not unselected are counted.
                             if (object.Equals(DataSelectedType.AllSelect,
-                            ThreePartDataTypeItems.FirstOrDefault(x => object.Equals((BackupOptionType)BackupDataType.LINE, x.DataType))?.SelectedType))
+                            ThreePartDataTypeItems.FirstOrDefault(x => object.Equals(BackupOptionType.LINE, x.DataType))?.SelectedType))
                             {
                                 lineSelect = LineAccountVM.Instance.AccountItems.Sum(x => x.Items.Count);
                             }

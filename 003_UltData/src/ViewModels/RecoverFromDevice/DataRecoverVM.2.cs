@@ -8,6 +8,46 @@ namespace UltData.ViewModels.RecoverFromDevice
     internal partial class DataRecoverVM : AppService.VVM.ViewModelBase, IProgressor
     {
         /// <summary>
+        /// Builds the ContactInfoWrapper of a scanned contact: its names, work, note and birthday as
+        /// they are, the photo's bytes when the photo file exists, and its labelled lists, read the
+        /// iCloud way in an iCloud scan and the device or iTunes way otherwise.
+        /// </summary>
+        private TS.Foundation.Data.Contact.ContactInfoWrapper ConvertContactStruct(UltDataLibs.DataAnalysis.StructContactData data)
+        {
+            var wrap = new TS.Foundation.Data.Contact.ContactInfoWrapper
+            {
+                Key = data.guid,
+                Prefix = data.Prefix,
+                FirstName = data.First,
+                MiddleName = data.Middle,
+                LastName = data.Last,
+                Suffix = data.Suffix,
+                FirstNameYomi = data.FirstPhonetic,
+                MiddleNameYomi = data.MiddlePhonetic,
+                LastNameYomi = data.LastPhonetic,
+                NickName = data.Nickname,
+                Company = data.Organization,
+                Department = data.Department,
+                Job = data.JobTitle,
+                Note = data.Note,
+                Birthday = data.birthday,
+            };
+            if (System.IO.File.Exists(data.image_path))
+            {
+                wrap.Headshot = System.IO.File.ReadAllBytes(data.image_path);
+            }
+            if (MainViewModel.Instance.DataRecoveryMode == UltData.Enum.DataRecoveryMode.FromiCloud)
+            {
+                ConvertContactStructByiCloud(wrap, data);
+            }
+            else
+            {
+                ConvertContactStructByDeviceOriTunes(wrap, data);
+            }
+            return wrap;
+        }
+
+        /// <summary>
         /// Converts the contact structure of the device or iTunes to a ContactInfoWrapper.
         /// </summary>
         /// <param name="wrap">The ContactInfoWrapper object to be converted.</param>

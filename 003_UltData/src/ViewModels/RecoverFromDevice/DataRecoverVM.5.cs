@@ -670,7 +670,7 @@ namespace UltData.ViewModels.RecoverFromDevice
             SelectedTypes.Add(type);
         }
 
-        public void AddFileCount(int count, long size)
+        public void AddFileCount(int count, long size = 0)
         {
             // Total drives the progress maths, while _exportTotal keeps a separate count of the
             // same additions.

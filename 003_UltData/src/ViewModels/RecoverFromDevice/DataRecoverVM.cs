@@ -1065,6 +1065,46 @@ namespace UltData.ViewModels.RecoverFromDevice
         }
 
         /// <summary>
+        /// Writes the contacts to Contacts.csv in localPath, one row each: the names, the work,
+        /// as many phone and e-mail columns as the contact with the most of them needs, the
+        /// birthday and the note. A cell holding a comma, quote or line break is quoted.
+        /// </summary>
+        private RecoverResult ExportToCSV(string localPath, List<ContactInfoWrapper> items)
+        {
+            int phones = items.Select(x => x.PhoneNumbers?.Count ?? 0).DefaultIfEmpty().Max();
+            int emails = items.Select(x => x.Emails?.Count ?? 0).DefaultIfEmpty().Max();
+            var titles = new List<string> { "Name", "Given Name", "Additional Name", "Family Name", "Name Prefix", "Name Suffix", "Nickname", "Organization 1 - Name", "Organization 1 - Title", "Organization 1 - Department" };
+            for (int i = 1; i <= phones; i++)
+            {
+                titles.AddRange(new[] { $"Phone {i} - Type", $"Phone {i} - Value" });
+            }
+            for (int i = 1; i <= emails; i++)
+            {
+                titles.AddRange(new[] { $"E-mail {i} - Type", $"E-mail {i} - Value" });
+            }
+            titles.AddRange(new[] { "Birthday", "Notes" });
+
+            var rows = new List<List<string>>();
+            foreach (var item in items)
+            {
+                var row = new List<string> { ContactExportProcessor.FormatToFull(item.Prefix, item.FirstName, item.MiddleName, item.LastName, item.Suffix), item.FirstName, item.MiddleName, item.LastName, item.Prefix, item.Suffix, item.NickName, item.Company, item.Job, item.Department };
+                for (int i = 0; i < phones; i++)
+                {
+                    var phone = item.PhoneNumbers?.ElementAtOrDefault(i);
+                    row.AddRange(new[] { phone?.Type, phone?.Number });
+                }
+                for (int i = 0; i < emails; i++)
+                {
+                    var email = item.Emails?.ElementAtOrDefault(i);
+                    row.AddRange(new[] { email?.Type, email?.Email });
+                }
+                row.AddRange(new[] { item.Birthday, item.Note });
+                rows.Add(row.Select(x => string.IsNullOrEmpty(x) || x.IndexOfAny(new[] { ',', '"', '\n', '\r' }) < 0 ? x : "\"" + x.Replace("\"", "\"\"") + "\"").ToList());
+            }
+            return WriteToCSV(Path.Combine(localPath, "Contacts.csv"), titles, rows) == 0 ? RecoverResult.Success : RecoverResult.Fail;
+        }
+
+        /// <summary>
         /// This appends street; city; state; postal code; country. Newlines inside fields become
         /// "\n", except in the postal code, which is written as it is.
         /// </summary>

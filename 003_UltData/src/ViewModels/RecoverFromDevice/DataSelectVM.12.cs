@@ -281,7 +281,7 @@ namespace UltData.ViewModels.RecoverFromDevice
             }
         }
 
-        private void DoBackup(uint uiDataType, bool bGetVoiceMemo, bool bGetPhotos, bool bChangeView, int iBackupType, bool EncryptMode, uint uiSecondDataType)
+        private void DoBackup(uint uiDataType, bool bGetVoiceMemo, bool bGetPhotos, bool bChangeView, int iBackupType, bool EncryptMode = false, uint uiSecondDataType = 0)
         {
             // The backup runs on a worker task so the UI thread stays free, and every dialog it
             // opens is sent back through Execute.OnUIThread.
@@ -289,9 +289,9 @@ namespace UltData.ViewModels.RecoverFromDevice
             {
                 Thread.Sleep(100); // wait for thread run, because long operation
 
-                // The analysis ratio falls as the backup type grows. For example, iBackupType 3
-                // gives 1.0 - 3/10 = 0.7.
-                StartBackup(EncryptMode, MainViewModel.Instance.CurrentDeviceMode, 1.0 - (double)(uint)iBackupType / 10.0, DeviceBackupHelper.CreateWithDataType(uiDataType, bGetVoiceMemo, bGetPhotos, iBackupType, FinalBackupPath, uiSecondDataType));
+                // The voice memos and photos are exported first; the backup and its analysis
+                // follow from there.
+                ExportVoiceMemo_Photos(bGetVoiceMemo, bGetPhotos, uiSecondDataType, EncryptMode, uiDataType, iBackupType);
             });
             t.ContinueWith((e) =>
             {
@@ -313,7 +313,7 @@ namespace UltData.ViewModels.RecoverFromDevice
                 // current device object. In every other case the label carries just the code.
                 if (iBackupRet != 0 && MainViewModel.Instance.DataRecoveryMode == Enum.DataRecoveryMode.FromDevice && null != DeviceManager.GetInstance().GetCurDeviceObj())
                 {
-                    SendGAManager.GetInstance().SendGAReportAsyn(GACategory.RecoverFormDevice, GAction.ScanErrorCode, $"{((IDeviceContextBase)DeviceManager.GetInstance().GetCurDeviceObj()).DeviceType}&{DeviceManager.GetInstance().GetCurDeviceObj().Property.ProductVersion}&error{iBackupRet}");
+                    SendGAManager.GetInstance().SendGAReportAsyn(GACategory.RecoverFormDevice, GAction.ScanErrorCode, $"{((IDeviceContext)DeviceManager.GetInstance().GetCurDeviceObj()).DeviceType}&{DeviceManager.GetInstance().GetCurDeviceObj().Property.ProductVersion}&error{iBackupRet}");
                 }
                 else
                 {
@@ -390,7 +390,7 @@ namespace UltData.ViewModels.RecoverFromDevice
             }
 
             // For solution 0, or solution 2 in encrypt mode, a failed backup goes back to the data
-            // view at once and skips the success dialog.
+            // view at once and skips the decryption.
             if (BackupSolution == 0 || (EncryptMode && BackupSolution == 2))
             {
                 if (iBackupRet != 0)
@@ -403,11 +403,8 @@ namespace UltData.ViewModels.RecoverFromDevice
                 bfi.Size = (ulong)DiskHelper.GetFolderSize(FinalBackupPath);
                 bfi.IsEncrypted = true;
 
-                Execute.OnUIThread(() =>
-                {
-                    WindowBase window = new iTunesDecodingSuccessView();
-                    window.ShowDialog();
-                });
+                // The encrypted backup is decrypted with the user's password and then analysed.
+                Execute.OnUIThread(new jr { bfi = bfi, flt = new jq { flo = this, dbAnalysisRatio = dbAnalysisRatio } }.flu);
             }
             else if (BackupSolution == 3 || (EncryptMode && BackupSolution == 5))
             {

@@ -28,6 +28,7 @@ using UltData.Dialogs;
 using UltData.Enum;
 using UltData.Helper;
 using UltData.Manager;
+using UltData.Themes.Controls;
 using UltData.Model;
 using UltData.ViewModels.Manager;
 using UltData.ViewModels.Manager.IMBackRestore;

@@ -21,8 +21,17 @@ namespace UltData.ViewModels.RecoverFromDevice
                                     IHandle<iTunesBackupDecryptProgressMessage>,
                                     IHandle<iTunesBackupDecryptErrorMessage>
     {
+        private sealed class jq
+        {
+            internal DataSelectVM flo;
+            internal double dbAnalysisRatio;
+        }
+
         private sealed partial class jr
         {
+            internal BackupFileInfo bfi;
+            internal jq flt;
+
             internal void flu()
             {
                 SendGAManager.GetInstance().SendGAReportAsyn(GACategory.RecoverFormDevice, GAction.BackupEncrypt, "");

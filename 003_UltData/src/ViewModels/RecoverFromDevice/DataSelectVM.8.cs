@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using TS.Common.Helper;
 using TS.Foundation;
+using TS.Foundation.Data.Backup;
 using AppService.Core;
 using TS.Foundation.Message.iTunesDecrypt;
 using CYSAREX.Preview.Enums;
@@ -118,8 +119,8 @@ namespace UltData.ViewModels.RecoverFromDevice
 
 		private void DealWithPhotos(IEnumerable<StructPhotoData> photos)
 		{
-			var photosDataType = DataManageVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == DataType.Photo);
-			var phvosDataType = DataManageVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == DataType.PhotoVideo);
+			var photosDataType = DataManageVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == BackupOptionType.Photos);
+			var phvosDataType = DataManageVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == BackupOptionType.PhotoVideo);
 
 			// The Select is lazy, so each AddRange enumerates it again and builds new PhotoModel
 			// objects. Photos and ListPhotoFileter therefore hold separate instances for the same

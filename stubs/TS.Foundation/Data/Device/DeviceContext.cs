@@ -64,6 +64,13 @@ namespace TS.Foundation.Data.Device
         Dfu = DFU
     }
 
+    /// <summary>An app installed on a device, by the keys of its Info.plist.</summary>
+    public class AppInfo
+    {
+        public string CFBundleIdentifier { get; set; }
+        public string CFBundleVersion { get; set; }
+    }
+
     public enum BackupPasswordOperation
     {
         SetPassword,

@@ -3,6 +3,7 @@
 // no device is ever found, so none of the Action events is raised, every question about a device answers
 // "no" and every operation on one fails (-1).
 using System;
+using System.Collections.Generic;
 using TS.Foundation.Data.Device;
 using TS.Foundation.Data.iCloud;
 
@@ -34,6 +35,9 @@ namespace TS.Service.ManagerEncaps
         public DeviceProperty GetDeviceProperties(string deviceID) => null;
 
         public DeviceDiskInfo GetDiskInfo(string deviceID, bool bNeedDetail) => null;
+
+        /// <summary>The apps installed on the device.</summary>
+        public List<AppInfo> GetInstalledApps(string deviceID) => new List<AppInfo>();
 
         public bool IsDeviceActived(string deviceID) => false;
 
