@@ -20,16 +20,27 @@ namespace UltData.Themes.Controls
 
         public static MessageBoxResult ShowMessage(string message, string title, string okText, MessageBoxImage image, Window owner)
         {
-            var dialog = new OkMessageDialogCustom { Title = title };
-            dialog.tb_message.Text = message;
-            dialog.btn_ok.Content = okText;
-            dialog.img_icon.Source = MessageIcon.Get(image);
+            OkMessageDialogCustom dialog = null;
+            return ShowMessage(message, title, okText, image, ref dialog, owner);
+        }
+
+        /// <summary>
+        /// As above; <paramref name="dialog"/> holds the box while it is open, so that its holder
+        /// can close it.
+        /// </summary>
+        public static MessageBoxResult ShowMessage(string message, string title, string okText, MessageBoxImage image, ref OkMessageDialogCustom dialog, Window owner)
+        {
+            var box = new OkMessageDialogCustom { Title = title };
+            box.tb_message.Text = message;
+            box.btn_ok.Content = okText;
+            box.img_icon.Source = MessageIcon.Get(image);
             if (owner != null && owner.IsLoaded)
             {
-                dialog.Owner = owner;
+                box.Owner = owner;
             }
-            dialog.ShowDialog();
-            return dialog._result;
+            dialog = box;
+            box.ShowDialog();
+            return box._result;
         }
 
         private void Btn_OK_Click(object sender, RoutedEventArgs e)

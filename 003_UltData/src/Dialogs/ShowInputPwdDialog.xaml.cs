@@ -142,7 +142,7 @@ namespace UltData.Dialogs
         /// 实例化窗口
         /// </summary>
         /// <returns></returns>
-        public static ShowInputPwdDialog GetInstance(int operatetype, string password)
+        public static ShowInputPwdDialog GetInstance(int operatetype, string password = "")
         {
             if (dialogWin == null)
             {

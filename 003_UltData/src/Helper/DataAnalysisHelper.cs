@@ -57,7 +57,7 @@ namespace UltData.Helper
         /// <param name="setMode">Data analysis type.</param>
         /// <param name="caller">Callback class.</param>
         /// <param name="fRatio">Data analysis progress weights.</param>
-        public DataAnalysisHelper(AnalysisMode setMode, object caller, double fRatio, bool isScanSocialAppBackup = false)
+        public DataAnalysisHelper(AnalysisMode setMode, object caller, double fRatio = 1.0, bool isScanSocialAppBackup = false)
         {
             mode = setMode;
             vm = caller as DataSelectVM;

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace UltData.Helper
 {
-    public class FileSizeHelper
+    public static class FileSizeHelper
     {
         /// <summary>
         /// GB is 1073741824, which still fits in int; the divisions below are done in long because
@@ -52,7 +52,7 @@ namespace UltData.Helper
         /// <summary>
         /// Same thresholds as the path overload. Negative sizes fall through to the "B" branch.
         /// </summary>
-        public static string GetFileSize(long fileSize)
+        public static string GetFileSize(this long fileSize)
         {
             if (fileSize / GB >= 1)//如果当前Byte的值大于等于1GB  
             {
@@ -75,7 +75,7 @@ namespace UltData.Helper
         /// <summary>  
         /// 转换文件大小，用来排序  
         /// </summary>  
-        public static long GetSortSize(string filePath)
+        public static long GetSortSize(this string filePath)
         {
             // Returns raw bytes so lists sort numerically; a missing file sorts as 0.
             if (!(File.Exists(filePath)))
@@ -130,7 +130,7 @@ namespace UltData.Helper
         /// <summary>
         /// 对文件内容计算SHA1值
         /// </summary>
-        public static string GetSHA1File(string fileName)
+        public static string GetSHA1File(this string fileName)
         {
             return HashFile(fileName, "sha1");
         }

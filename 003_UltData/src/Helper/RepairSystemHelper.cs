@@ -103,7 +103,11 @@ namespace UltData.Helper
         private ILog logger = LogManager.GetLogger("RepairSystem");
 
         private RepairSystemHelper() { }
-		public void StartRepair(string source, RepairMode mode)
+		/// <summary>
+		/// Starts irestore on the firmware and returns 0 at once; how the repair goes is told by
+		/// the status and progress events.
+		/// </summary>
+		public int StartRepair(string source, RepairMode mode)
 		{
             OnRepairStatusChanged(RepairSystemStatus.Preparing);
             string ecidLow = "0";
@@ -115,6 +119,7 @@ namespace UltData.Helper
             firmwareSource += "-i " + ecidLow + " -p \\\\.\\pipe\\restorepipe -f \"" + source + "\"";
             logger.Error($"Brush command:{firmwareSource}");
             Repair(firmwareSource);
+            return 0;
         }
 
         private Process _firmwareProcess = null;

@@ -631,6 +631,39 @@ namespace UltData.Helper
         }
 
         /// <summary>
+        /// 获取消息内容包含关键字的会话ID
+        /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
+        public List<string> GetChatIdsBySearchKey(string searchKey, Type t)
+        {
+            // The table name is the CLR type name, as in GetMessageCountByChatId; a failed query
+            // gives an empty list.
+            var chatIds = new List<string>();
+            try
+            {
+                var cmd = _conn.CreateCommand();
+                cmd.CommandText = string.Format("Select distinct MsgKey from {0} where Content like @Key", t.Name);
+                var para = cmd.CreateParameter();
+                para.DbType = DbType.String;
+                para.ParameterName = "@Key";
+                para.Value = "%" + searchKey + "%";
+                cmd.Parameters.Add(para);
+                using (var reader = cmd.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        chatIds.Add(reader.GetString(0));
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.WriteLog("GetChatIdsBySearchKey ex：" + ex.ToString());
+            }
+            return chatIds;
+        }
+
+        /// <summary>
         /// 批量插入
         /// </summary>
         [MethodImpl(MethodImplOptions.Synchronized)]

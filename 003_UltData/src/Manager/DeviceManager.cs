@@ -207,7 +207,7 @@ namespace UltData.Manager
         /// bNeedDetail is passed straight to GetDiskInfo. It is false when called for the backup
         /// space check.
         /// </summary>
-        public DeviceDiskInfo GetCurDeviceDiskInfo(bool bNeedDetail)
+        public DeviceDiskInfo GetCurDeviceDiskInfo(bool bNeedDetail = false)
         {
             if (deviceMgr != default)
             {
@@ -421,7 +421,7 @@ namespace UltData.Manager
             return -1;
         }
 
-        public String GetCurDeviceModel(int iKind)
+        public String GetCurDeviceModel(int iKind = 1)
         {
             var curDevice = GetCurDeviceObj();
             if (curDevice != default && curDevice.Property != default)
@@ -540,7 +540,7 @@ namespace UltData.Manager
             return -1;
         }
 
-        public Int32 DeviceBackup(string backPath, Int32 filterFlag, Int32 increment)
+        public Int32 DeviceBackup(string backPath, Int32 filterFlag, Int32 increment = 0)
         {
             if (deviceMgr != default)
             {
@@ -998,7 +998,7 @@ namespace UltData.Manager
         /// <summary>
         /// KakaoTalk消息解密
         /// </summary>
-        public Int32 KakaotalkDBMessageDectypt(string backupPath, Int32 iDectyptType)
+        public Int32 KakaotalkDBMessageDectypt(string backupPath, Int32 iDectyptType = 1)
         {
             // -1 is returned when deviceMgr is missing or the call throws, because exceptions are
             // swallowed here.

@@ -271,7 +271,7 @@ namespace UltData.Manager
         /// <param name="action"></param>
         [HandleProcessCorruptedStateExceptions]
         [System.Security.SecurityCritical]
-        public void SendMultiCoreFuncLabelGAReportAsyn(CoreFunc coreFunc, string eventType, int stepNum, GACategory category, GAction action, Dictionary<string, string> labels, string result_lable = null)
+        public void SendMultiCoreFuncLabelGAReportAsyn(CoreFunc coreFunc, string eventType, int stepNum, GACategory category, GAction action, Dictionary<string, string> labels = null, string result_lable = null)
         {
             _logger.Info($"coreFunc:{coreFunc},GACategory:{category},action:{action},labels:{JsonConvert.SerializeObject(labels)}");
             try

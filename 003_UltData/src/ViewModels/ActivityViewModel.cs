@@ -78,7 +78,7 @@ namespace UltData.ViewModels
                 return;
             }
             var culture = e.NewValue.Culture;
-            ProductManager.Instance().ChangedLanguage(culture);
+            AgentSupportImpl.Instance().ChangedLanguage(culture);
             ActionGettedInfo?.Invoke();
 
             // Fetches the offer again for the new language off the calling thread, because Get
@@ -229,7 +229,7 @@ namespace UltData.ViewModels
                         Stopwatch sw = new Stopwatch();
                         sw.Start();
                         swall.Start();
-                        int pid = ProductManager.Instance().GetPID();
+                        int pid = AgentSupportImpl.Instance().GetPID();
                         string url = string.Format(@"https://activity.service.example/api/v1/mapbox/activityInfo?productCode={0}&pid={1}", productCode, pid);
                         string content = Get(url);
                         sw.Stop();
@@ -247,7 +247,7 @@ namespace UltData.ViewModels
                         if (!string.IsNullOrWhiteSpace(content) && !cstr.Equals("null"))
                         {
                             SendGAManager.GetInstance().SendGAReportAsyn(GACategory.Popup, GAction.GetCloudResult, "Successful");
-                            _activityInfo = content.JsonStrToObject<ActivityInfo>();
+                            _activityInfo = content.JsonDerialize<ActivityInfo>();
                             if (_activityInfo != null)
                             {
                                 // The deadline is Unix seconds, counted from the epoch shifted
@@ -340,7 +340,7 @@ namespace UltData.ViewModels
                 }
 
 
-                int pid = ProductManager.Instance().GetPID();
+                int pid = AgentSupportImpl.Instance().GetPID();
                 string url = string.Format(@"https://activity.service.example/api/v1/mapbox/activityInfo?productCode={0}&pid={1}", productCode, pid);
                 string content = Get(url);
 
@@ -367,7 +367,7 @@ namespace UltData.ViewModels
 
                 var sw = new Stopwatch();
                 sw.Start();
-                ActivityInfo act = content.JsonStrToObject<ActivityInfo>();
+                ActivityInfo act = content.JsonDerialize<ActivityInfo>();
                 _activityInfo = act;
 
                 DateTime timeStampStartDate = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));

@@ -341,8 +341,8 @@ namespace UltData.ViewModels
                             LogFileHelper.Compress(flieName, copyLogDir);//压缩为电脑上的一个zip属性文件 
                             Directory.Delete(copyLogDir, true);
                         }
-                        // The process id from the trace service is sent along with the mail.
-                        int pid = TSTrace.Instance().GetPID();
+                        // The process id from the support agent is sent along with the mail.
+                        int pid = AgentSupportImpl.Instance().GetPID();
                         isSuccess = DllWrapper.FeedBack.FeedBack.SendMail(pid, FeedbackEmail, FeedbackContent, filePath);
 
                         Execute.OnUIThread(() =>

@@ -26,5 +26,10 @@ namespace CYSAREX.Preview.Interfaces
         ///   文件大小(字节)
         /// </summary>
         long FileSize { get; set; }
+
+        /// <summary>
+        ///   是否勾选
+        /// </summary>
+        bool IsSelected { get; set; }
     }
 }

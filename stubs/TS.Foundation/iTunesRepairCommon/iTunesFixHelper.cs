@@ -1,7 +1,8 @@
-// Stand-in for the maker's iTunesRepairCommon library (outside code): reinstalling Apple's device drivers
-// and its iTunes repair window. Neither the driver installer nor the window is here: a reinstall fails
-// (-1) and nothing is shown.
+// Stand-in for the maker's iTunesRepairCommon library (outside code): reinstalling Apple's device drivers,
+// its iTunes repair window and its check of the drivers that work without iTunes. Neither the driver
+// installer nor the window is here: a reinstall fails (-1), nothing is shown and nothing is checked.
 using System;
+using System.Globalization;
 using System.Windows;
 
 namespace iTunesRepairCommon.Helpers
@@ -17,7 +18,15 @@ namespace iTunesRepairCommon.Helpers
         /// <summary>0 when the drivers were reinstalled.</summary>
         public static int ReInstallDriver(bool silent) => -1;
 
-        public static void ShowiTunesFixWindow(Window owner, string culture, string productName, bool autoFix)
+        public static void ShowiTunesFixWindow(Window owner, CultureInfo culture, string productName, bool autoFix)
+        {
+        }
+    }
+
+    public static class iTunesNoDependHelper
+    {
+        /// <summary>Checks that the device drivers that work without iTunes are in place.</summary>
+        public static void CheckiTunesNoDepend()
         {
         }
     }

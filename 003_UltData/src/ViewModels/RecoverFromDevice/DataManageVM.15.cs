@@ -154,12 +154,12 @@ namespace UltData.ViewModels.RecoverFromDevice
         }
 
         /// <summary>
-        /// Adds dbOneTime every iInterval ms until dbMax has been added in total. This is relative
+        /// Adds dbOneTime every scanInterval ms until dbMax has been added in total. This is relative
         /// to the current progress, not an absolute target.
         /// </summary>
-        public void IncreaseTimer(int iInterval, double dbMax, double dbOneTime)
+        public void IncreaseTimer(int scanInterval, double dbMax = 5.0, double dbOneTime = 0.1)
         {
-            InitTimerEx(iInterval, dbMax, dbOneTime);
+            InitTimerEx(scanInterval, dbMax, dbOneTime);
         }
 
         public event EventHandler DataTypeItemsInitFinishEvent;

@@ -302,7 +302,7 @@ namespace UltData.ViewModels.RecoverFromiCloud
                             {
                                 var views = new BackupTip(Components.LanSer.GetString("btn_ok"), "dt_ForgetApplePassword_Template");
                                 views.DataContext = MainViewModel.Instance;
-                                ShowWindowHelper.ShowDialogWin(views, string.Empty, okOnly: true, title: new Tuple<string, bool>(Components.LanSer.GetString("btn_ok"), true),
+                                ShowWindowHelper.ShowDialogWin(views, string.Empty, true, null, new Tuple<string, bool>(Components.LanSer.GetString("btn_ok"), true),
                                 owner: Application.Current.MainWindow);
                             });
                             SendGAManager.GetInstance().SendMultiCoreFuncLabelGAReportAsyn(CoreFunc.Device_iCloud, null, 0, GACategory.iCloud, GAction.ResultLogin, new Dictionary<string, string>() { { "Label1", "Fail" }, { "Label2", "account or password error" } });
@@ -313,7 +313,7 @@ namespace UltData.ViewModels.RecoverFromiCloud
                             {
                                 var views = new BackupTip(Components.LanSer.GetString("btn_ok"), "dt_UnlockAppleID_Template");
                                 views.DataContext = MainViewModel.Instance;
-                                ShowWindowHelper.ShowDialogWin(views, string.Empty, okOnly: true, title: new Tuple<string, bool>(Components.LanSer.GetString("btn_ok"), true),
+                                ShowWindowHelper.ShowDialogWin(views, string.Empty, true, null, new Tuple<string, bool>(Components.LanSer.GetString("btn_ok"), true),
                                 owner: Application.Current.MainWindow);
                             });
                             SendGAManager.GetInstance().SendMultiCoreFuncLabelGAReportAsyn(CoreFunc.Device_iCloud, null, 0, GACategory.iCloud, GAction.ResultLogin, new Dictionary<string, string>() { { "Label1", "Fail" }, { "Label2", "account lock" } });
@@ -322,7 +322,7 @@ namespace UltData.ViewModels.RecoverFromiCloud
                             SendGAManager.GetInstance().SendGAReportAsyn(GACategory.RecoverFromiCloud, GAction.ClickLogin, "LoginFailed");
                             Application.Current.Dispatcher.Invoke(() =>
                             {
-                                ShowWindowHelper.ShowDialogWin(new OtherLogExcept(), string.Empty, okOnly: true, title: new Tuple<string, bool>(Components.LanSer.GetString("btn_ok"), true),
+                                ShowWindowHelper.ShowDialogWin(new OtherLogExcept(), string.Empty, true, null, new Tuple<string, bool>(Components.LanSer.GetString("btn_ok"), true),
                                 owner: Application.Current.MainWindow);
                             });
                             SendGAManager.GetInstance().SendMultiCoreFuncLabelGAReportAsyn(CoreFunc.Device_iCloud, null, 0, GACategory.iCloud, GAction.ResultLogin, new Dictionary<string, string>() { { "Label1", "Fail" }, { "Label2", "other error" } });

@@ -604,7 +604,7 @@ namespace UltData.ViewModels.RecoverFromiCloud
                GAction.Two_FactorAuthentication,
                "HelpFromApple");
             var agent = new TSCommon.AgentSupportImpl();
-            agent.JumpLink(QuaraToManager.JumpConfig.UltDataRecoverFromiCloud_HelpFromApple);
+            agent.JumpLink(TSCommon.ProductLinkType.FAQ, "HelpFromApple");
         }
     }
 }

@@ -19,6 +19,7 @@ using UltData.ViewModels.Activity;
 using UltDataLibs.DataAnalysis;
 using UltData.Enum;
 using UltData.Helper;
+using UltData.Model;
 using UltData.ViewModels.Manager.Calendar;
 using UltData.ViewModels.Manager.Contacts;
 using UltData.ViewModels.Manager.Note;

@@ -229,7 +229,7 @@ namespace UltData.ViewModels.RecoverFromiCloud
                 // soon as IsStopped is true.
                 DataSelectVM.Instance.m_bStopped = false;
                 iCloudDataSelectVM.Instance.IsDownloadOrScanComplete = false;
-                iCloudDataSelectVM.Instance.ResetDataCompleteState(IsFromDevice: false);
+                iCloudDataSelectVM.Instance.ResetDataCompleteState(false);
                 IsScanLocalFile = true;
                 DataRecoverVM.Instance.strDeviceName = iCloudDataSelectVM.Instance.UserName;
 
@@ -247,7 +247,7 @@ namespace UltData.ViewModels.RecoverFromiCloud
                 DataManageVM.Instance.ShowRecoverToDeviceBtn = Visibility.Hidden;
                 // Timer settings for the loading progress display, with a 500 ms tick and bounds
                 // between 0.01 and 99.98.
-                DataManageVM.Instance.InitTimer(Progress_Time: 500, MaxFileCount: 99.98, MinFileCount: 0.01, CurrentSacnType: 3);
+                DataManageVM.Instance.InitTimer(500, 99.98, 0.01, 3);
                 var backModel = para as iCloudBackModel;
                 // Rebuilds the type list before the background load starts, because
                 // ScaniCloudLocalData looks up the iCloud entry in it.

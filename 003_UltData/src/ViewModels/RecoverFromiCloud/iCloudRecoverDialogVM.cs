@@ -221,7 +221,7 @@ namespace UltData.ViewModels.RecoverFromiCloud
                         // Every selected file goes to the device in one call. ConvertContactStruct
                         // returns null for an entry whose Key is null or doesn't deserialize, so
                         // such entries reach the list as null.
-                        var importResult = contactMgr.ImportContacts(Singleton<DeviceManager>.GetInstance().GetCurDeviceId(), Files.Select(p => ConvertContactStruct(p)).ToList());
+                        var importResult = contactMgr.ImportContacts(Singleton<UltData.Manager.DeviceManager>.GetInstance().GetCurDeviceId(), Files.Select(p => ConvertContactStruct(p)).ToList());
                         LogHelper.WriteLog("Recover contact to device: " + importResult.ToString());
                         // Only an import result of 0 counts, and then it counts every file at
                         // once. Any other result leaves recoveredCount at 0.
@@ -408,7 +408,7 @@ namespace UltData.ViewModels.RecoverFromiCloud
                     {
                         CopyFile(info.SourcePath, destFile, Path.GetFileNameWithoutExtension(info.FileName));
                         recoveredCount++;
-                        var fileSize = (ulong)(info.Size ?? 0);
+                        var fileSize = info.Size;
                         recoveredTotolSize += fileSize;
                     }
                     else
@@ -434,7 +434,7 @@ namespace UltData.ViewModels.RecoverFromiCloud
                         {
                             recoveredCount++;
 
-                            var fileSize = (ulong)(info.Size ?? 0);
+                            var fileSize = info.Size;
                             recoveredTotolSize += fileSize;
                         }
                     }
@@ -502,7 +502,7 @@ namespace UltData.ViewModels.RecoverFromiCloud
                     CopyFile(info.SourcePath, destFile, Path.GetFileNameWithoutExtension(info.FileName));
 
                     recoveredCount++;
-                    var fileSize = (ulong)(info.Size ?? 0);
+                    var fileSize = info.Size;
                     recoveredTotolSize += fileSize;
                 }
                 catch (Exception)

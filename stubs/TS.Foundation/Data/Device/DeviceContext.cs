@@ -42,6 +42,12 @@ namespace TS.Foundation.Data.Device
         public long TotalDataAvailable { get; set; }
     }
 
+    /// <summary>An app installed on a device, by the keys of its Info.plist.</summary>
+    public class DeviceAppInfo
+    {
+        public string CFBundleVersion { get; set; }
+    }
+
     /// <summary>
     /// How a device is connected. The program was written against several versions of the library, so
     /// some states carry more than one name.

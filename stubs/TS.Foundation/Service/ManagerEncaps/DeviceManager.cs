@@ -45,6 +45,9 @@ namespace TS.Service.ManagerEncaps
 
         public bool IsDeviceOpeniCloud(string deviceID, iCloudType type) => false;
 
+        /// <summary>The app <paramref name="bundleId"/> as installed on the device; null when it is not.</summary>
+        public DeviceAppInfo GetAppInfo(string deviceID, string bundleId) => null;
+
         public int DevicePasswordOperation(string deviceID, string oriPassword, string newPassword, BackupPasswordOperation operation) => -1;
 
         public int DeviceResetTime(string deviceID) => -1;

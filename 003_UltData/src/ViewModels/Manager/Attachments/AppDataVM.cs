@@ -335,7 +335,7 @@ namespace UltData.ViewModels.Manager.Attachments
                 {
                     // The browser gets the items currently displayed (after the search filter), so
                     // paging follows what the user sees.
-                    ImageScanWindow.ShowScan(currentATT.Items.Cast<object>().ToList(), currentImage);
+                    UltData.Views.Manager.Photo.PreviewWindow.Show(currentATT.Items.OfType<IPreview>().ToList(), currentImage);
                 }
             }
             else if (dic["context2"] is AttachVideoModel && dic["context1"] is AppDataVM)

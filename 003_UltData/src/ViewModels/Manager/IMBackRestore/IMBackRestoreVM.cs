@@ -279,7 +279,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                         }
                         catch (Exception e)
                         {
-                            TS.Common.Helper.Logger.Error("BackupListViewModel : Failed to Calculate Backup File Size. {0}", e);
+                            Logger.Error("BackupListViewModel : Failed to Calculate Backup File Size. {0}", e);
                         }
 
                         backupModel.HasCaculatedSize = true;
@@ -378,7 +378,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
             }
             catch (Exception e)
             {
-                TS.Common.Helper.Logger.Error("IMBackRestoreVM : Failed to Load iTunes Backup File Info. {0}", e);
+                Logger.Error("IMBackRestoreVM : Failed to Load iTunes Backup File Info. {0}", e);
             }
         }
         #endregion
