@@ -553,7 +553,7 @@ namespace UltData.Manager
             return -1;
         }
 
-        public Int32 DeviceBackup(string backPath, Int32 filterFlag, Int32 increment)
+        public Int32 DeviceBackup(string backPath, Int32 filterFlag, Int32 increment = 0)
         {
             if (deviceMgr != default)
             {
