@@ -599,7 +599,7 @@ namespace UltData.ViewModels
 
             // Messages come back in SendTime order, so an export reads oldest to newest. The
             // filter below walks them in that order, so the checked result keeps the same order.
-            var list = Helper.SqliteDBHelper.Instance.GetList(cvm.ChatId, tableType).OrderBy(x => x.SendTime).ToList();
+            var list = Helper.SqliteDBHelper.Instance.GetMessageListByChatId(cvm.ChatId, tableType).OrderBy(x => x.SendTime).ToList();
             // This path reads IMMessageCheckedStateDic, so InitMessageChecked must have run first.
             // After ClearMessageChecked sets the dictionary to null, a partly selected chat cannot
             // be read here.
