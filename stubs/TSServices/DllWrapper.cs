@@ -65,6 +65,21 @@ namespace DllWrapper.Weblog
             return false;
         }
     }
+
+    /// <summary>The background licence check; with no licence to check it reports no result.</summary>
+    public class DllWeblog
+    {
+        private static readonly DllWeblog _instance = new DllWeblog();
+
+        public static DllWeblog Instance() => _instance;
+
+        public event System.Action<object, DllWrapper.Register.RegisterResult> CheckRegisterValidEvent;
+
+        /// <summary>Removes the stored licence; none is stored.</summary>
+        public void RemoveRegisterInfo()
+        {
+        }
+    }
 }
 
 namespace DllWrapper.FeedBack

@@ -18,8 +18,11 @@ namespace TS.Common.Helper
         public int Act_id { get; set; }
     }
 
+    /// <summary>A goods item: its id and whether it is sold (TSConfig.json), its authorisation and price (shop).</summary>
     public class GoodsInfo
     {
+        public int GoodsId { get; set; }
+        public bool IsUsed { get; set; }
         public GoodsAuth AuthField { get; set; }
         public string Currency { get; set; }
         public string CurrencySymbol { get; set; }

@@ -75,7 +75,7 @@ namespace TSCommon
 
         public List<int> GetAllPIDs() => new List<int>();
 
-        public void ChangedLanguage(string culture)
+        public void ChangedLanguage(System.Globalization.CultureInfo culture)
         {
         }
 

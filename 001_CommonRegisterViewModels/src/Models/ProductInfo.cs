@@ -6,5 +6,6 @@ namespace CommonRegister.Models
     {
         public string ProductName { get; set; }
         public string Brand { get; set; }
+        public string Product { get; set; }
     }
 }

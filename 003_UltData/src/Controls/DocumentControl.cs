@@ -13,7 +13,6 @@ using System.Collections.Concurrent;
 using DeviceProcessor.Utils;
 using TS.Document;
 using System.Diagnostics;
-using TS.ControlLibV2.Utils;
 using UtfUnknown;
 using UltData.Helper;
 using CYSAREX.Preview.Controls;

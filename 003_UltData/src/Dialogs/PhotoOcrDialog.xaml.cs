@@ -9,6 +9,7 @@ using System.Net.NetworkInformation;
 using UltData.Helper;
 using log4net;
 using AppService;
+using Core = AppService.Core;
 using AppService.Component;
 using UltData.Manager;
 

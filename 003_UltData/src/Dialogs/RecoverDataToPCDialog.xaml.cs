@@ -226,7 +226,7 @@ namespace UltData.Dialogs
                         Succ_Num.Visibility = Visibility.Hidden;
                     }
                 }
-                else if (result == DataRecoverVM.RecoverResult.Failed)
+                else if (result == DataRecoverVM.RecoverResult.Fail)
                 {
                     gaLabel = "failed";
 

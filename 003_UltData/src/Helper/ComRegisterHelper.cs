@@ -23,6 +23,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using TS.Common.Helper;
+using TS.Common.Helper.TSConfig;
 using TS.UI;
 using TSCommon;
 using UltData.Manager;

@@ -3,12 +3,13 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
-using TS;
+using ServiceStack;
+using ServiceStack.Text;
 
 namespace UltData.Helper
 {
     /// <summary>
-    /// Extension helpers for JSON (TS.Json) and protobuf-net; the JSON file helpers swallow every
+    /// Extension helpers for JSON (ServiceStack.Text) and protobuf-net; the JSON file helpers swallow every
     /// exception and report failure as false or null.
     /// </summary>
     public static class SerializableHelper

@@ -575,6 +575,18 @@ namespace UltData.Helper
         }
 
         /// <summary>
+        /// One page of 20 messages of a chat, counted back from the newest: offset 0 gives the
+        /// newest 20, offset 20 the 20 before them; each page in stored (time) order. Null for an
+        /// unknown type, like GeExatList.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
+        public List<MsgModel> GetListByCommandTextByPage(string chatId, Type t, int offset)
+        {
+            int end = GetChatMessageCountByChatId(chatId, t) - offset;
+            return GeExatList(chatId, Math.Max(0, end - 20), Math.Max(0, Math.Min(20, end)), t);
+        }
+
+        /// <summary>
         /// 获取聊天会话的消息数量
         /// </summary>
         [MethodImpl(MethodImplOptions.Synchronized)]

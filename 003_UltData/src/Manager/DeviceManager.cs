@@ -745,6 +745,15 @@ namespace UltData.Manager
             }
         }
 
+        /// <summary>
+        /// The native layer has seen an Apple device through its driver, before the device
+        /// connects; the connect messages follow, so it is only logged.
+        /// </summary>
+        private void DetectAppleDeviceDriveSuccess(Object obj)
+        {
+            _logger.Info("DetectAppleDeviceDriveSuccess");
+        }
+
         //设备连接
         private void OnConnected(IDeviceContext objContext)
         {

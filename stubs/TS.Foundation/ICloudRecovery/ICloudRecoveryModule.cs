@@ -113,7 +113,7 @@ namespace ICloudRecovery.Module.Helper
         {
         }
 
-        public static void InitLanguageResource(string culture)
+        public static void InitLanguageResource(System.Globalization.CultureInfo culture)
         {
         }
     }

@@ -19,8 +19,8 @@ namespace TS.MvvmLight.Command
 
     public class RelayCommand<T> : GalaSoft.MvvmLight.CommandWpf.RelayCommand<T>
     {
-        public RelayCommand(Action<T> execute, Func<T, bool> canExecute = null)
-            : base(execute, canExecute, true)
+        public RelayCommand(Action<T> execute, Func<T, bool> canExecute = null, bool keepTargetAlive = true)
+            : base(execute, canExecute, keepTargetAlive)
         {
         }
     }

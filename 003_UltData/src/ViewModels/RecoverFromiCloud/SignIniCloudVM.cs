@@ -339,7 +339,7 @@ namespace UltData.ViewModels.RecoverFromiCloud
                 if (Instance.IsRememberPassword == true)
                 {
                     SqliteHelperBase<ConfigSqliteHelper>.Instance.UpdateConfig(ConfigKey.iCloudRememberPassword, "True");
-                    SqliteHelperBase<ConfigSqliteHelper>.Instance.UpdateConfig(ConfigKey.iCloudPassword, this.tempPassword);
+                    SqliteHelperBase<ConfigSqliteHelper>.Instance.UpdateConfig(ConfigKey.iCloudPassword, SignIniCloudView.ProtectPassword(this.tempPassword));
                 }
                 else
                 {

@@ -81,79 +81,14 @@ namespace UltData.Views.RecoverFromiCloud
                     return;
                 }
                 SignIniCloudVM.Instance.IsLoginVisible = true;
-                // The login check blocks, so it runs off the UI thread and every control and
-                // dialog update is marshalled back with Execute.OnUIThread.
-                Task.Factory.StartNew(() =>
-                {
-                    int status = SignIniCloudVM.Instance.ICloudLoginCheck(account, password);
-                    Execute.OnUIThread(() =>
-                    {
-                        switch (status)
-                        {
-                            case (int)LoginStatus.Complete:
-                                SendGAManager.GetInstance().SendGAReportAsyn(GACategory.RecoverFromiCloud, GAction.ClickLogin, "LoginSuccessfully");
-                                SendGAManager.GetInstance().SendGAReportAsyn(GACategory.RecoverFromiCloud, GAction.LoginSuccess, "General");
-                                iCloudDataSelectVM.Instance.UserName = account;
-                                iCloudListVM.Instance.UserName = account;
-                                // JumpWindow runs before HasLogin is set to true.
-                                SignIniCloudVM.Instance.JumpWindow();
-                                //执行登录
-                                SignIniCloudVM.Instance.HasLogin = true;
-                                SendGAManager.GetInstance().SendMultiCoreFuncLabelGAReportAsyn(CoreFunc.iCloud, null, 0, GACategory.iCloud, GAction.ResultLogin, new System.Collections.Generic.Dictionary<string, string>() { { "Label1", "Success" }, { "Label2", "" } });
-                                break;
-                            // Two-step verification does not set HasLogin, so the password is not
-                            // saved and no refresh runs until that flow finishes elsewhere.
-                            case (int)LoginStatus.AuthUnexpection://双重
-                                SendGAManager.GetInstance().SendGAReportAsyn(GACategory.RecoverFromiCloud, GAction.InputCaptcha, "Null");
-                                SendGAManager.GetInstance().SendGAReportAsyn(GACategory.RecoverFromiCloud, GAction.ClickLogin, "Two-Factor");
-                                iCloudDataSelectVM.Instance.UserName = account;
-                                iCloudListVM.Instance.UserName = account;
-                                SignIniCloudVM.Instance.Wrapper.QueryPhoneNumbers();
-                                break;
-                            case (int)LoginStatus.AuthWrongCredentials://账号密码输入错误；账号不存在，密码错误（where timeout覆盖）
-                                SendGAManager.GetInstance().SendGAReportAsyn(GACategory.RecoverFromiCloud, GAction.ClickLogin, "Incorrect");
-                                ShowWindowHelper.ShowDialogWin(new BackupTip(Components.LanSer.GetString("btn_ok"), "dt_ForgetApplePassword_Template") { DataContext = MainViewModel.Instance }, "", true, null, new System.Tuple<string, bool>(Components.LanSer.GetString("btn_ok"), true), Application.Current.MainWindow);
-                                SendGAManager.GetInstance().SendMultiCoreFuncLabelGAReportAsyn(CoreFunc.iCloud, null, 0, GACategory.iCloud, GAction.ResultLogin, new System.Collections.Generic.Dictionary<string, string>() { { "Label1", "Fail" }, { "Label2", "account or password error" } });
-                                break;
-                            case (int)LoginStatus.AccountLocked://账号锁定
-                                SendGAManager.GetInstance().SendGAReportAsyn(GACategory.RecoverFromiCloud, GAction.ClickLogin, "Locked");
-                                ShowWindowHelper.ShowDialogWin(new BackupTip(Components.LanSer.GetString("btn_ok"), "dt_UnlockAppleID_Template") { DataContext = MainViewModel.Instance }, "", true, null, new System.Tuple<string, bool>(Components.LanSer.GetString("btn_ok"), true), Application.Current.MainWindow);
-                                SendGAManager.GetInstance().SendMultiCoreFuncLabelGAReportAsyn(CoreFunc.iCloud, null, 0, GACategory.iCloud, GAction.ResultLogin, new System.Collections.Generic.Dictionary<string, string>() { { "Label1", "Fail" }, { "Label2", "account lock" } });
-                                break;
-                            default://其它未见异常
-                                SendGAManager.GetInstance().SendGAReportAsyn(GACategory.RecoverFromiCloud, GAction.ClickLogin, "LoginFailed");
-                                ShowWindowHelper.ShowDialogWin(new OtherLogExcept(), "", true, null, new System.Tuple<string, bool>(Components.LanSer.GetString("btn_ok"), true), Application.Current.MainWindow);
-                                SendGAManager.GetInstance().SendMultiCoreFuncLabelGAReportAsyn(CoreFunc.iCloud, null, 0, GACategory.iCloud, GAction.ResultLogin, new System.Collections.Generic.Dictionary<string, string>() { { "Label1", "Fail" }, { "Label2", "other error" } });
-                                break;
-                        }
-
-                        // The spinner is cleared for every status, including failures.
-                        SignIniCloudVM.Instance.IsLoginVisible = false;
-                        // Credentials are only written after a successful login, so a failed
-                        // attempt never overwrites a saved password.
-                        if (SignIniCloudVM.Instance.HasLogin == true)
-                        {
-                            if (SignIniCloudVM.Instance.IsRememberPassword == true)
-                            {
-                                SqliteHelperBase<ConfigSqliteHelper>.Instance.UpdateConfig(ConfigKey.iCloudRememberPassword, "True");
-                                SqliteHelperBase<ConfigSqliteHelper>.Instance.UpdateConfig(ConfigKey.iCloudPassword, ProtectPassword(password));
-                            }
-                            else
-                            {
-                                SqliteHelperBase<ConfigSqliteHelper>.Instance.UpdateConfig(ConfigKey.iCloudRememberPassword, "False");
-                                // Turning remember off clears the saved password as well as the
-                                // flag.
-                                SqliteHelperBase<ConfigSqliteHelper>.Instance.UpdateConfig(ConfigKey.iCloudPassword, "");
-                            }
-                            //登录成功后刷新icloud下次登录自动
-                            iCloudDataSelectVM.Instance.RefreshCmd.Execute("Auto");
-                        }
-                    });
-                });
+                // The sign-in blocks, so it runs off the UI thread; SignIniCloudVM handles each
+                // result (dialogs, two-factor code, saving the password) in its LoginStepChanged
+                // handler.
+                Task.Factory.StartNew(() => SignIniCloudVM.Instance.ICloudLoginCheck(account, password));
             }
         }
          
-        private static string ProtectPassword(string password)
+        internal static string ProtectPassword(string password)
         {
             if (string.IsNullOrEmpty(password))
                 return password;

@@ -44,12 +44,12 @@ namespace UltData.Views.SystemRepair {
         /// page keeps the result already fetched.
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e) {
-            if (!ViewModelLocator.GetInstance().RepairSystem.UpdateFirmwareSucceed) {
-                (ViewModelLocator.GetInstance().RepairSystem.RefreshFirmwareInfo as CommandBase).Execute(null);
+            if (!SystemRepairVM.Instance.UpdateFirmwareSucceed) {
+                SystemRepairVM.Instance.RefreshFirmwareInfo.Execute(null);
             }
 
             // This marks that the download page is not the current one.
-            ViewModelLocator.GetInstance().RepairSystem.IsDownLoadPage = false;
+            SystemRepairVM.Instance.IsDownLoadPage = false;
         }
     }
 }

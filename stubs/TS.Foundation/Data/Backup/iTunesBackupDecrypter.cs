@@ -5,5 +5,7 @@ namespace TS.Foundation.Data.Backup
 {
     public class iTunesBackupDecrypter
     {
+        /// <summary>Decrypts the backup into the folder; without the engine none is decrypted.</summary>
+        public bool Decrypt(string backupPath, string password, string folder) => false;
     }
 }

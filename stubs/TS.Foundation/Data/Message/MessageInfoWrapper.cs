@@ -24,11 +24,17 @@ namespace TS.Foundation.Data.Message
         public DateTime Date { get; set; }
     }
 
+    /// <summary>A message's direction and state, and its kind.</summary>
     public enum MessageType
     {
         In,
         Out,
-        Failed
+        Failed,
+        Text,
+        Picture,
+        Video,
+        SystemMsg,
+        ServiceMeesage
     }
 
     public enum MessageContentType

@@ -26,6 +26,7 @@ namespace TS.Service.ManagerEncaps
         public event Action<object> ActionBackupMoveFilesProgress;
         public event Action<object> ActionBackupRemoveFilesProgress;
         public event Action<object> ActionRestoreProgressChanged;
+        public event Action<object> ActionBackupPasscodeShowed;
 
         public void SetActiveDevice(string deviceID)
         {
