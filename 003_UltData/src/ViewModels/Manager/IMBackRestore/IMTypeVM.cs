@@ -466,7 +466,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                 SendGAManager.GetInstance().SendGAReportAsyn(GACategory.AppSituation, GAction.AppFunctionSelect, GALabel.GetInstance().AppFunctionSelect + "_Backup");
             }
 
-            // Device states other than DFU, Recovery and Normal fall to default, which is the
+            // Device states other than DFU, Recovery and Unknown (no device) fall to default, which is the
             // connected state that can back up.
             var mode = AppService.Core.Singleton<DeviceManager>.GetInstance().GetCurDeviceMode();
             switch (mode)
@@ -491,7 +491,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                     }
                     MainViewModel.Instance.MainView = new SpecialDeviceStateView() { DataContext = RecoveryModeVM.Instance };
                     break;
-                case TS.Foundation.Data.Device.DeviceMode.Normal:
+                case TS.Foundation.Data.Device.DeviceMode.Unknown:
                     GALabel.GetInstance().UserClickPage = "BackupNoConnect";
                     RecoveryModeVM.Instance.IsShowBackBtn = true;
                     DisConnectState = 1;
@@ -761,7 +761,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                     }
                     MainViewModel.Instance.MainView = new SpecialDeviceStateView() { DataContext = RecoveryModeVM.Instance };
                     break;
-                case TS.Foundation.Data.Device.DeviceMode.Normal:
+                case TS.Foundation.Data.Device.DeviceMode.Unknown:
                     RecoveryModeVM.Instance.IsShowBackBtn = true;
                     DisConnectState = 2;
                     MainViewModel.Instance.MainView = new DisConnectView() { DataContext = RecoveryModeVM.Instance };
@@ -769,7 +769,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                 // Normal2 does nothing and leaves the page unchanged.
                 case TS.Foundation.Data.Device.DeviceMode.Normal2:
                     break;
-                case TS.Foundation.Data.Device.DeviceMode.Normal3:
+                case TS.Foundation.Data.Device.DeviceMode.Normal:
                     var deviceObj = DeviceManager.GetInstance().GetCurDeviceObj();
                     var isDeviceUnlock = DeviceManager.GetInstance().IsDeviceRestartUnlock();
                     SendGAManager.GetInstance().SendGAReportAsyn(GACategory.AppSituation, GAction.RestoreConnectSuccess, GALabel.GetInstance().AppFunctionSelect);
@@ -979,12 +979,12 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                     }
                     MainViewModel.Instance.MainView = new SpecialDeviceStateView() { DataContext = RecoveryModeVM.Instance };
                     return;
-                case TS.Foundation.Data.Device.DeviceMode.Normal:
+                case TS.Foundation.Data.Device.DeviceMode.Unknown:
                     RecoveryModeVM.Instance.IsShowBackBtn = true;
                     DisConnectState = 2;
                     MainViewModel.Instance.MainView = new DisConnectView() { DataContext = RecoveryModeVM.Instance };
                     return;
-                case TS.Foundation.Data.Device.DeviceMode.Normal3:
+                case TS.Foundation.Data.Device.DeviceMode.Normal:
                     var deviceObj = DeviceManager.GetInstance().GetCurDeviceObj();
                     var isDeviceUnlock = DeviceManager.GetInstance().IsDeviceRestartUnlock();
                     if (!(deviceObj.IsTrust && isDeviceUnlock))
@@ -1292,10 +1292,10 @@ namespace UltData.ViewModels.Manager.IMBackRestore
         {
             Execute.OnUIThread(() =>
             {
-                // If the device leaves Normal3 mode, every window owned by the main window is
+                // If the device leaves Normal mode, every window owned by the main window is
                 // closed, which ends any pending pre-restore dialog, and the page returns to
                 // ReadyToBackUp.
-                if (AppService.Core.Singleton<DeviceManager>.GetInstance().GetCurDeviceMode() != TS.Foundation.Data.Device.DeviceMode.Normal3)
+                if (AppService.Core.Singleton<DeviceManager>.GetInstance().GetCurDeviceMode() != TS.Foundation.Data.Device.DeviceMode.Normal)
                 {
                     foreach (Window window in Application.Current.MainWindow.OwnedWindows)
                     {
@@ -1631,7 +1631,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                     }
 
                 }
-                SqliteDBHelper.Instance.DeleteDatabase("messages");
+                SqliteDBHelper.Instance.DeleteDatabase("messges");
                 // CurrentBackModel is the same object as Model, so this reassigns the model's
                 // path. The encrypted branch above does not set the path, so it is set here.
                 CurrentBackModel.BackupPath = string.IsNullOrEmpty(decryptedFolder) ? Model.BackupPath : decryptedFolder;
