@@ -3,7 +3,7 @@ namespace UltData.Enum
     public enum AddFileMethod
     {
         AddFromAddView,
-        AddFromAddButton,
+        AddFromAddButton = AddFromAddView,
         AddFromMoreButton,
         AddFromDragDrop
     }
