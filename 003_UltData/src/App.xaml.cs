@@ -7,8 +7,9 @@ using TS.Service;
 namespace UltData
 {
     /// <summary>
-    /// The program's start: readies the framework, takes the single-instance lock, shows the splash
-    /// and then the main window, which ends the program when it closes.
+    /// The program's start: readies the framework, takes the single-instance lock, sets up the
+    /// register and account services, shows the splash and then the main window, which ends the
+    /// program when it closes.
     /// </summary>
     public partial class App : Application
     {
@@ -36,6 +37,7 @@ namespace UltData
                 Shutdown();
                 return;
             }
+            Helper.ComRegisterHelper.Init();
 
             // The splash closes itself once its progress bar is full.
             new StartWindow().ShowDialog();

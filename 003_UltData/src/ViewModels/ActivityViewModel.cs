@@ -500,8 +500,13 @@ namespace UltData.ViewModels
             }
         }
 
+        /// <summary>
+        /// Without an offer from the server, the program's own banner is shown in the same dialog
+        /// as the offer; the callers run on worker threads too.
+        /// </summary>
         private void ShowInnerView()
         {
+            Application.Current.Dispatcher.Invoke(() => CommonDialog.ShowContent(new InnerView(), 450d, null));
         }
         /// <summary>
         /// True whenever an offer has been parsed and not cleared. UpdateContent keeps an offer
