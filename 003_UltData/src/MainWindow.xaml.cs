@@ -1289,6 +1289,8 @@ namespace UltData
                 // The exception handler is set up before the iTunes environment and the update
                 // check start.
                 UltDataException.HandleException();
+                // The iCloud module is readied with this window as its owner before its page opens.
+                iCloudCommonHelper.PreInitialize(this);
 
                 UltData.ViewModels.MainViewModel.Instance.iTunesEnvInitializer();
                 //Updater重启
@@ -1456,6 +1458,14 @@ namespace UltData
         private void AppName_Loaded(object sender, RoutedEventArgs e)
         {
             (sender as Run).Text = AppService.Component.Components.AppConfig.Name;
+        }
+
+        /// <summary>
+        /// The menu's settings entry: the recover settings, saved by the dialog itself.
+        /// </summary>
+        private void Setting_Click(object sender, RoutedEventArgs e)
+        {
+            new RecoverSettingDialog { Owner = this }.ShowDialog();
         }
 
 
