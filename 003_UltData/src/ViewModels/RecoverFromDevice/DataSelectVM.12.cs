@@ -71,8 +71,9 @@ namespace UltData.ViewModels.RecoverFromDevice
                 ScanDataTypeOthers.Add(EnumScanType.calendar);
             }
             var bookMarkType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Bookmark);
-            // Bookmark, History and Hike are tested through ?. so that a list without these items
-            // simply skips them, because FirstOrDefault returns null when nothing matches.
+            // Types the two lists may not hold (Bookmark, History, Attachment, the chat apps and
+            // others) are tested through ?. so that a missing item is simply skipped, because
+            // FirstOrDefault returns null when nothing matches.
             if (true == bookMarkType?.IsSelected)
             {
                 typeOthers |= (uint)bookMarkType.DataType;
@@ -92,14 +93,14 @@ namespace UltData.ViewModels.RecoverFromDevice
                 ScanDataTypeOthers.Add(EnumScanType.note);
             }
             var attachmentType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Attachment);
-            if (attachmentType.IsSelected)
+            if (true == attachmentType?.IsSelected)
             {
                 typeOthers |= (uint)attachmentType.DataType;
                 nOthers++;
                 ScanDataTypeOthers.Add(EnumScanType.notes_attachment);
             }
-            var whatsAppType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.WhatsApp);
-            if (whatsAppType.IsSelected)
+            var whatsAppType = ThreePartDataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.WhatsApp);
+            if (true == whatsAppType?.IsSelected)
             {
                 typeOthers |= (uint)whatsAppType.DataType;
                 nOthers++;
@@ -109,8 +110,8 @@ namespace UltData.ViewModels.RecoverFromDevice
                 // suggests.
                 typeOthers |= (uint)BackupOptionType.Attachment;
             }
-            var lineType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Line);
-            if (lineType.IsSelected)
+            var lineType = ThreePartDataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Line);
+            if (true == lineType?.IsSelected)
             {
                 typeOthers |= (uint)lineType.DataType;
                 nOthers++;
@@ -122,7 +123,7 @@ namespace UltData.ViewModels.RecoverFromDevice
             // When the combined message-and-attachment item is selected, the plain Message bit and
             // scan type are added as well, and nOthers rises by 2 here.
             var messageAndAttachmentType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (uint)BackupOptionType.MessageAndAttachment);
-            if (messageAndAttachmentType.IsSelected)
+            if (true == messageAndAttachmentType?.IsSelected)
             {
                 typeOthers |= (uint)messageAndAttachmentType.DataType;
                 nOthers++;
@@ -162,14 +163,14 @@ namespace UltData.ViewModels.RecoverFromDevice
                 ScanDataTypeOthers.Add(EnumScanType.contacts);
             }
             var callHistoryType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.CallHistory);
-            if (callHistoryType.IsSelected)
+            if (true == callHistoryType?.IsSelected)
             {
                 typeOthers |= (uint)callHistoryType.DataType;
                 nOthers++;
                 ScanDataTypeOthers.Add(EnumScanType.callhistory);
             }
-            var wechatType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Wechat);
-            if (wechatType.IsSelected)
+            var wechatType = ThreePartDataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Wechat);
+            if (true == wechatType?.IsSelected)
             {
                 typeOthers |= (uint)wechatType.DataType;
                 nOthers++;
@@ -228,14 +229,14 @@ namespace UltData.ViewModels.RecoverFromDevice
                 ScanDataTypeOthers.Add(EnumScanType.viber);
             }
             var kikType = ThreePartDataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Kik);
-            if (kikType.IsSelected)
+            if (true == kikType?.IsSelected)
             {
                 typeOthers |= (uint)kikType.DataType;
                 nOthers++;
                 ScanDataTypeOthers.Add(EnumScanType.kik);
             }
             var skypeType = ThreePartDataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Skype);
-            if (skypeType.IsSelected)
+            if (true == skypeType?.IsSelected)
             {
                 typeOthers |= (uint)skypeType.DataType;
                 nOthers++;
@@ -245,7 +246,7 @@ namespace UltData.ViewModels.RecoverFromDevice
                 typeOthers |= (uint)calendarType.DataType;
             }
             var tangoType = ThreePartDataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Tango);
-            if (tangoType.IsSelected)
+            if (true == tangoType?.IsSelected)
             {
                 typeOthers |= (uint)tangoType.DataType;
                 nOthers++;
@@ -259,14 +260,14 @@ namespace UltData.ViewModels.RecoverFromDevice
                 ScanDataTypeOthers.Add(EnumScanType.messenger);
             }
             var qqType = ThreePartDataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.QQ);
-            if (qqType.IsSelected)
+            if (true == qqType?.IsSelected)
             {
                 typeOthers |= (uint)qqType.DataType;
                 nOthers++;
                 ScanDataTypeOthers.Add(EnumScanType.qq);
             }
             var snapchatType = ThreePartDataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Snapchat);
-            if (snapchatType.IsSelected)
+            if (true == snapchatType?.IsSelected)
             {
                 typeOthers |= (uint)snapchatType.DataType;
                 nOthers++;
