@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using UltData.Enum;
+using UltData.Helper;
+using UltData.ViewModels.Manager.WeChat;
+using UltDataLibs.DataAnalysis;
+using Xunit;
+
+namespace UltData.Tests.RecoverFromDevice
+{
+    /// <summary>The scan's chat messages in the program's message database, as the chat views, search and export read them.</summary>
+    public class ChatStoreTests
+    {
+        static ChatStoreTests()
+        {
+            // Under Mono the first compile of InitDb fails on the WPF view model its relative-path
+            // branch names; the calls after it run.
+            try { NewStore(); } catch (TypeLoadException) { }
+        }
+
+        private static SqliteDBHelper NewStore()
+        {
+            var db = SqliteDBHelper.Instance;
+            Assert.Equal(0, db.InitDb(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "messges")));
+            return db;
+        }
+
+        private static WhatsAppMessageModel Msg(int id, string chat, string text, MsgType type = MsgType.Text)
+        {
+            var record = new StructWechatMessage { text = text, UniqueMsgId = id };
+            return new WhatsAppMessageModel { UniqId = id, MsgKey = chat, Content = text, MessageType = type, SendTime = new DateTime(2024, 1, 1).AddMinutes(id), DataStruct = JsonConvert.SerializeObject(record) };
+        }
+
+        [Fact]
+        public void StoredMessagesAreFoundBySearchSelectedByChatAndReadBackForExport()
+        {
+            var db = NewStore();
+            db.InsertAll(new[] { Msg(1, "chatA", "see you at noon"), Msg(2, "chatA", "missed call", MsgType.Notify), Msg(3, "chatB", "Noon is fine"), Msg(4, "chatB", "bye") });
+
+            Assert.Equal(new[] { "chatA", "chatB" }, db.GetChatIdsBySearchKey("noon", typeof(WhatsAppMessageModel)).OrderBy(x => x));
+
+            db.UpdateChat("chatA", typeof(WhatsAppMessageModel), 1);
+            Assert.Equal(2, db.GetChatMessageCountByChatId("chatA", typeof(WhatsAppMessageModel)));
+            Assert.Equal(1, db.GetMessageCountIgnorNotify("chatA", typeof(WhatsAppMessageModel)));
+            Assert.Equal(1, db.GetSelectedMessageCount("chatA", typeof(WhatsAppMessageModel)));
+            Assert.Equal(0, db.GetSelectedMessageCount("chatB", typeof(WhatsAppMessageModel)));
+            Assert.Equal(new[] { 1 }, db.GetMsgIdsIgnorNotifyByChatId("chatA", typeof(WhatsAppMessageModel)));
+
+            var exported = db.GetMessageListByChatId("chatB", typeof(WhatsAppMessageModel));
+            Assert.Equal(new[] { "Noon is fine", "bye" }, exported.OrderBy(x => x.UniqId).Select(x => x.Data.text));
+            Assert.Null(db.GetMessageListByChatId("chatB", typeof(MsgModel)));
+        }
+
+        [Fact]
+        public void PagesAreTakenFromTheNewestEndAndTheLastPageHoldsTheRest()
+        {
+            var db = NewStore();
+            db.InsertAll(Enumerable.Range(1, 25).Select(i => Msg(i, "chat", "m" + i)));
+
+            Assert.Equal(Enumerable.Range(6, 20), db.GetListByCommandTextByPage("chat", typeof(WhatsAppMessageModel), 0).Select(x => x.UniqId));
+            Assert.Equal(Enumerable.Range(1, 5), db.GetListByCommandTextByPage("chat", typeof(WhatsAppMessageModel), 20).Select(x => x.UniqId));
+            Assert.Empty(db.GetListByCommandTextByPage("chat", typeof(WhatsAppMessageModel), 25));
+        }
+
+        [Fact]
+        public void SelectionChangesByMessageAndByChatListAndAnEmptyListChangesNothing()
+        {
+            var db = NewStore();
+            db.InsertAll(new[] { Msg(1, "a", "x"), Msg(2, "b", "y"), Msg(3, "c", "z") });
+            long second = db.GetMessageListByChatId("b", typeof(WhatsAppMessageModel)).Single().Id;
+
+            db.UpdateMessage((int)second, typeof(WhatsAppMessageModel), 1);
+            db.UpdateChats(new System.Collections.Generic.List<string> { "a", "c" }, typeof(WhatsAppMessageModel), 1);
+            db.UpdateChats(new System.Collections.Generic.List<string>(), typeof(WhatsAppMessageModel), 0);
+
+            Assert.All(new[] { "a", "b", "c" }, chat => Assert.Equal(1, db.GetSelectedMessageCount(chat, typeof(WhatsAppMessageModel))));
+        }
+
+        [Fact]
+        public void AnotherScanStartsFromAnEmptyDatabase()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "messges");
+            var db = SqliteDBHelper.Instance;
+            db.InitDb(file);
+            db.InsertAll(new[] { Msg(1, "chat", "old") });
+
+            Assert.Equal(0, db.InitDb(file));
+            Assert.Equal(0, db.GetChatMessageCountByChatId("chat", typeof(WhatsAppMessageModel)));
+        }
+    }
+}
