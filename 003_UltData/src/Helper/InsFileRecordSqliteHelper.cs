@@ -30,9 +30,9 @@ namespace UltData.Helper
         List<string> _success = new List<string>();
 
         /// <summary>
-        /// dbFile is overwritten, so the database is always "InsFileRecord". This also starts the
-        /// endless background loop and subscribes to download events, and both last for the life of
-        /// the process.
+        /// dbFile is overwritten, so the database is always "InsFileRecord". The files downloaded
+        /// before are loaded from it. This also starts the endless background loop and subscribes to
+        /// download events, and both last for the life of the process.
         /// </summary>
         protected override void Create(string dbFile = "InsFileRecord", bool isAutoClose = true)
         {
@@ -41,6 +41,7 @@ namespace UltData.Helper
             try
             {
                 this.Db.CodeFirst.InitTables(typeof(InsFileRecord));
+                this.Refresh();
             }
             catch (Exception)
             {
@@ -79,7 +80,7 @@ namespace UltData.Helper
                     }
                 }
                 //下载成功，将下载文件Url记录，等待定时更新数据库做持久化
-                this._success.Add(file.Url);
+                if (!this._success.Contains(file.Url)) this._success.Add(file.Url);
             }
             // Status is updated for every event, not only on success.
             file.Status = e.Status;

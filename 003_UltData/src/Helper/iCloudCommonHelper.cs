@@ -81,6 +81,8 @@ namespace UltData.Helper
 
                     // 4) Language
                     iCloudPurchaseInitHelper.InitLanguageResource(Components.LanSer.CurrentInfo.Culture);
+                    Components.LanSer.LanguageChangedEvent -= LanSer_LanguageChangedEvent;
+                    Components.LanSer.LanguageChangedEvent += LanSer_LanguageChangedEvent;
 
                     // Each handler is removed before it is added, so a repeated run after a failed
                     // attempt never attaches the same handler twice.

@@ -657,6 +657,7 @@ namespace UltData.ViewModels.RecoverFromiCloud
                 backupModel.BackupAccount = UserName;
                 backupModel.BackupPath = strDownloadPath;
                 iCloudListVM.Instance.DownLoadItem = backupModel;
+                Wrapper_eventAllTypeFinish(SignIniCloudVM.Instance.iCloud);
             });
         }
 

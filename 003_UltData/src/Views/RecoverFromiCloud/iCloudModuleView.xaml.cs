@@ -25,6 +25,7 @@ namespace UltData.Views.RecoverFromiCloud
         {
             try
             {
+                iCloudCommonHelper.PreInitialize(Window.GetWindow(this));
                 iCloudCommonHelper.AttachHost(this);
                 // Only set Content if not already resolved
                 if (Content == null)

@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using DeviceProcessor.Enums.Interlayers;
+using UltData.Base;
+using UltData.Commands;
+using UltData.Enum;
+using UltData.Helper;
+using UltData.Model;
+using Xunit;
+
+namespace UltData.Tests.iCloud
+{
+    /// <summary>Attachment downloads as the download command starts them, from a server on 127.0.0.1.</summary>
+    public class FileDownloadTests
+    {
+        private static readonly byte[] Photo = { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 4, 5 };
+
+        /// <summary>Answers every request with <paramref name="status"/> (and the photo when it is 200) until disposed.</summary>
+        private static HttpListener Serve(HttpStatusCode status, out string prefix)
+        {
+            var port = new TcpListener(IPAddress.Loopback, 0);
+            port.Start();
+            prefix = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port + "/";
+            port.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add(prefix);
+            listener.Start();
+            Task.Run(() =>
+            {
+                while (listener.IsListening)
+                {
+                    var context = listener.GetContext();
+                    context.Response.StatusCode = (int)status;
+                    if (status == HttpStatusCode.OK)
+                    {
+                        context.Response.OutputStream.Write(Photo, 0, Photo.Length);
+                    }
+                    context.Response.Close();
+                }
+            });
+            return listener;
+        }
+
+        private static InsFileRecord WaitForRecord(string url, Func<InsFileInfo, bool> done)
+        {
+            var records = SqliteHelperBase<InsFileRecordSqliteHelper>.Instance;
+            for (int i = 0; i < 150 && !done(records.FirstOrDefault(url)); i++)
+            {
+                Thread.Sleep(100);
+            }
+            // The helper writes finished downloads to its table every 5 seconds.
+            Thread.Sleep(6000);
+            return records.Db.Queryable<InsFileRecord>().First(x => x.Url == url);
+        }
+
+        [Fact]
+        public void TheDownloadCommandFetchesTheFileAndItsRecordIsKept()
+        {
+            using (Serve(HttpStatusCode.OK, out string prefix))
+            {
+                string url = prefix + Guid.NewGuid().ToString("N") + "/photo.jpg?size=2";
+                SqliteHelperBase<InsFileRecordSqliteHelper>.Instance.Insert(url, MediaType.Image);
+                Assert.True(DownloadCommand.DownloadInsFileCmd.CanExecute(url));
+
+                DownloadCommand.DownloadInsFileCmd.Execute(url);
+                var record = WaitForRecord(url, f => f.Status == DownloadFileStatus.DownloadSuccess);
+
+                Assert.NotNull(record);
+                Assert.Equal("photo.jpg", record.FileName);
+                Assert.Equal(Photo, File.ReadAllBytes(record.Path));
+                Assert.False(DownloadCommand.DownloadInsFileCmd.CanExecute(url));
+            }
+        }
+
+        [Fact]
+        public void AnExpiredLinkIsNeitherFetchedNorKept()
+        {
+            using (Serve(HttpStatusCode.Forbidden, out string prefix))
+            {
+                string url = prefix + Guid.NewGuid().ToString("N") + "/clip.mp4";
+                SqliteHelperBase<InsFileRecordSqliteHelper>.Instance.Insert(url, MediaType.Video);
+
+                DownloadCommand.DownloadInsFileCmd.Execute(url);
+                var record = WaitForRecord(url, f => f.Status == DownloadFileStatus.FileExpired);
+
+                Assert.Null(record);
+                Assert.False(File.Exists(SqliteHelperBase<InsFileRecordSqliteHelper>.Instance.FirstOrDefault(url).Path));
+            }
+        }
+    }
+}
