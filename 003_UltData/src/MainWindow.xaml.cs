@@ -1289,8 +1289,6 @@ namespace UltData
                 // The exception handler is set up before the iTunes environment and the update
                 // check start.
                 UltDataException.HandleException();
-                // The iCloud module is readied with this window as its owner before its page opens.
-                iCloudCommonHelper.PreInitialize(this);
 
                 UltData.ViewModels.MainViewModel.Instance.iTunesEnvInitializer();
                 //Updater重启
