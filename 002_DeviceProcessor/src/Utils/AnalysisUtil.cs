@@ -84,8 +84,8 @@ namespace DeviceProcessor.Utils
 
         /// <summary>
         /// Writes the first frame of a video to <paramref name="image"/>. Decoding video needs the
-        /// native media engine, which is not part of this build: no frame is written, and false
-        /// tells the caller so.
+        /// native media engine, which is not part of this build: no frame is written, and the
+        /// answer tells whether an image is already there.
         /// </summary>
         public static bool GetVideoFirstFrame(string video, string image)
         {

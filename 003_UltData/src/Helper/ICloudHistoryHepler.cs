@@ -11,7 +11,6 @@ using System.Runtime.ExceptionServices;
 using System.Security;
 using System.Text;
 using System.Threading;
-using TS.Common.Helper;
 using UltData.Base;
 using UltData.Model.iCloud;
 

@@ -53,7 +53,6 @@ namespace TS.Foundation.Data.Device
         Recovery,
         DFU,
         Normal2,
-        Normal3,
         InActive,
         Android,
         AndroidWaitingUnlocked,
