@@ -10,8 +10,10 @@ namespace TS.Common.Helper
 {
     public static class ObjSerializer
     {
+        /// <summary>Writes <paramref name="value"/> as JSON to <paramref name="path"/>, creating its folder first.</summary>
         public static void ObjectToJson(object value, string path)
         {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
             File.WriteAllText(path, JsonConvert.SerializeObject(value));
         }
 
