@@ -1458,14 +1458,6 @@ namespace UltData
             (sender as Run).Text = AppService.Component.Components.AppConfig.Name;
         }
 
-        /// <summary>
-        /// The menu's settings entry: the recover settings, saved by the dialog itself.
-        /// </summary>
-        private void Setting_Click(object sender, RoutedEventArgs e)
-        {
-            new RecoverSettingDialog { Owner = this }.ShowDialog();
-        }
-
 
         #region Register
         private void LoadRegisterCommand()

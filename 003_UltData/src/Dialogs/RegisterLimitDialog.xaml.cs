@@ -131,10 +131,9 @@ namespace UltData.Dialogs
                 SendGAManager.GetInstance().SendGAReportAsyn(GACategory.SocialAppRestore, GAction.BuyClick, $"{item?.IMType}");
             }
 
-            // LimitValue chooses which purchase origin is written and reported. The
-            // "SocialAppResBack" check calls Equals on LimitValue, so a null LimitValue that
-            // reaches it throws. Any value not listed writes nothing here and goes straight on to
-            // the shared reports below.
+            // LimitValue chooses which purchase origin is written and reported. Any value not
+            // listed, null included, writes nothing here and goes straight on to the shared
+            // reports below.
             if ("ScanDataFromDevice" == LimitValue)
             {
                 WriteReadDataHelper.WriteBuyOrRegisterInfo("RecoveryDevice", "BuyInfo");
@@ -231,7 +230,7 @@ namespace UltData.Dialogs
             {
                 SendGAManager.GetInstance().SendGAReportAsyn(GACategory.BuyFrom, GAction.FromExitRecoveryMode, "");
             }
-            else if (LimitValue.Equals("SocialAppResBack"))
+            else if ("SocialAppResBack" == LimitValue)
             {
                 WriteReadDataHelper.WriteBuyOrRegisterInfo("RestoreApp", "BuyInfo");
                 SendGAManager.GetInstance().SendGAReportAsyn(GACategory.BuyFrom, GAction.FromRestoreApptoBuy, "");
