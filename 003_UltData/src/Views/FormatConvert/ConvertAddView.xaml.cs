@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using AppService.Component;
+using TS.ControlLibV2.Interfaces;
 using UltData.ViewModels.FormatConvert;
 
 namespace UltData.Views.FormatConvert
@@ -19,6 +20,14 @@ namespace UltData.Views.FormatConvert
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             (DataContext as ConvertAddVM)?.LoadPageCommand.Execute(null);
+        }
+
+        private void UserControl_Drop(object sender, DragEventArgs e)
+        {
+            if (e.Data.GetDataPresent(DataFormats.FileDrop))
+            {
+                (DataContext as IDragDropFiles)?.DropFiles(Name, (string[])e.Data.GetData(DataFormats.FileDrop));
+            }
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using AppService.Component;
+using TS.ControlLibV2.Interfaces;
 using UltData.ViewModels.FormatConvert;
 
 namespace UltData.Views.FormatConvert
@@ -14,11 +15,20 @@ namespace UltData.Views.FormatConvert
         {
             InitializeComponent();
             btn_back.Content = Components.LanSer.GetString("btn_back");
+            Resources["text1030_convertfinish"] = Components.LanSer.GetString("text1030_convertfinish");
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             (DataContext as ConvertListVM)?.LoadPageCommand.Execute(null);
+        }
+
+        private void UserControl_Drop(object sender, DragEventArgs e)
+        {
+            if (e.Data.GetDataPresent(DataFormats.FileDrop))
+            {
+                (DataContext as IDragDropFiles)?.DropFiles(Name, (string[])e.Data.GetData(DataFormats.FileDrop));
+            }
         }
     }
 }
