@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using AppService.Component;
 using UltData.ViewModels.Manager.IMBackRestore;
 
 namespace UltData.Views.Manager.IMBackRestore
@@ -15,6 +16,7 @@ namespace UltData.Views.Manager.IMBackRestore
         public IMBackupRestoreView()
         {
             InitializeComponent();
+            txt_empty.Text = Components.LanSer.GetString("devicePassword_tips_Select_Nobackup");
         }
     }
 }
