@@ -5,12 +5,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using AppService.Component;
+using UltData.ViewModels.RecoverFromiTunes;
 
 namespace UltData.Dialogs
 {
     /// <summary>
     /// Searches every fixed disk for iTunes backups (folders holding a Manifest.plist) and lists
-    /// the ones found; closing the dialog stops the search.
+    /// the ones found, adding each to the backup list; closing the dialog stops the search.
     /// </summary>
     public partial class DiskScanningDialog : BaseWindow
     {
@@ -46,7 +47,11 @@ namespace UltData.Dialogs
             {
                 if (File.Exists(Path.Combine(dir, "Manifest.plist")))
                 {
-                    Dispatcher.BeginInvoke(new Action(() => lb_found.Items.Add(dir)));
+                    Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        lb_found.Items.Add(dir);
+                        BackupBrowserViewModel.Instance.AddBackupToList(dir, false, false);
+                    }));
                     return;
                 }
                 foreach (var sub in Directory.GetDirectories(dir))

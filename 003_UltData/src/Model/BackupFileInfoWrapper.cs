@@ -31,12 +31,12 @@ namespace UltData.Model
         }
 
         /// <summary>
-        /// Set once the backup size in Info is measured.
+        /// Set once the backup size in Info is measured; Info is announced too, so the list shows the size.
         /// </summary>
         public bool Calculated
         {
             get => _calculated;
-            set { _calculated = value; RaisePropertyChanged(nameof(Calculated)); }
+            set { _calculated = value; RaisePropertyChanged(nameof(Calculated)); RaisePropertyChanged(nameof(Info)); }
         }
     }
 }
