@@ -23,7 +23,7 @@ namespace UltData.Dialogs
             InitializeComponent();
             _info = info;
             Title = fromDevice ? info.Name : Path.GetFileName(info.Path);
-            tb_tips.Text = Components.LanSer.GetString("RecoverDevice_Tips_RequiresEncrypted");
+            tb_tips.Text = Components.LanSer.GetString("devicePassword_tips_EnterBackupPassword");
             tb_error.Text = Components.LanSer.GetString("devicePassword_tips_PasswordWrong");
             btn_ok.Content = Components.LanSer.GetString("btn_ok");
             btn_cancel.Content = Components.LanSer.GetString("btn_cancel");
