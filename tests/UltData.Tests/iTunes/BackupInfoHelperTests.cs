@@ -25,15 +25,22 @@ namespace UltData.Tests.iTunes
         }
 
         [Fact]
-        public void AnEncryptedBackupIsListedWithItsLastBackupDateAndAsksForItsPassword()
+        public void AnEncryptedBackupIsListedWithItsLocalLastBackupDateAndAsksForItsPassword()
         {
             var helper = new BackupInfoHelper();
+            string folder = NewBackup();
 
-            Assert.True(helper.Parse(NewBackup()));
+            Assert.True(helper.Parse(folder));
             Assert.True(helper.IsEncrypted());
             Assert.True(helper.IsCustomized());
+            Assert.Equal(DateTimeKind.Local, helper.GetDate().Kind);
             Assert.Equal(ManifestDate.AddDays(3), helper.GetDate().ToUniversalTime());
             Assert.Equal(4095u, helper.GetOptions());
+            // Without Info.plist the date comes from the binary Manifest.plist, in local time too.
+            File.Delete(Path.Combine(folder, "Info.plist"));
+            Assert.True(helper.Parse(folder));
+            Assert.Equal(DateTimeKind.Local, helper.GetDate().Kind);
+            Assert.Equal(ManifestDate, helper.GetDate().ToUniversalTime());
         }
 
         [Fact]

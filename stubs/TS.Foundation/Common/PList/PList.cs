@@ -32,7 +32,8 @@ namespace TS.Common.PList.Nodes
                 case NSString text:
                     return new StringNode(text.Content);
                 case NSDate date:
-                    return new DateNode(date.Date);
+                    // plist-cil gives an XML date in local time and a binary one in UTC: both are given local.
+                    return new DateNode(date.Date.ToLocalTime());
                 case NSNumber number when number.GetNSNumberType() == NSNumber.BOOLEAN:
                     return new BooleanNode(number.ToBool());
                 default:
