@@ -158,6 +158,12 @@ namespace CYSAREX.Preview.Controls
                                                                           };
 
         /// <summary>
+        ///   静态构造方法(默认样式取 Themes/Generic.xaml 中的 Preview 样式)
+        /// </summary>
+        static Preview()
+            => DefaultStyleKeyProperty.OverrideMetadata(typeof(Preview), new FrameworkPropertyMetadata(typeof(Preview)));
+
+        /// <summary>
         ///   构造方法
         /// </summary>
         public Preview()

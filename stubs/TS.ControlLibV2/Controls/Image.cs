@@ -1,7 +1,9 @@
-// Stand-in for the outside control library TS.ControlLibV2: an image that loads its file off the UI thread once loaded.
+// Stand-in for the outside control library TS.ControlLibV2: an image that loads its file off the UI thread once loaded
+// and reports the load result.
 using System;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using TS.ControlLibV2.Enums;
 
@@ -17,6 +19,15 @@ namespace TS.ControlLibV2.Controls
         {
             get { return (string)GetValue(SourceImageProperty); }
             set { SetValue(SourceImageProperty, value); }
+        }
+
+        public static readonly DependencyProperty LoadResultCmdProperty = DependencyProperty.Register(nameof(LoadResultCmd), typeof(ICommand), typeof(Image));
+
+        /// <summary>Run with the load result (<see cref="FileLoadedState.Loaded" /> or <see cref="FileLoadedState.LoadFail" />) once the file has been read.</summary>
+        public ICommand LoadResultCmd
+        {
+            get { return (ICommand)GetValue(LoadResultCmdProperty); }
+            set { SetValue(LoadResultCmdProperty, value); }
         }
 
         /// <summary>True between Loaded and Unloaded; work started while loaded stops when it turns false.</summary>
@@ -80,6 +91,8 @@ namespace TS.ControlLibV2.Controls
 
         protected virtual void ImageStateChanged(ImageState e)
         {
+            if (e == ImageState.Loaded || e == ImageState.Faild)
+                LoadResultCmd?.Execute(e == ImageState.Loaded ? FileLoadedState.Loaded : FileLoadedState.LoadFail);
         }
     }
 }
