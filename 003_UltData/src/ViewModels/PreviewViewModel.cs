@@ -522,7 +522,8 @@ namespace UltData.ViewModels
 			// characters become "_" and GenerateLoadFileName picks the name, so two items with the
 			// same name do not write to one file.
 			string text2 = DiskHelper.GenerateLoadFileName(Path.Combine(folderToOpen, FilePathHelper.ReplaceInvalidChars(preview.FileName, "_")), 0);
-			if (object.Equals(FileType.MEDIA, preview.Type))
+			// Photos and videos (the camera roll's and attachments') are media items.
+			if (object.Equals(FileType.MEDIA, preview.Type) || object.Equals(FileType.Video, preview.Type))
 			{
 				PhotoModel photoModel;
 				if ((photoModel = (preview as PhotoModel)) != null)

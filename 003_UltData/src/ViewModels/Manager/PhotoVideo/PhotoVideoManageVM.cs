@@ -250,9 +250,9 @@ namespace UltData.ViewModels.Manager.PhotoVideo
                     // follows the current grouping and filtering.
                     foreach (PhotoModel ctl1 in (v as System.Windows.Data.CollectionViewGroup).Items)
                     {
-                        // Every item is marked as Picture before it is handed to the preview,
-                        // including items that are videos.
-                        ctl1.Type = FileType.Picture;
+                        // This list holds the camera roll's videos only (is_video 1), so every
+                        // item is marked as Video before it is handed to the preview.
+                        ctl1.Type = FileType.Video;
                         curImgs.Add(ctl1);
                     }
                 }

@@ -55,8 +55,12 @@ namespace UltData.Views.Manager.Reminders
                     }
                 }
                 catch { }
-                // The file type comes from the file path, not the thumbnail.
-                previewBase.Type = DeviceProcessor.Utils.FileUtil.GteFileType(filemode.FilePath).ToEnum<CYSAREX.Preview.Enums.FileType>();
+                // The file type comes from the file path, not the thumbnail. A backup file has no
+                // extension (Others); the attachments are the reminder's images, so it is typed as
+                // an image and the preview judges it by its file name, showing the unsupported or
+                // failed state for a file it cannot show.
+                var mediaType = DeviceProcessor.Utils.FileUtil.GteFileType(filemode.FilePath);
+                previewBase.Type = mediaType == DeviceProcessor.Enums.Interlayers.MediaType.Others ? CYSAREX.Preview.Enums.FileType.Image : mediaType.ToEnum<CYSAREX.Preview.Enums.FileType>();
                 previews.Add(previewBase);
             }
             // The clicked attachment is matched by FilePath; with no match the preview gets null
