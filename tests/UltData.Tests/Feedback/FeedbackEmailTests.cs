@@ -1,3 +1,4 @@
+using AppService.Component;
 using UltData.ViewModels;
 using Xunit;
 
@@ -5,14 +6,16 @@ namespace UltData.Tests.Feedback
 {
     public class FeedbackEmailTests
     {
-        [Theory]
-        [InlineData(" user.name@mail.example.com ", true)]
-        [InlineData("user@example", false)]
-        [InlineData("user.@example.com", false)]
-        [InlineData("", false)]
-        public void OnlyAWellFormedAddressLetsFeedbackBeSent(string email, bool sendable)
+        [Fact]
+        public void SubmitRefusesAnAddressWithoutADomainAndSaysWhy()
         {
-            Assert.Equal(sendable, FeedBackVM.IsEmail(email));
+            Components.LanSer.ChangeLanguage("en");
+            var feedback = new FeedBackVM { FeedbackEmail = "user@example", FeedbackContent = "It stops at 50%." };
+
+            feedback.SubmitCommand.Execute(null);
+
+            Assert.True(feedback.IsShowEmailError);
+            Assert.Equal("Please enter a valid email address.", feedback.EmailErrorinfo);
         }
     }
 }

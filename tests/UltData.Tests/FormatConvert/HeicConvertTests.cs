@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.IO;
 using AppService.Core;
 using TS.Service;
@@ -8,24 +10,28 @@ namespace UltData.Tests.FormatConvert
 {
     /// <summary>
     /// The conversion the format-convert list runs for each HEIC file (DeviceManager.ConverterHeicPhoto):
-    /// with neither the in-process decoder nor the command-line converter present it must report
-    /// failure, so the list marks the file failed instead of offering a JPEG that is not there.
+    /// without the in-process decoder it starts the command-line converter beside the program, and
+    /// the file's result is that converter's exit code.
     /// </summary>
     public class HeicConvertTests
     {
         [Fact]
-        public void HeicWithoutAConverterFailsAndWritesNoJpeg()
+        public void WithoutTheInProcessDecoderTheCommandLineConvertersFailureIsReported()
         {
             if (IoC.Get<ApplicationContext>() == null)
                 IoC.Register(new ApplicationContext());
+            string converter = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "magick.exe");
+            File.WriteAllText(converter, "#!/bin/sh\nexit 3\n");
+            Process.Start("chmod", "+x \"" + converter + "\"").WaitForExit();
             string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(folder);
-            string heic = Path.Combine(folder, "IMG_0001.HEIC");
-            File.WriteAllBytes(heic, new byte[] { 0, 0, 0, 24, (byte)'f', (byte)'t', (byte)'y', (byte)'p', (byte)'h', (byte)'e', (byte)'i', (byte)'c' });
-            string jpg = Path.Combine(folder, "IMG_0001.jpg");
-
-            Assert.NotEqual(0, DeviceManager.GetInstance().ConverterHeicPhoto(heic, jpg, 100));
-            Assert.False(File.Exists(jpg));
+            try
+            {
+                Assert.Equal(3, DeviceManager.GetInstance().ConverterHeicPhoto(Path.Combine(folder, "IMG_0001.HEIC"), Path.Combine(folder, "IMG_0001.jpg"), 100));
+            }
+            finally
+            {
+                File.Delete(converter);
+            }
         }
     }
 }

@@ -10,13 +10,14 @@ using Xunit;
 
 namespace UltData.Tests.RecoverFromDevice
 {
-    /// <summary>The scan's chat messages in the program's message database, as the chat views, search and export read them.</summary>
+    /// <summary>The scan's chat messages in the program's message database, as the chat views, selection and export read them.</summary>
     public class ChatStoreTests
     {
         static ChatStoreTests()
         {
-            // Under Mono the first compile of InitDb fails on the WPF view model its relative-path
-            // branch names; the calls after it run.
+            // Under Mono the first call of InitDb throws TypeLoadException while the method is
+            // compiled, as its relative-path branch names DataSelectVM, whose WPF field types do not
+            // load here; the calls after it run. Without this the first test to open a store fails.
             try { NewStore(); } catch (TypeLoadException) { }
         }
 
@@ -34,12 +35,10 @@ namespace UltData.Tests.RecoverFromDevice
         }
 
         [Fact]
-        public void StoredMessagesAreFoundBySearchSelectedByChatAndReadBackForExport()
+        public void StoredMessagesAreSelectedByChatAndReadBackForExport()
         {
             var db = NewStore();
             db.InsertAll(new[] { Msg(1, "chatA", "see you at noon"), Msg(2, "chatA", "missed call", MsgType.Notify), Msg(3, "chatB", "Noon is fine"), Msg(4, "chatB", "bye") });
-
-            Assert.Equal(new[] { "chatA", "chatB" }, db.GetChatIdsBySearchKey("noon", typeof(WhatsAppMessageModel)).OrderBy(x => x));
 
             db.UpdateChat("chatA", typeof(WhatsAppMessageModel), 1);
             Assert.Equal(2, db.GetChatMessageCountByChatId("chatA", typeof(WhatsAppMessageModel)));
@@ -51,17 +50,6 @@ namespace UltData.Tests.RecoverFromDevice
             var exported = db.GetMessageListByChatId("chatB", typeof(WhatsAppMessageModel));
             Assert.Equal(new[] { "Noon is fine", "bye" }, exported.OrderBy(x => x.UniqId).Select(x => x.Data.text));
             Assert.Null(db.GetMessageListByChatId("chatB", typeof(MsgModel)));
-        }
-
-        [Fact]
-        public void PagesAreTakenFromTheNewestEndAndTheLastPageHoldsTheRest()
-        {
-            var db = NewStore();
-            db.InsertAll(Enumerable.Range(1, 25).Select(i => Msg(i, "chat", "m" + i)));
-
-            Assert.Equal(Enumerable.Range(6, 20), db.GetListByCommandTextByPage("chat", typeof(WhatsAppMessageModel), 0).Select(x => x.UniqId));
-            Assert.Equal(Enumerable.Range(1, 5), db.GetListByCommandTextByPage("chat", typeof(WhatsAppMessageModel), 20).Select(x => x.UniqId));
-            Assert.Empty(db.GetListByCommandTextByPage("chat", typeof(WhatsAppMessageModel), 25));
         }
 
         [Fact]

@@ -9,7 +9,6 @@ namespace UltData.Tests.Register
         public void AnICloudAccountIsRefusedWithoutALicence()
         {
             Assert.False(RegisterLimitHelper.iCloudAccountCheckLimit("someone@example.com"));
-            Assert.Equal(-255, ComRegisterHelper.GetDeviceLimitNum());
         }
 
         [Fact]

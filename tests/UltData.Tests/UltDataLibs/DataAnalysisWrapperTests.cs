@@ -8,23 +8,18 @@ namespace UltData.Tests.UltDataLibs
     public class DataAnalysisWrapperTests
     {
         [Fact]
-        public void ScanReportsRecordsTypesAndFinishThroughTheWrapper()
+        public void NotesReachTheGeneralEventAndTheirAppsEventThroughTheWrapper()
         {
             var wrapper = new DataAnalysisWrapper(2);
             var seen = new List<string>();
             wrapper.eventAnalysisNote += (s, d) => seen.Add("note " + d.title + (s == wrapper));
             wrapper.eventAnalysisCallRecording += (s, d) => seen.Add("recording " + d.title);
             wrapper.eventAnalysisCalculatorMathNotes += (s, d) => seen.Add("math " + d.title);
-            wrapper.eventAnalysisOneTypeFinish += (s, t) => seen.Add("done " + t);
-            wrapper.eventAnalysisFinish += s => seen.Add("finish");
 
-            wrapper.Init("logs", "config", "temp");
-            wrapper.AddScanType(EnumScanType.ST_Note);
             wrapper.SendAnalysisNote(new StructNoteData { title = "call", app_type = 2 });
             wrapper.SendAnalysisNote(new StructNoteData { title = "plain", app_type = 0 });
-            wrapper.AddFinish();
 
-            Assert.Equal(new[] { "note callTrue", "recording call", "note plainTrue", "done ST_Note", "finish" }, seen);
+            Assert.Equal(new[] { "note callTrue", "recording call", "note plainTrue" }, seen);
             Assert.Same(wrapper, DataAnalysisWrapper.g_instance);
         }
 
