@@ -527,11 +527,6 @@ namespace UltData.ViewModels
             }
         }
 
-        /// <summary>
-        /// Mode of the connected device (normal, recovery, DFU ...).
-        /// </summary>
-        public DeviceMode CurrentDeviceMode => DeviceManager.GetInstance().GetCurDeviceMode();
-
         private Direction _direction = Direction.TopToBottom;
         public Direction DirectionType
         {

@@ -1,4 +1,4 @@
-// Stand-in for AppService's event aggregator: delivers published messages to subscribers that handle them.
+// Stand-in for AppService's event aggregator: keeps the subscribers that register with it; nothing publishes here.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,21 +27,6 @@ namespace AppService.Core
                 {
                     _subscribers.Add(new WeakReference(subscriber));
                 }
-            }
-        }
-
-        /// <summary>Hands the message to every live subscriber that handles its type.</summary>
-        public void Publish<TMessage>(TMessage message)
-        {
-            List<IHandle<TMessage>> handlers;
-            lock (_subscribers)
-            {
-                _subscribers.RemoveAll(s => !s.IsAlive);
-                handlers = _subscribers.Select(s => s.Target).OfType<IHandle<TMessage>>().ToList();
-            }
-            foreach (var handler in handlers)
-            {
-                handler.Handle(message);
             }
         }
     }

@@ -1067,7 +1067,7 @@ namespace UltData.ViewModels.RecoverFromDevice
         /// <summary>
         /// Writes the contacts to Contacts.csv in localPath, one row each: the names, the work,
         /// as many phone and e-mail columns as the contact with the most of them needs, the
-        /// birthday and the note. A cell holding a comma, quote or line break is quoted.
+        /// birthday and the note.
         /// </summary>
         private RecoverResult ExportToCSV(string localPath, List<ContactInfoWrapper> items)
         {
@@ -1099,7 +1099,7 @@ namespace UltData.ViewModels.RecoverFromDevice
                     row.AddRange(new[] { email?.Type, email?.Email });
                 }
                 row.AddRange(new[] { item.Birthday, item.Note });
-                rows.Add(row.Select(x => string.IsNullOrEmpty(x) || x.IndexOfAny(new[] { ',', '"', '\n', '\r' }) < 0 ? x : "\"" + x.Replace("\"", "\"\"") + "\"").ToList());
+                rows.Add(row);
             }
             return WriteToCSV(Path.Combine(localPath, "Contacts.csv"), titles, rows) == 0 ? RecoverResult.Success : RecoverResult.Fail;
         }
