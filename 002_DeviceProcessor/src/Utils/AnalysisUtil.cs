@@ -20,13 +20,19 @@ namespace DeviceProcessor.Utils
 
         public static void AddOrUpldateMemberInfo(AppType appType, string id, MemberInfo memberInfo)
         {
-            if (id == null) return;
+            if (id == null)
+            {
+                return;
+            }
             _members[MemberKey(appType, id)] = memberInfo;
         }
 
         public static MemberInfo GetMemberInfo(AppType appType, string id)
         {
-            if (id == null) return null;
+            if (id == null)
+            {
+                return null;
+            }
             return _members.TryGetValue(MemberKey(appType, id), out var info) ? info : null;
         }
 
@@ -36,7 +42,10 @@ namespace DeviceProcessor.Utils
         /// </summary>
         public static void SetFileSizeAndDuration(string path, long fileSize, long durationMilliseconds)
         {
-            if (string.IsNullOrEmpty(path)) return;
+            if (string.IsNullOrEmpty(path))
+            {
+                return;
+            }
             _fileSizes[path] = fileSize;
             _durations[path] = durationMilliseconds;
         }
@@ -46,8 +55,14 @@ namespace DeviceProcessor.Utils
         /// </summary>
         public static long GetFileSize(string path)
         {
-            if (string.IsNullOrEmpty(path)) return 0;
-            if (_fileSizes.TryGetValue(path, out var size)) return size;
+            if (string.IsNullOrEmpty(path))
+            {
+                return 0;
+            }
+            if (_fileSizes.TryGetValue(path, out var size))
+            {
+                return size;
+            }
             return File.Exists(path) ? new FileInfo(path).Length : 0;
         }
 
@@ -56,7 +71,10 @@ namespace DeviceProcessor.Utils
         /// </summary>
         public static long GetPlayTotalMilliseconds(string path)
         {
-            if (string.IsNullOrEmpty(path)) return 0;
+            if (string.IsNullOrEmpty(path))
+            {
+                return 0;
+            }
             return _durations.TryGetValue(path, out var duration) ? duration : 0;
         }
 
@@ -76,9 +94,15 @@ namespace DeviceProcessor.Utils
         /// </summary>
         public static string GetVideoImage(string path, string id = null, bool create = false)
         {
-            if (string.IsNullOrEmpty(path)) return null;
+            if (string.IsNullOrEmpty(path))
+            {
+                return null;
+            }
             string image = VideoImagePath(path, id);
-            if (!File.Exists(image) && create) GetVideoFirstFrame(path, image);
+            if (!File.Exists(image) && create)
+            {
+                GetVideoFirstFrame(path, image);
+            }
             return File.Exists(image) ? image : null;
         }
 

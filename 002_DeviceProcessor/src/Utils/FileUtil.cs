@@ -68,10 +68,22 @@ namespace DeviceProcessor.Utils
         public static MediaType GteFileTypeByExtension(string extension)
         {
             string ext = (extension ?? string.Empty).ToLowerInvariant();
-            if (ImageExtensions.Contains(ext)) return MediaType.Image;
-            if (VideoExtensions.Contains(ext)) return MediaType.Video;
-            if (AudioExtensions.Contains(ext)) return MediaType.Audio;
-            if (DocumentExtensions.Contains(ext)) return MediaType.Document;
+            if (ImageExtensions.Contains(ext))
+            {
+                return MediaType.Image;
+            }
+            if (VideoExtensions.Contains(ext))
+            {
+                return MediaType.Video;
+            }
+            if (AudioExtensions.Contains(ext))
+            {
+                return MediaType.Audio;
+            }
+            if (DocumentExtensions.Contains(ext))
+            {
+                return MediaType.Document;
+            }
             return MediaType.Others;
         }
     }

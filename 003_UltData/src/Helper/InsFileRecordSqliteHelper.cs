@@ -80,7 +80,10 @@ namespace UltData.Helper
                     }
                 }
                 //下载成功，将下载文件Url记录，等待定时更新数据库做持久化
-                if (!this._success.Contains(file.Url)) this._success.Add(file.Url);
+                if (!this._success.Contains(file.Url))
+                {
+                    this._success.Add(file.Url);
+                }
             }
             // Status is updated for every event, not only on success.
             file.Status = e.Status;

@@ -16,14 +16,28 @@ namespace UltData.Model
 
         public BackupFileInfoWrapper SelectedInfo
         {
-            get => _selectedInfo;
-            set { _selectedInfo = value; RaisePropertyChanged(nameof(SelectedInfo)); }
+            get
+            {
+                return _selectedInfo;
+            }
+            set
+            {
+                _selectedInfo = value;
+                RaisePropertyChanged("SelectedInfo");
+            }
         }
 
         public bool IsEmptyData
         {
-            get => _isEmptyData;
-            set { _isEmptyData = value; RaisePropertyChanged(nameof(IsEmptyData)); }
+            get
+            {
+                return _isEmptyData;
+            }
+            set
+            {
+                _isEmptyData = value;
+                RaisePropertyChanged("IsEmptyData");
+            }
         }
     }
 }

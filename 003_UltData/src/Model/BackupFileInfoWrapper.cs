@@ -26,8 +26,15 @@ namespace UltData.Model
 
         public bool IsSelected
         {
-            get => _isSelected;
-            set { _isSelected = value; RaisePropertyChanged(nameof(IsSelected)); }
+            get
+            {
+                return _isSelected;
+            }
+            set
+            {
+                _isSelected = value;
+                RaisePropertyChanged("IsSelected");
+            }
         }
 
         /// <summary>
@@ -35,8 +42,15 @@ namespace UltData.Model
         /// </summary>
         public bool Calculated
         {
-            get => _calculated;
-            set { _calculated = value; RaisePropertyChanged(nameof(Calculated)); }
+            get
+            {
+                return _calculated;
+            }
+            set
+            {
+                _calculated = value;
+                RaisePropertyChanged("Calculated");
+            }
         }
     }
 }

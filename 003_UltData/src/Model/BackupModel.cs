@@ -30,20 +30,41 @@ namespace UltData.Model
 
         public bool IsSelected
         {
-            get => _isSelected;
-            set { _isSelected = value; RaisePropertyChanged(nameof(IsSelected)); }
+            get
+            {
+                return _isSelected;
+            }
+            set
+            {
+                _isSelected = value;
+                RaisePropertyChanged("IsSelected");
+            }
         }
 
         public long BackupSize
         {
-            get => _backupSize;
-            set { _backupSize = value; RaisePropertyChanged(nameof(BackupSize)); }
+            get
+            {
+                return _backupSize;
+            }
+            set
+            {
+                _backupSize = value;
+                RaisePropertyChanged("BackupSize");
+            }
         }
 
         public bool HasCaculatedSize
         {
-            get => _hasCaculatedSize;
-            set { _hasCaculatedSize = value; RaisePropertyChanged(nameof(HasCaculatedSize)); }
+            get
+            {
+                return _hasCaculatedSize;
+            }
+            set
+            {
+                _hasCaculatedSize = value;
+                RaisePropertyChanged("HasCaculatedSize");
+            }
         }
     }
 }

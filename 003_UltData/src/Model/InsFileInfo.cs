@@ -31,14 +31,28 @@ namespace UltData.Model
 
         public string VideoImage
         {
-            get => _videoImage;
-            set { _videoImage = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(VideoImage))); }
+            get
+            {
+                return _videoImage;
+            }
+            set
+            {
+                _videoImage = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("VideoImage"));
+            }
         }
 
         public DownloadFileStatus Status
         {
-            get => _status;
-            set { _status = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Status))); }
+            get
+            {
+                return _status;
+            }
+            set
+            {
+                _status = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Status"));
+            }
         }
 
         /// <summary>

@@ -19,14 +19,28 @@ namespace UltData.Model
 
         public long BackupSize
         {
-            get => _backupSize;
-            set { _backupSize = value; RaisePropertyChanged(nameof(BackupSize)); }
+            get
+            {
+                return _backupSize;
+            }
+            set
+            {
+                _backupSize = value;
+                RaisePropertyChanged("BackupSize");
+            }
         }
 
         public bool HasCaculatedSize
         {
-            get => _hasCaculatedSize;
-            set { _hasCaculatedSize = value; RaisePropertyChanged(nameof(HasCaculatedSize)); }
+            get
+            {
+                return _hasCaculatedSize;
+            }
+            set
+            {
+                _hasCaculatedSize = value;
+                RaisePropertyChanged("HasCaculatedSize");
+            }
         }
     }
 }

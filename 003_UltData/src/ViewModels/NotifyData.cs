@@ -14,8 +14,15 @@ namespace UltData.ViewModels
 
         public T Value
         {
-            get => _value;
-            set { _value = value; RaisePropertyChanged(nameof(Value)); }
+            get
+            {
+                return _value;
+            }
+            set
+            {
+                _value = value;
+                RaisePropertyChanged("Value");
+            }
         }
     }
 }

@@ -25,8 +25,15 @@ namespace UltData.Model.iCloud
 
         public bool? IsChecked
         {
-            get => _isChecked;
-            set { _isChecked = value; RaisePropertyChanged(nameof(IsChecked)); }
+            get
+            {
+                return _isChecked;
+            }
+            set
+            {
+                _isChecked = value;
+                RaisePropertyChanged("IsChecked");
+            }
         }
     }
 
@@ -80,8 +87,15 @@ namespace UltData.Model.iCloud
         /// </summary>
         public int DownloadStatus
         {
-            get => _downloadStatus;
-            set { _downloadStatus = value; RaisePropertyChanged(nameof(DownloadStatus)); }
+            get
+            {
+                return _downloadStatus;
+            }
+            set
+            {
+                _downloadStatus = value;
+                RaisePropertyChanged("DownloadStatus");
+            }
         }
 
         private int _downloadStatus;

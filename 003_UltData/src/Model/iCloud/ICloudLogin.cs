@@ -25,14 +25,28 @@ namespace UltData.Model.iCloud
 
         public bool IsSelected
         {
-            get => _isSelected;
-            set { _isSelected = value; RaisePropertyChanged(nameof(IsSelected)); }
+            get
+            {
+                return _isSelected;
+            }
+            set
+            {
+                _isSelected = value;
+                RaisePropertyChanged("IsSelected");
+            }
         }
 
         public int? Number
         {
-            get => _number;
-            set { _number = value; RaisePropertyChanged(nameof(Number)); }
+            get
+            {
+                return _number;
+            }
+            set
+            {
+                _number = value;
+                RaisePropertyChanged("Number");
+            }
         }
 
         public static DataManageType GetDataManageType(ICloudTypeNumber type)
@@ -74,8 +88,15 @@ namespace UltData.Model.iCloud
 
         public string Code
         {
-            get => _code;
-            set { _code = value; RaisePropertyChanged(nameof(Code)); }
+            get
+            {
+                return _code;
+            }
+            set
+            {
+                _code = value;
+                RaisePropertyChanged("Code");
+            }
         }
 
         public string GetCode() => (Code ?? "").Trim();
@@ -96,8 +117,15 @@ namespace UltData.Model.iCloud
 
         public bool IsSelected
         {
-            get => _isSelected;
-            set { _isSelected = value; RaisePropertyChanged(nameof(IsSelected)); }
+            get
+            {
+                return _isSelected;
+            }
+            set
+            {
+                _isSelected = value;
+                RaisePropertyChanged("IsSelected");
+            }
         }
     }
 }

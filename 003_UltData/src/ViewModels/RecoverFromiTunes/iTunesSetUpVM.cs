@@ -29,44 +29,93 @@ namespace UltData.ViewModels.RecoverFromiTunes
 
         public iTunesSetUpState SetupState
         {
-            get => _setupState;
-            set { _setupState = value; RaisePropertyChanged(nameof(SetupState)); }
+            get
+            {
+                return _setupState;
+            }
+            set
+            {
+                _setupState = value;
+                RaisePropertyChanged("SetupState");
+            }
         }
 
         public double CurrentDownloadSize
         {
-            get => _currentDownloadSize;
-            set { _currentDownloadSize = value; RaisePropertyChanged(nameof(CurrentDownloadSize)); }
+            get
+            {
+                return _currentDownloadSize;
+            }
+            set
+            {
+                _currentDownloadSize = value;
+                RaisePropertyChanged("CurrentDownloadSize");
+            }
         }
 
         public double AllSize
         {
-            get => _allSize;
-            set { _allSize = value; RaisePropertyChanged(nameof(AllSize)); }
+            get
+            {
+                return _allSize;
+            }
+            set
+            {
+                _allSize = value;
+                RaisePropertyChanged("AllSize");
+            }
         }
 
         public double CurrentDownloadPercent
         {
-            get => _currentDownloadPercent;
-            set { _currentDownloadPercent = value; RaisePropertyChanged(nameof(CurrentDownloadPercent)); }
+            get
+            {
+                return _currentDownloadPercent;
+            }
+            set
+            {
+                _currentDownloadPercent = value;
+                RaisePropertyChanged("CurrentDownloadPercent");
+            }
         }
 
         public double CurrentSpeed
         {
-            get => _currentSpeed;
-            set { _currentSpeed = value; RaisePropertyChanged(nameof(CurrentSpeed)); }
+            get
+            {
+                return _currentSpeed;
+            }
+            set
+            {
+                _currentSpeed = value;
+                RaisePropertyChanged("CurrentSpeed");
+            }
         }
 
         public string CurrentSetUpFile
         {
-            get => _currentSetUpFile;
-            set { _currentSetUpFile = value; RaisePropertyChanged(nameof(CurrentSetUpFile)); }
+            get
+            {
+                return _currentSetUpFile;
+            }
+            set
+            {
+                _currentSetUpFile = value;
+                RaisePropertyChanged("CurrentSetUpFile");
+            }
         }
 
         public int RemainReStartTime
         {
-            get => _remainReStartTime;
-            set { _remainReStartTime = value; RaisePropertyChanged(nameof(RemainReStartTime)); }
+            get
+            {
+                return _remainReStartTime;
+            }
+            set
+            {
+                _remainReStartTime = value;
+                RaisePropertyChanged("RemainReStartTime");
+            }
         }
     }
 }

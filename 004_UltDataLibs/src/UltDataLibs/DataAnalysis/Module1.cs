@@ -91,7 +91,9 @@ namespace UltDataLibs.DataAnalysis
             lock (types)
             {
                 if (!open || wrapper == null)
+                {
                     return;
+                }
                 open = false;
                 done = types.ToArray();
                 types.Clear();

@@ -44,8 +44,15 @@ namespace UltData.ViewModels.Manager.WeChat
 
         public ObservableCollection<ChatVM> Items
         {
-            get => _items;
-            set { _items = value; RaisePropertyChanged(nameof(Items)); }
+            get
+            {
+                return _items;
+            }
+            set
+            {
+                _items = value;
+                RaisePropertyChanged("Items");
+            }
         }
     }
 }
