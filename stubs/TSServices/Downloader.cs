@@ -70,7 +70,8 @@ namespace TS.Downloader
                 catch (Exception)
                 {
                 }
-                Finish(cancel, error, false);
+                // Stopping can run this inline, before Dispose reports the end: a stopped download ends as cancelled.
+                Finish(cancel, error, cancel.IsCancellationRequested);
             });
         }
 

@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using FileSizeHelper = UltData.Helper.FileSizeHelper;
 using UltData.Manager;
 using Xunit;
@@ -16,7 +17,10 @@ namespace UltData.Tests.SystemRepair
     /// </summary>
     public class FirmwareDownloadTests
     {
-        /// <summary>Answers every request on a local port with <paramref name="status"/> and <paramref name="body"/>, announcing <paramref name="length"/> bytes.</summary>
+        /// <summary>
+        /// Answers every request on a local port with <paramref name="status"/> and <paramref name="body"/>, announcing
+        /// <paramref name="length"/> bytes; a body shorter than that is sent again after a pause, and the rest never comes.
+        /// </summary>
         private static HttpListener Serve(int status, byte[] body, long length, out string url)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -38,6 +42,11 @@ namespace UltData.Tests.SystemRepair
                         context.Response.OutputStream.Write(body, 0, body.Length);
                         if (body.Length == length)
                             context.Response.Close();
+                        else
+                        {
+                            Thread.Sleep(600);
+                            context.Response.OutputStream.Write(body, 0, body.Length);
+                        }
                     }
                 }
                 catch (Exception)
@@ -103,6 +112,24 @@ namespace UltData.Tests.SystemRepair
                 Assert.True(cancelled.Wait(20000));
                 Assert.False(completed);
                 Assert.False(manager.IsDownloading);
+            }
+            using (Serve(200, new byte[10], 1000000, out string url))
+            {
+                var manager = new DownloadManager();
+                bool completed = false;
+                var arrived = new ManualResetEventSlim();
+                var cancelled = new ManualResetEventSlim();
+                manager.DownloadProgressEvent += (s, e) => arrived.Set();
+                manager.DownloadCompletedEvent += (s, e) => completed = true;
+                manager.DownloadCancelledEvent += (s, e) => cancelled.Set();
+
+                manager.StartDownload(NewFolder(), url + "iPhone_Restore.ipsw");
+                Assert.True(arrived.Wait(20000));
+                // Stopped from a thread with no synchronization context, where the download's own end runs inside the stop.
+                Task.Run(() => manager.StopDownload()).Wait();
+
+                Assert.True(cancelled.Wait(20000));
+                Assert.False(completed);
             }
         }
     }
