@@ -1,9 +1,10 @@
 // Stand-in for the maker's ICloudRecovery module (outside code): the iCloud sign-in and backup pages that the
-// program hosts, and the hooks it hands them. Apple's servers are not here, so the module signs nobody in,
-// lists no backup and shows no page of its own; it keeps what the program sets and raises nothing.
+// program hosts, and the hooks it hands them. Apple's servers are not here, so the module signs nobody in and
+// lists no backup: its entry page says so and offers only the way home, through the program's navigate-home hook.
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using System.Windows.Controls;
 
 namespace ICloudRecovery.Module.Helper
 {
@@ -63,7 +64,7 @@ namespace ICloudRecovery.Module.Helper
         public static event Action<ICloudAccountLimitRequest> RequestICloudAccountLimit;
         public static event Action<iCloudGaNotifyEventArgs> iCloudOnGaNotify;
 
-        /// <summary>The module page on show; none is, as the module shows no page.</summary>
+        /// <summary>The module page on show; the entry page, the only one here, has no token.</summary>
         public static object CurrentPageToken { get; private set; } = string.Empty;
         /// <summary>Whether the module is reading the backup list.</summary>
         public static bool isGetBaskuping { get; private set; }
@@ -82,6 +83,11 @@ namespace ICloudRecovery.Module.Helper
             _isPaid = isPaid;
             _account = account;
             _userId = userId;
+        }
+
+        internal static void NavigateHome()
+        {
+            NavigateHomeAction?.Invoke();
         }
     }
 
@@ -140,7 +146,15 @@ namespace ICloudRecovery.Module.Hosting
 {
     public static class ICloudRecoveryEntryViewFactory
     {
-        /// <summary>The module's first page; the module's pages are not here, so there is none.</summary>
-        public static object CreateEntryView() => null;
+        /// <summary>The module's first page: Apple's servers cannot be reached here, so it offers only the Home button.</summary>
+        public static object CreateEntryView()
+        {
+            var home = new Button { Content = "Home", HorizontalAlignment = HorizontalAlignment.Center };
+            home.Click += (s, e) => Helper.iCloudMethodAction.NavigateHome();
+            var page = new StackPanel { VerticalAlignment = VerticalAlignment.Center };
+            page.Children.Add(new TextBlock { Text = "iCloud recovery cannot reach Apple's servers here.", HorizontalAlignment = HorizontalAlignment.Center, Margin = new Thickness(0, 0, 0, 16) });
+            page.Children.Add(home);
+            return page;
+        }
     }
 }
