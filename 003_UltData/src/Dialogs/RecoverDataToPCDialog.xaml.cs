@@ -115,6 +115,9 @@ namespace UltData.Dialogs
             {
                 expot_txt.Visibility = Visibility.Hidden;
             }
+
+            // The recovery starts once the finish handler above is attached.
+            DataRecoverVM.Instance.LoadedCommand.Execute(null);
         }
 
         private void BaseWindow_Unloaded(object sender, RoutedEventArgs e)

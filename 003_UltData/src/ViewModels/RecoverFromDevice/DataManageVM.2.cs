@@ -445,7 +445,8 @@ namespace UltData.ViewModels.RecoverFromDevice
             // The start time is taken after all dialogs that wait on the user, so it measures only
             // the recovery itself.
             _startRecover = DateTime.Now;
-            RecoverDataToPCDialog.GetInstance().ShowDialog();
+            _recoverDlg = RecoverDataToPCDialog.GetInstance();
+            _recoverDlg.ShowDialog();
         }
 
         public RelayCommand ShowSettingsCommand

@@ -437,7 +437,8 @@ namespace UltData.ViewModels.RecoverFromDevice
             // at once.
             DataRecoverVM.Instance.StopRecovery = false;
 
-            RecoverDataToPCDialog.GetInstance().ShowDialog();
+            _recoverDlg = RecoverDataToPCDialog.GetInstance();
+            _recoverDlg.ShowDialog();
             // ShowDialog blocks until the dialog closes, so the iCloud file selection is cleared
             // only after recovery ends.
             DataRecoverVM.Instance.iCloudFileModel = null;

@@ -56,6 +56,46 @@ namespace UltData.ViewModels.RecoverFromDevice
             ScanDataTypeIOS13.Clear();
             ScanDataTypeOthers.Clear();
 
+            // Photos, the photo library's videos, TV videos, music and voice memos set the bits
+            // ScanDataFromDevice reads to export them from the device. The photo library is one
+            // scan for both photo items; ExportVoiceMemo_Photos takes its types and the voice memo
+            // type out of the list once the files are exported.
+            var photoType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Photos);
+            if (true == photoType?.IsSelected)
+            {
+                typeOthers |= (uint)photoType.DataType;
+                nOthers++;
+            }
+            var photoVideoType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.PhotoVideo);
+            if (true == photoVideoType?.IsSelected)
+            {
+                typeOthers |= (uint)photoVideoType.DataType;
+                nOthers++;
+            }
+            if (true == photoType?.IsSelected || true == photoVideoType?.IsSelected)
+            {
+                ScanDataTypeOthers.Add(EnumScanType.OldAlbum);
+                ScanDataTypeOthers.Add(EnumScanType.ProcessedPhoto);
+            }
+            var tvVideoType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Videos);
+            if (true == tvVideoType?.IsSelected)
+            {
+                typeOthers |= (uint)tvVideoType.DataType;
+                nOthers++;
+            }
+            var musicType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Music);
+            if (true == musicType?.IsSelected)
+            {
+                typeOthers |= (uint)musicType.DataType;
+                nOthers++;
+            }
+            var voiceMemoType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.VoiceMemos);
+            if (true == voiceMemoType?.IsSelected)
+            {
+                typeOthers |= (uint)voiceMemoType.DataType;
+                nOthers++;
+                ScanDataTypeOthers.Add(EnumScanType.VoiceMemos);
+            }
             var calendarType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Calendar);
             if (calendarType.IsSelected)
             {
@@ -68,7 +108,7 @@ namespace UltData.ViewModels.RecoverFromDevice
             {
                 typeOthers |= (uint)remindersType.DataType;
                 nOthers++;
-                ScanDataTypeOthers.Add(EnumScanType.calendar);
+                ScanDataTypeOthers.Add(EnumScanType.Reminders);
             }
             var bookMarkType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Bookmark);
             // Types the two lists may not hold (Bookmark, History, Attachment, the chat apps and
@@ -78,12 +118,14 @@ namespace UltData.ViewModels.RecoverFromDevice
             {
                 typeOthers |= (uint)bookMarkType.DataType;
                 nOthers++;
+                ScanDataTypeOthers.Add(EnumScanType.SafariBookmark);
             }
             var historyType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.History);
             if (true == historyType?.IsSelected)
             {
                 typeOthers |= (uint)historyType.DataType;
                 nOthers++;
+                ScanDataTypeOthers.Add(EnumScanType.SafariHistory);
             }
             var noteType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Note);
             if (noteType.IsSelected)
@@ -91,6 +133,13 @@ namespace UltData.ViewModels.RecoverFromDevice
                 typeOthers |= (uint)noteType.DataType;
                 nOthers++;
                 ScanDataTypeOthers.Add(EnumScanType.note);
+            }
+            var calculatorType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Calculator);
+            if (true == calculatorType?.IsSelected)
+            {
+                typeOthers |= (uint)calculatorType.DataType;
+                nOthers++;
+                ScanDataTypeOthers.Add(EnumScanType.ST_Calculator);
             }
             var attachmentType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Attachment);
             if (true == attachmentType?.IsSelected)
@@ -169,6 +218,13 @@ namespace UltData.ViewModels.RecoverFromDevice
                 nOthers++;
                 ScanDataTypeOthers.Add(EnumScanType.callhistory);
             }
+            var voicemailType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Voicemail);
+            if (true == voicemailType?.IsSelected)
+            {
+                typeOthers |= (uint)voicemailType.DataType;
+                nOthers++;
+                ScanDataTypeOthers.Add(EnumScanType.VoiceMail);
+            }
             var wechatType = ThreePartDataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Wechat);
             if (true == wechatType?.IsSelected)
             {
@@ -227,6 +283,20 @@ namespace UltData.ViewModels.RecoverFromDevice
                 typeOthers |= (uint)viberType.DataType;
                 nOthers++;
                 ScanDataTypeOthers.Add(EnumScanType.viber);
+            }
+            var instagramType = ThreePartDataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Instagram);
+            if (true == instagramType?.IsSelected)
+            {
+                typeOthers |= (uint)instagramType.DataType;
+                nOthers++;
+                ScanDataTypeOthers.Add(EnumScanType.Instagram);
+            }
+            var kakaoTalkType = ThreePartDataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.KakaoTalk);
+            if (true == kakaoTalkType?.IsSelected)
+            {
+                typeOthers |= (uint)kakaoTalkType.DataType;
+                nOthers++;
+                ScanDataTypeOthers.Add(EnumScanType.KakaoTalk);
             }
             var kikType = ThreePartDataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Kik);
             if (true == kikType?.IsSelected)

@@ -110,6 +110,7 @@ namespace UltData.ViewModels.RecoverFromDevice
                         // The empty view is what BeginShowDataView checks for, so it can pick the
                         // first category that has data.
                         DataManageVM.Instance.SelectedDataTypeView = new ScanEmptyView();
+                        DataManageVM.Instance.DataFileterView = new ScanProgressView { DataContext = DataManageVM.Instance };
                         DataManageVM.Instance.RecoverTypes.Clear();
                         // Buttons stay disabled until BeginShowDataView turns them on. That also
                         // lets its UI block run only once.

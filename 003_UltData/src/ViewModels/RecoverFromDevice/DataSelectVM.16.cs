@@ -452,6 +452,7 @@ namespace UltData.ViewModels.RecoverFromDevice
                         MainViewModel.Instance.MainView = new DataManageView { DataContext = DataManageVM.Instance };
                         DataManageVM.Instance.SelectedDataTypeView =
                                new UltData.Views.Manager.ScanEmptyView();
+                        DataManageVM.Instance.DataFileterView = new UltData.Views.Content.ScanProgressView { DataContext = DataManageVM.Instance };
                         DataManageVM.Instance.RecoverTypes.Clear();
                         DataManageVM.Instance.ButtonsEnable = false;
                         DataManageVM.Instance.ScanResult = ScanResultType.Scanning;

@@ -4,7 +4,8 @@
 // constants and masks them as 32-bit values, so every kind a data-type list holds takes one of the low 32
 // bits, where the program's own numbers put them: 0x100 photos, 0x200 music, 0x400 TV videos, 0x800 voice
 // memos, 0x1000 to 0x4000 app media, 0x100000 photos and videos. Kinds that no list holds and that only older
-// lookups name take values that no list entry has.
+// lookups name take values that no list entry has. Full, which the home sets when no one app is asked for,
+// is None.
 namespace TS.Foundation.Data.Backup
 {
     [System.Flags]
@@ -57,7 +58,7 @@ namespace TS.Foundation.Data.Backup
         SMS = 1UL << 47,
         Strokes = 1UL << 50,
         iTunes = 1UL << 57,
-        Full = ulong.MaxValue,
+        Full = None,
         Contact = Contacts,
         Message = Messages,
         SMS_MMS_iMessage = Messages,

@@ -52,7 +52,10 @@ namespace UltData.ViewModels.Manager.WeChat
         {
             ImType = type;
             ChatId = Guid.NewGuid().ToString("N");
+            Data = data;
             AnalyzeDataToModel(data);
+            // One unticked state per message, indexed by its unique id, as a cached scan loads them.
+            data.messages.ForEach(m => Common.IMMessageCheckedStateDic[type].Add(false));
         }
 
         public IMType ImType { get; set; }
