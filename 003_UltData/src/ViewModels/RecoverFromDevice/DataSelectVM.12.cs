@@ -218,6 +218,17 @@ namespace UltData.ViewModels.RecoverFromDevice
                 nOthers++;
                 ScanDataTypeOthers.Add(EnumScanType.callhistory);
             }
+            // FaceTime calls come from the call history scan.
+            var faceTimeType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.FaceTime);
+            if (true == faceTimeType?.IsSelected)
+            {
+                typeOthers |= (uint)faceTimeType.DataType;
+                nOthers++;
+                if (!ScanDataTypeOthers.Contains(EnumScanType.callhistory))
+                {
+                    ScanDataTypeOthers.Add(EnumScanType.callhistory);
+                }
+            }
             var voicemailType = DataTypeItems.FirstOrDefault(x => (int)x.DataType == (int)BackupOptionType.Voicemail);
             if (true == voicemailType?.IsSelected)
             {
