@@ -1,8 +1,5 @@
-// Stand-in for AppService's event aggregator: keeps the subscribers that register with it; nothing publishes here.
-using System;
-using System.Collections.Generic;
-using System.Linq;
-
+// Stand-in for AppService's event aggregator: the program subscribes to the iTunes-decrypt messages, which only the
+// decrypting engine publishes; that engine is a stand-in too, so nothing is published and no subscriber is kept.
 namespace AppService.Core
 {
     /// <summary>Marks a subscriber of the event aggregator.</summary>
@@ -17,17 +14,8 @@ namespace AppService.Core
 
     public class EventAggregator
     {
-        private readonly List<WeakReference> _subscribers = new List<WeakReference>();
-
         public void Subscribe(object subscriber)
         {
-            lock (_subscribers)
-            {
-                if (!_subscribers.Any(s => s.Target == subscriber))
-                {
-                    _subscribers.Add(new WeakReference(subscriber));
-                }
-            }
         }
     }
 }
