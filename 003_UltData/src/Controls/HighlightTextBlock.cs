@@ -346,6 +346,7 @@ namespace UltData.Controls
                                         i = needcut;
                                     }
                                 }
+                                (lines[0] as Run).Text = textblock.StartMark + "..." + startTxt;
                             }
                             else if (!string.IsNullOrEmpty(textblock.StartMark))
                             {
