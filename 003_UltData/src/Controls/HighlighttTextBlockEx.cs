@@ -29,13 +29,13 @@ namespace UltData.Controls
                     string endString = string.Empty;
                     //截取显示内容
                     if (textblock.DisplayText.Contains("."))
-                        endString = textblock.DisplayText.Substring(textblock.DisplayText.LastIndexOf('.') - 3);
+                        endString = textblock.DisplayText.Substring(Math.Max(0, textblock.DisplayText.LastIndexOf('.') - 3));
                     else
                         endString = textblock.DisplayText.Substring(textblock.DisplayText.Length - 3);
                     string triString = "...";
                     // The number of leading characters is estimated with the width of "w".
                     // Example: MaxWidth 200, tail plus "..." 60, "w" 10 gives 14 characters.
-                    var startString = textblock.DisplayText.Substring(0, (int)Math.Floor((textblock.MaxWidth - MeasureTextWidth($"{endString}{triString}")) / MeasureTextWidth($"w")));
+                    var startString = textblock.DisplayText.Substring(0, Math.Max(0, (int)Math.Floor((textblock.MaxWidth - MeasureTextWidth($"{endString}{triString}")) / MeasureTextWidth($"w"))));
                     textblock.CreateHighLightText(textblock, $"{startString}{triString}{endString}");
                 }
                 else
