@@ -137,9 +137,11 @@ namespace UltData.Controls
             }
             else
             {
-                // Files with the same cleaned name and extension map to the same local path and
-                // overwrite each other.
-                var tempPath = Path.Combine(CommonVar.iColudSavePath, FileUtil.RemoveInvalidChar(VM.Node.Name, "_") + "." + VM.Node.Extension);
+                // Each file is stored in a folder named after its DownloadID, so files with the same
+                // cleaned name and extension keep separate local paths.
+                var tempDir = Path.Combine(CommonVar.iColudSavePath, FileUtil.RemoveInvalidChar(VM.Node.DownloadID, "_"));
+                Directory.CreateDirectory(tempDir);
+                var tempPath = Path.Combine(tempDir, FileUtil.RemoveInvalidChar(VM.Node.Name, "_") + "." + VM.Node.Extension);
                 using (WebClientPro webClient = new WebClientPro(VM.Node.Size))
                 {
                     bool isSuccess = false;
@@ -156,11 +158,11 @@ namespace UltData.Controls
                         catch (Exception e) //出错，重新获取url
                         {
                             LogUtil.Error("Download Error:" + VM.Node.URL + "\r\n" + e.Message, e);
-                            // After an exception a fresh URL is stored for the next load, but this
-                            // call returns without setting a final image state.
+                            // After an exception a fresh URL is stored for the next load, and this
+                            // call stops retrying and sets the failed image state.
                             VM.Node.URL = null;
                             VM.Node.URL = SignIniCloudVM.Instance.iCloud.DownloadDiskFile(VM.Node.DownloadID, VM.Node.Name);
-                            return;
+                            break;
                         }
 
                         if (isSuccess)
