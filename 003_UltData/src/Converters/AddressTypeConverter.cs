@@ -19,8 +19,8 @@ namespace UltData.Converters
             {
                 return AppService.Component.Components.LanSer.GetString("ListView_Address_Other");
             }
-            // A non-string value throws an InvalidCastException here.
-            string strtype = (string)values[0];
+            // A non-string value, such as an unset marker, is treated as an empty label.
+            string strtype = values[0] as string;
             if (string.IsNullOrEmpty(strtype))
             {
                 return AppService.Component.Components.LanSer.GetString("ListView_Address_Other");
