@@ -22,7 +22,7 @@ namespace UltData.Converters
                     // Only the first frame is used, so animated or multi-frame images show as a
                     // still.
                     var frame = BitmapDecoder.Create(new Uri(imagePath, UriKind.RelativeOrAbsolute),
-                        BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.None).Frames[0];
+                        BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad).Frames[0];
 
                     // Converting to Bgra32 gives every image one pixel format for display, with
                     // alpha kept.
