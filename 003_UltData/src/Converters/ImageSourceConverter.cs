@@ -36,8 +36,8 @@ namespace UltData.Converters
 							{
 								// The thumbnail is stretched to a fixed 122x122 size whatever the
 								// source aspect ratio.
-								var newImage = new Bitmap(image, 122, 122);
-								newImage.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
+								using (var newImage = new Bitmap(image, 122, 122))
+									newImage.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
 								// GetBuffer returns the whole backing array, which may carry
 								// unused bytes after the JPEG data.
 								var newBytes = stream.GetBuffer();
