@@ -89,7 +89,7 @@ namespace UltData.Converters
 		public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
 			// Falls back to values[1] when values[0] is an empty string.
-			var path = values[0].ToString();
+			var path = values[0] == null ? null : values[0].ToString();
 			var defaultPath = values[1].ToString();
 
 			if (string.IsNullOrEmpty(path))
