@@ -55,7 +55,7 @@ namespace UltData.Converters
                 // numbers are shown in full.
                 if ((StartCharNumber + EndCharNumber) >= strLength)
                 {
-                    return Binding.DoNothing;
+                    return phone;
                 }
                 // Negative counts make Substring throw, and the exception path leaves the target
                 // unchanged.
