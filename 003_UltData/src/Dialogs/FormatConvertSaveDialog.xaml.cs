@@ -398,7 +398,10 @@ namespace UltData.Dialogs
                         // the item that was not processed.
                         UpdateProgress(currentNum++, totalNum);
                         if (_userStop)
+                        {
+                            totalNum = currentNum - 2;
                             break;
+                        }
 
                         // Files whose conversion did not succeed are not copied. In this loop
                         // successNum is incremented for each file that is not saved, so it counts
