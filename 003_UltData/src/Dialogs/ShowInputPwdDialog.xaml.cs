@@ -104,7 +104,7 @@ namespace UltData.Dialogs
         /// <param name="e"></param>
         protected override void OnClosed(EventArgs e)
         {
-            if (IsOperateSucces)
+            if (IsOperateSucces && !IsAutoclose)
             {
                 //GA数据收集
                 if (MainViewModel.Instance.DataRecoveryMode == Enum.DataRecoveryMode.FromDevice)
@@ -368,6 +368,7 @@ namespace UltData.Dialogs
 
                 if (mbResult == TS.UI.Controls.MessageBoxResult.Yes)
                 {
+                    ForceClose = true;
                     this.CloseWin();
                 }
                 return;
