@@ -24,8 +24,12 @@ namespace UltData.Helper
             process = new Process();
             process.StartInfo = startInfo;
             process.Start();
+            var errorTask = process.StandardError.ReadToEndAsync();
+            strOutput = process.StandardOutput.ReadToEnd();
+            strError = errorTask.Result;
+            process.WaitForExit();
 
-            return 0;
+            return process.ExitCode;
         }
 
         public static int CallEpub2Pdf(string inputFile, string outputFile, out string strOutput, out string strError)
@@ -48,8 +52,9 @@ namespace UltData.Helper
             process.StartInfo.RedirectStandardError = true;
             process.Start();
             
+            var errorTask = process.StandardError.ReadToEndAsync();
             strOutput = process.StandardOutput.ReadToEnd();
-            strError = process.StandardError.ReadToEnd();
+            strError = errorTask.Result;
 
             process.WaitForExit();
 
