@@ -441,8 +441,8 @@ namespace UltData.Helper
         /// </summary>
         public void Close()
         {
-            _dataTypeItemsCache.Close();
-            _threePartDataTypeItems.Close();
+            _dataTypeItemsCache?.Close();
+            _threePartDataTypeItems?.Close();
             foreach (var item in _attachmentCache)
             {
                 item.Value.Close();
