@@ -121,16 +121,17 @@ namespace UltData.Helper
                 string videoForFfmpeg = string.Format("\"{0}\"", videoPath);
                 string thumbnailForFfmpeg = string.Format("\"{0}\"", thumbnailPath);
                 process.StartInfo.Arguments = " -i " + videoForFfmpeg + " -q:v 2 -f image2 " + thumbnailForFfmpeg;
+                int invoked = 0;
                 process.ErrorDataReceived += new DataReceivedEventHandler((sender, e) =>
                 {
-                    if (File.Exists(thumbnailPath))
+                    if (e.Data == null && File.Exists(thumbnailPath) && Interlocked.Exchange(ref invoked, 1) == 0)
                     {
                         callback?.Invoke();
                     }
                 });
                 process.OutputDataReceived += new DataReceivedEventHandler((sender, e) =>
                 {
-                    if (File.Exists(thumbnailPath))
+                    if (e.Data == null && File.Exists(thumbnailPath) && Interlocked.Exchange(ref invoked, 1) == 0)
                     {
                         callback?.Invoke();
                     }
@@ -138,6 +139,7 @@ namespace UltData.Helper
                 process.Start();
                 process.BeginErrorReadLine();
                 process.BeginOutputReadLine();
+                process.WaitForExit();
             }
         }
 
