@@ -134,6 +134,7 @@ namespace UltData.Helper
             if (DownloadFileStatus.Downloading.Equals(item.Status) || DownloadFileStatus.DownloadSuccess.Equals(item.Status) || DownloadFileStatus.FileExpired.Equals(item.Status))
             {
                 _args._currentProgress++;
+                _semaphore.Release();
                 return;
             }
 
