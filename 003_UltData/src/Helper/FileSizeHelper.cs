@@ -97,7 +97,7 @@ namespace UltData.Helper
         {
             try
             {
-                System.IO.FileStream file = new System.IO.FileStream(fileName, System.IO.FileMode.Open);
+                System.IO.FileStream file = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, FileShare.ReadWrite);
                 System.Security.Cryptography.MD5 md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
                 byte[] retVal = md5.ComputeHash(file);
                 file.Close();
