@@ -276,21 +276,21 @@ namespace UltData.Helper
                     // Indexes 0 to 13 rely on the order of the fixed columns added above. A column
                     // inserted before "Organization 1 - Department" would shift every one of these
                     // assignments.
-                    row[0] = titles[i];
-                    row[1] = item.FirstName;
-                    row[2] = item.MiddleName;
-                    row[3] = item.LastName;
-                    row[4] = item.PhoneticFirstName;
+                    row[0] = WriteCellToCSV(titles[i]);
+                    row[1] = WriteCellToCSV(item.FirstName);
+                    row[2] = WriteCellToCSV(item.MiddleName);
+                    row[3] = WriteCellToCSV(item.LastName);
+                    row[4] = WriteCellToCSV(item.PhoneticFirstName);
                     row[5] = string.Empty;
-                    row[6] = item.PhoneticLastName;
-                    row[7] = item.Prefix;
-                    row[8] = item.Suffix;
-                    row[9] = item.NickName;
+                    row[6] = WriteCellToCSV(item.PhoneticLastName);
+                    row[7] = WriteCellToCSV(item.Prefix);
+                    row[8] = WriteCellToCSV(item.Suffix);
+                    row[9] = WriteCellToCSV(item.NickName);
                     // Every row is put in the same group with this fixed value.
                     row[10] = "* My Contacts";
-                    row[11] = item.CompanyName;
-                    row[12] = item.JobTitle;
-                    row[13] = item.Department;
+                    row[11] = WriteCellToCSV(item.CompanyName);
+                    row[12] = WriteCellToCSV(item.JobTitle);
+                    row[13] = WriteCellToCSV(item.Department);
 
                     if (item.Phones != null)
                     {
@@ -413,13 +413,14 @@ namespace UltData.Helper
                     if (item.Profiles != null)
                     {
                         // Profiles are placed in the IM column group that follows the last IM. For
-                        // example, with 2 IMs they go to "IM 3".
+                        // example, with 2 IMs the first goes to "IM 3" and the next to "IM 4".
                         int count = item.IMs != null ? item.IMs.Count : 0;
                         for (int j = 0; j < item.Profiles.Count; j++)
                         {
                             row[$"IM {count + 1} - Type"] = WriteCellToCSV(item.Profiles[j].Label?.ToLowerInvariant());
                             row[$"IM {count + 1} - Lable"] = row[$"IM {count + 1} - Type"];
                             row[$"IM {count + 1} - Value"] = WriteCellToCSV(item.Profiles[j].User);
+                            count++;
                         }
                     }
                     row["Notes"] = WriteCellToCSV(item.Notes);
@@ -701,6 +702,11 @@ namespace UltData.Helper
                                     _htmlStr.Append(":;;");
                                     AddAddress(stmodel);
                                 }
+                            }
+                            else
+                            {
+                                _htmlStr.Append(":;;");
+                                AddAddress(stmodel);
                             }
                             _htmlStr.Append("\r\n");
                             // X-ABADR carries the country code under the same item group. The line
