@@ -30,9 +30,9 @@ namespace UltData.Helper
                 if (img.OpacityMask == null)
                 {
                     Border bd = new Border();
-                    // This throws if the image has no Border ancestor at the time the property is
-                    // first set.
-                    bd.Background = GetParentObject<Border>(img).Background;
+                    // An opaque brush is used if the image has no Border ancestor at the time the
+                    // property is first set.
+                    bd.Background = GetParentObject<Border>(img)?.Background ?? Brushes.Black;
                     VisualBrush brush = new VisualBrush();
                     brush.Visual = bd;
                     img.OpacityMask = brush;
