@@ -80,9 +80,12 @@ namespace UltData.Helper
                     }
                 }
                 //下载成功，将下载文件Url记录，等待定时更新数据库做持久化
-                if (!this._success.Contains(file.Url))
+                lock (_success)
                 {
-                    this._success.Add(file.Url);
+                    if (!this._success.Contains(file.Url))
+                    {
+                        this._success.Add(file.Url);
+                    }
                 }
             }
             // Status is updated for every event, not only on success.
@@ -321,7 +324,9 @@ namespace UltData.Helper
         {
             try
             {
-                if (!_success.Any())
+                List<string> pending;
+                lock (_success) { pending = _success.ToList(); }
+                if (!pending.Any())
                 {
                     return;
                 }
@@ -330,7 +335,7 @@ namespace UltData.Helper
                 var data = this.Db.Queryable<InsFileRecord>().ToList();
                 List<InsFileRecord> wait = new List<InsFileRecord>();
                 List<InsFileRecord> waitUpdateData = new List<InsFileRecord>();
-                foreach (var m in _success)
+                foreach (var m in pending)
                 {
                     var file = FirstOrDefault(m);
                     if (file == null)
@@ -378,7 +383,7 @@ namespace UltData.Helper
                     foreach (var m in wait)
                     {
                         var file = FirstOrDefault(m.Url);
-                        _success.Remove(m.Url);
+                        lock (_success) { _success.Remove(m.Url); }
                     }
                 }
                 if (this.Db.Updateable<InsFileRecord>(waitUpdateData).ExecuteCommand() > 0)
@@ -387,7 +392,7 @@ namespace UltData.Helper
                     foreach (var m in waitUpdateData)
                     {
                         var file = FirstOrDefault(m.Url);
-                        _success.Remove(m.Url);
+                        lock (_success) { _success.Remove(m.Url); }
                     }
                 }
             }
