@@ -143,7 +143,7 @@ namespace UltData.Helper
             {
                 httpClient.Timeout = TimeSpan.FromMilliseconds(Timeout);
                 httpClient.DefaultRequestHeaders.UserAgent.ParseAdd(GetHttpUserAgent());
-                FilePath = System.IO.Path.Combine(folder, string.IsNullOrWhiteSpace(fileName) ? System.IO.Path.GetFileName(url) : fileName);
+                FilePath = System.IO.Path.Combine(folder, string.IsNullOrWhiteSpace(fileName) ? System.IO.Path.GetFileName(url.Split('?')[0]) : fileName);
 
                 using (HttpRequestMessage httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, url))
                 {
@@ -153,9 +153,10 @@ namespace UltData.Helper
 
                     long totalBytes = 0;
 
-                    using (System.IO.FileStream fs = new System.IO.FileStream(FilePath, System.IO.FileMode.Append, System.IO.FileAccess.Write))
+                    using (System.IO.FileStream fs = new System.IO.FileStream(FilePath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write))
                     {
                         long fileLength = fs.Length;
+                        fs.Seek(0, System.IO.SeekOrigin.End);
                         if (fileLength > 0)
                         {
                             //设置读取的起始、结束位置 
@@ -178,7 +179,12 @@ namespace UltData.Helper
 
                             task.Result.EnsureSuccessStatusCode();
 
-                            totalBytes = (long)task.Result.Content.Headers.ContentLength;
+                            if (fileLength > 0 && task.Result.StatusCode != System.Net.HttpStatusCode.PartialContent)
+                            {
+                                fs.SetLength(0);
+                            }
+
+                            totalBytes = task.Result.Content.Headers.ContentLength ?? 0;
 
                             var taskStream = task.Result.Content.ReadAsStreamAsync();
                             taskStream.Wait();
