@@ -458,6 +458,10 @@ namespace UltData.Helper
                 Cmd = 5,
                 Data = Tuple.Create<Dictionary<ICloudTypeNumber, int>, string>(ScanTypes, downloadDir).JsonSerialize()
             }.JsonSerialize(), out resMsg);
+            if (resMsg == null)
+            {
+                return;
+            }
 
             // 检测iCloud盘
             Task.Factory.StartNew(OnQuryLocaliCloudDrive, TaskCreationOptions.LongRunning);
