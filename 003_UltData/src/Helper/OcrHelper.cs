@@ -151,9 +151,12 @@ namespace UltData.Helper
                             break;
                         }
 
-                        // Holds the current thread 3 s after each unfinished poll. Ten polls can
-                        // add up to 10 × 3 = 30 s of waiting.
-                        Thread.Sleep(3000);
+                        // Waits 3 s without blocking after each unfinished poll except the last. Ten polls can
+                        // add up to 9 × 3 = 27 s of waiting.
+                        if (i < 9)
+                        {
+                            await Task.Delay(3000);
+                        }
                     }
                 }
             }
