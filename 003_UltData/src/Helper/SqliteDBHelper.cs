@@ -92,12 +92,14 @@ namespace UltData.Helper
                 }
 
                 // The schema is built only when there is no open connection or the file is
-                // missing; CreateFile truncates any existing file at that path, so an existing
-                // database is reset whenever InitDb runs with no open connection, which includes
-                // every call because Close above always clears it.
+                // missing; the file is created only when it does not exist yet, so an existing
+                // database keeps its stored messages and only missing tables are added.
                 if (_conn == null || !File.Exists(dataBaseFile))
                 {
-                    SQLiteConnection.CreateFile(dataBaseFile);
+                    if (!File.Exists(dataBaseFile))
+                    {
+                        SQLiteConnection.CreateFile(dataBaseFile);
+                    }
                     this.InitConFactory();
                     CreateTable<WeChatMessageModel>();
                     CreateTable<LineMessageModel>();

@@ -67,7 +67,7 @@ namespace UltData.Tests.RecoverFromDevice
         }
 
         [Fact]
-        public void AnotherScanStartsFromAnEmptyDatabase()
+        public void ReopeningAHistoryDatabaseKeepsItsMessages()
         {
             string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "messges");
             var db = SqliteDBHelper.Instance;
@@ -75,7 +75,7 @@ namespace UltData.Tests.RecoverFromDevice
             db.InsertAll(new[] { Msg(1, "chat", "old") });
 
             Assert.Equal(0, db.InitDb(file));
-            Assert.Equal(0, db.GetChatMessageCountByChatId("chat", typeof(WhatsAppMessageModel)));
+            Assert.Equal(1, db.GetChatMessageCountByChatId("chat", typeof(WhatsAppMessageModel)));
         }
     }
 }
