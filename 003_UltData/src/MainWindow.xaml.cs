@@ -673,7 +673,7 @@ namespace UltData
                                 {
                                     foreach (var item in appType.ItemsFilter)
                                     {
-                                        if (item is AttachPhotoModel attachment)
+                                        if (item is AttachVideoModel attachment)
                                         {
                                             attachment.IsSelected = true;
                                         }
@@ -716,7 +716,7 @@ namespace UltData
                                 {
                                     foreach (var item in appType.ItemsFilter)
                                     {
-                                        if (item is AttachPhotoModel attachment)
+                                        if (item is AttachAudioModel attachment)
                                         {
                                             attachment.IsSelected = true;
                                         }
