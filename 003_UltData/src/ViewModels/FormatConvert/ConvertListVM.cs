@@ -712,6 +712,12 @@ namespace UltData.ViewModels.FormatConvert
 
                 bool isHeicToJpg = ConvertAddVM.Instance.functionType == ConvertFunctionType.HeicToJpg;
                 string targetExt = isHeicToJpg ? ".jpg" : ".pdf";
+                string uniqueTargetPath = Path.Combine(_savePath, Path.GetFileNameWithoutExtension(file) + targetExt);
+                int dupIndex = 1;
+                while (AllFiles.Any(x => string.Equals(x.targetPath, uniqueTargetPath, StringComparison.CurrentCultureIgnoreCase)))
+                {
+                    uniqueTargetPath = Path.Combine(_savePath, Path.GetFileNameWithoutExtension(file) + " (" + dupIndex++ + ")" + targetExt);
+                }
                 AllFiles.Add(new ConvertListDataStruct
                 {
                     convertType = ConvertAddVM.Instance.functionType,
@@ -723,7 +729,7 @@ namespace UltData.ViewModels.FormatConvert
                     showProgressValue = 0,
                     errorMsg = "",
                     sourcePath = file,
-                    targetPath = Path.Combine(_savePath, Path.GetFileNameWithoutExtension(file) + targetExt),
+                    targetPath = uniqueTargetPath,
                     IsSelected = false,
 
                     FileName = "",
@@ -1041,7 +1047,7 @@ namespace UltData.ViewModels.FormatConvert
         /// <returns></returns>
         public int CheckProgressAndKill()
         {
-            string pName = ConvertAddVM.Instance.functionType == ConvertFunctionType.HeicToJpg ? "magick.exe" : "epub2pdf.exe";
+            string pName = ConvertAddVM.Instance.functionType == ConvertFunctionType.HeicToJpg ? "magick" : "epub2pdf";
             while (true)
             {
                 bool isAllFinish = true;
