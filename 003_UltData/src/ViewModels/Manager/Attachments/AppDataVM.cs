@@ -176,13 +176,12 @@ namespace UltData.ViewModels.Manager.Attachments
 
             // Every instance subscribes, so a language switch refreshes the Items of each live
             // list and redraws its localized text.
-            IoC.Get<ILanguageService>().LanguageChangedEvent += languageService_LanguageChangedEvent;
+            WeakEventManager<ILanguageService, LanguageChangedEventArgs>.AddHandler(IoC.Get<ILanguageService>(), nameof(ILanguageService.LanguageChangedEvent), languageService_LanguageChangedEvent);
         }
 
         /// <summary>
-        /// The finalizer unsubscribes from the language service. While that subscription is live,
-        /// the service holds a reference to this instance, so the instance stays reachable until
-        /// the handler is removed some other way.
+        /// The subscription is held through a weak event manager, so the service does not keep
+        /// this instance reachable; the finalizer's direct unsubscribe then finds no handler.
         /// </summary>
         ~AppDataVM() {
             var languageService = IoC.Get<ILanguageService>();
