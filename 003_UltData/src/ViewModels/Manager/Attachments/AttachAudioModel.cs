@@ -39,8 +39,8 @@ namespace UltData.ViewModels.Manager.Attachments
             {
                 //在文件名称中有点获取后缀会获取错误
                 var endIndex = data.relative_path.LastIndexOf('.'); //结束位置
-                // Throws if the path holds no dot, because LastIndexOf then returns -1.
-                FileExtention = data.relative_path.Substring(endIndex);
+                // A path that holds no dot gets an empty extension, because LastIndexOf then returns -1.
+                FileExtention = endIndex >= 0 ? data.relative_path.Substring(endIndex) : string.Empty;
             }
 
             // Falls back to the scanned size when the backup file is absent; the value is added to
