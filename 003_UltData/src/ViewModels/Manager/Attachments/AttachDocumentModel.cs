@@ -17,8 +17,7 @@ using UltDataLibs.DataAnalysis;
 namespace UltData.ViewModels.Manager.Attachments
 {
     /// <summary>
-    /// Wraps one scanned document attachment; the logic matches AttachOtherDocModel except for its
-    /// safer extension fallback.
+    /// Wraps one scanned document attachment; the logic matches AttachOtherDocModel.
     /// </summary>
     public class AttachDocumentModel : ViewModelBaseOld, IPreview
     {
@@ -130,8 +129,8 @@ namespace UltData.ViewModels.Manager.Attachments
     }
 
     /// <summary>
-    /// Same shape as AttachDocumentModel and also typed Document, but its extension fallback keeps
-    /// the dot lookup that throws when there is no dot.
+    /// Same shape as AttachDocumentModel and also typed Document; its extension fallback yields
+    /// an empty extension when there is no dot.
     /// </summary>
     public class AttachOtherDocModel : ViewModelBaseOld, IPreview
     {
@@ -153,8 +152,8 @@ namespace UltData.ViewModels.Manager.Attachments
             {
                 //在文件名称中有点获取后缀会获取错误
                 var endIndex = data.relative_path.LastIndexOf('.'); //结束位置
-                // endIndex is -1 for paths without a dot, which makes Substring throw.
-                FileExtention = data.relative_path.Substring(endIndex);
+                // endIndex is -1 for paths without a dot, which yields an empty extension.
+                FileExtention = endIndex >= 0 ? data.relative_path.Substring(endIndex) : string.Empty;
             }
 
             SortSize = File.Exists(data.backup_path) ? data.backup_path.GetSortSize() : data.file_size;
