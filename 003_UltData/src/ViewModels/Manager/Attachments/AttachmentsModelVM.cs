@@ -313,10 +313,13 @@ namespace UltData.ViewModels.Manager.Attachments
                 item.IsChecked = false; 
                 foreach (var v in item.ItemsFilter)
                 {
-                    // Only audio, document and other-document items are changed here; photo and
-                    // video entries keep their IsSelected.
+                    // Photo, video, audio, document and other-document items are changed here.
                     if (v is AttachAudioModel)
                         ((AttachAudioModel)v).IsSelected = false;
+                    else if (v is AttachPhotoModel)
+                        ((AttachPhotoModel)v).IsSelected = false;
+                    else if (v is AttachVideoModel)
+                        ((AttachVideoModel)v).IsSelected = false;
                     else if (v is AttachDocumentModel)
                         ((AttachDocumentModel)v).IsSelected = false;
                     else if (v is AttachOtherDocModel)
@@ -330,6 +333,10 @@ namespace UltData.ViewModels.Manager.Attachments
                 {
                     if (v is AttachAudioModel)
                         ((AttachAudioModel)v).IsSelected = true;
+                    else if (v is AttachPhotoModel)
+                        ((AttachPhotoModel)v).IsSelected = true;
+                    else if (v is AttachVideoModel)
+                        ((AttachVideoModel)v).IsSelected = true;
                     else if (v is AttachDocumentModel)
                         ((AttachDocumentModel)v).IsSelected = true;
                     else if (v is AttachOtherDocModel)
