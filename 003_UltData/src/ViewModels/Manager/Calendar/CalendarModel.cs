@@ -65,11 +65,16 @@ namespace UltData.ViewModels.Manager.Calendar
                 }
 
                 // A parsed year of 1604 is likewise replaced with the current year, keeping month,
-                // day and time. A Feb 29 date would throw here, because this line is not inside a
-                // try.
-                if (StartTime.Year == 1604)
+                // day and time. A Feb 29 date that does not exist this year keeps its 1604 value.
+                try
                 {
-                    StartTime = new DateTime(DateTime.Now.Year, StartTime.Month, StartTime.Day, StartTime.Hour, StartTime.Minute, StartTime.Second);
+                    if (StartTime.Year == 1604)
+                    {
+                        StartTime = new DateTime(DateTime.Now.Year, StartTime.Month, StartTime.Day, StartTime.Hour, StartTime.Minute, StartTime.Second);
+                    }
+                }
+                catch (Exception ex)
+                {
                 }
                 try
                 {
