@@ -343,16 +343,15 @@ namespace UltData.ViewModels.Manager.Calendar
                 {
                     // Case-insensitive match across all displayed text fields. The date strings
                     // are not lowered, only the key. A null Title, Location, URL, Calendar,
-                    // Invited or Note throws, and the empty catch then swallows it, leaving Items
-                    // cleared and the view unchanged.
-                    var datas = CalendarFilterList.Where(x => x.Title.ToLower().Contains(searchKey.ToLower())
+                    // Invited or Note counts as no match for that field.
+                    var datas = CalendarFilterList.Where(x => x.Title?.ToLower().Contains(searchKey.ToLower()) == true
                     || TimeHelper.ToStr(x.StartTime).Contains(searchKey.ToLower())
                     || TimeHelper.ToStr(x.EndTime).Contains(searchKey.ToLower())
-                    || x.Location.ToLower().Contains(searchKey.ToLower())
-                    || x.URL.ToLower().Contains(searchKey.ToLower())
-                    || x.Calendar.ToLower().Contains(searchKey.ToLower())
-                    || x.Invited.ToLower().Contains(searchKey.ToLower())
-                    || x.Note.ToLower().Contains(searchKey.ToLower())
+                    || x.Location?.ToLower().Contains(searchKey.ToLower()) == true
+                    || x.URL?.ToLower().Contains(searchKey.ToLower()) == true
+                    || x.Calendar?.ToLower().Contains(searchKey.ToLower()) == true
+                    || x.Invited?.ToLower().Contains(searchKey.ToLower()) == true
+                    || x.Note?.ToLower().Contains(searchKey.ToLower()) == true
                     );
                     if (filter.Equals("0"))
                     {
@@ -471,14 +470,14 @@ namespace UltData.ViewModels.Manager.Calendar
                 }
                 else
                 {
-                    var datas = CalendarFilterList.Where(x => x.Title.ToLower().Contains(searchKey.ToLower())
+                    var datas = CalendarFilterList.Where(x => x.Title?.ToLower().Contains(searchKey.ToLower()) == true
                      || TimeHelper.ToStr(x.StartTime).Contains(searchKey.ToLower())
                     || TimeHelper.ToStr(x.EndTime).Contains(searchKey.ToLower())
-                    || x.Location.ToLower().Contains(searchKey.ToLower())
-                    || x.URL.ToLower().Contains(searchKey.ToLower())
-                    || x.Calendar.ToLower().Contains(searchKey.ToLower())
-                    || x.Invited.ToLower().Contains(searchKey.ToLower())
-                    || x.Note.ToLower().Contains(searchKey.ToLower())
+                    || x.Location?.ToLower().Contains(searchKey.ToLower()) == true
+                    || x.URL?.ToLower().Contains(searchKey.ToLower()) == true
+                    || x.Calendar?.ToLower().Contains(searchKey.ToLower()) == true
+                    || x.Invited?.ToLower().Contains(searchKey.ToLower()) == true
+                    || x.Note?.ToLower().Contains(searchKey.ToLower()) == true
                     );
                     if (filter.Equals("0"))
                     {
