@@ -225,8 +225,8 @@ namespace UltData.ViewModels.Manager.Call
         private void SelectAll(object para)
         {
             var viberVM = para as ViberCallVM;
-            // This toggles between all and none. A PartSelect state matches neither branch, so the
-            // items are left as they are, and only the shared state below is pushed.
+            // This toggles between all and none. A PartSelect state is handled like none, so every
+            // item gets selected.
             if (viberVM.SelectedType == DataSelectedType.AllSelect)
             {
                 viberVM.SelectedType = DataSelectedType.UnSelect;
@@ -238,7 +238,7 @@ namespace UltData.ViewModels.Manager.Call
                         itemModel.IsSelected = false;
                 }
             }
-            else if (viberVM.SelectedType == default(DataSelectedType) || viberVM.SelectedType == DataSelectedType.UnSelect)
+            else if (viberVM.SelectedType == default(DataSelectedType) || viberVM.SelectedType == DataSelectedType.UnSelect || viberVM.SelectedType == DataSelectedType.PartSelect)
             {
                 viberVM.SelectedType = DataSelectedType.AllSelect;
                 foreach (var item in viberVM.ViberCallFilterList)
