@@ -247,15 +247,14 @@ namespace UltData.ViewModels.Manager.Contacts
                 else
                 {
                     // Case-insensitive substring match on last, first or middle name, or any phone
-                    // value. A null name part or phone value throws and lands in the catch, which
-                    // shows nothing.
+                    // value. A null name part or phone value is treated as empty text.
                     var datas = ContactsFileterList.Where(x =>
                     {
                         //过滤条件：姓名，姓名，中名，任一电话
-                        return x.Data.Last.ToLower().Contains(searchKey.ToLower())
-                         || x.Data.First.ToLower().Contains(searchKey.ToLower())
-                         || x.Data.Middle.ToLower().Contains(searchKey.ToLower())
-                         || x.Data.phones.Any(y => y.values.ToLower().Contains(searchKey.ToLower()));
+                        return (x.Data.Last ?? string.Empty).ToLower().Contains(searchKey.ToLower())
+                         || (x.Data.First ?? string.Empty).ToLower().Contains(searchKey.ToLower())
+                         || (x.Data.Middle ?? string.Empty).ToLower().Contains(searchKey.ToLower())
+                         || x.Data.phones.Any(y => (y.values ?? string.Empty).ToLower().Contains(searchKey.ToLower()));
                     });
                     if (filter.Equals("0"))
                     {
@@ -373,10 +372,10 @@ namespace UltData.ViewModels.Manager.Contacts
                     {
 
                         //姓名，姓名，中名，任一电话
-                        return x.Data.Last.ToLower().Contains(searchKey.ToLower())
-                         || x.Data.First.ToLower().Contains(searchKey.ToLower())
-                         || x.Data.Middle.ToLower().Contains(searchKey.ToLower())
-                         || x.Data.phones.Any(y => y.values.ToLower().Contains(searchKey.ToLower()));
+                        return (x.Data.Last ?? string.Empty).ToLower().Contains(searchKey.ToLower())
+                         || (x.Data.First ?? string.Empty).ToLower().Contains(searchKey.ToLower())
+                         || (x.Data.Middle ?? string.Empty).ToLower().Contains(searchKey.ToLower())
+                         || x.Data.phones.Any(y => (y.values ?? string.Empty).ToLower().Contains(searchKey.ToLower()));
                     });
                     if (filter.Equals("0"))
                     {
