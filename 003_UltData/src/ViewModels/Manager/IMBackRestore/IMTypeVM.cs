@@ -732,7 +732,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                         SelectedItem.IsEncrypted = false;
                         SelectedItem.BackupPath = dlg.DecryptedFolder;
                         decryptedFolder = dlg.DecryptedFolder;
-                        IMBackRestoreVM.Instance.dicEncryptBackups.Add(folder, dlg.DecryptedFolder);
+                        IMBackRestoreVM.Instance.dicEncryptBackups[folder] = dlg.DecryptedFolder;
                     }
                 }
             }
@@ -1029,7 +1029,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
             }
 
             // The timer checks the device every 500 ms while the pre-restore dialogs are shown. It
-            // is created only once and stopped just before BeginRestore.
+            // is stopped just before BeginRestore or when the restore is abandoned.
             if (deviceTimer == null)
             {
                 deviceTimer = new System.Timers.Timer(500);
@@ -1048,6 +1048,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                 if (SelectedItem == null)
                 {
                     OkMessageDialogCustom.ShowMessage(string.Format(Components.LanSer.GetString("SocialApp_SelectBackupToRestore"), IMName), "", Components.LanSer.GetString("btn_ok"), MessageBoxImage.Exclamation, App.Current.MainWindow);
+                    KillDeviceTimer();
                     return;
                 }
                 if (SelectedItem.IsEncrypted)
@@ -1067,6 +1068,8 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                             if (isDecrypted)
                             {
                                 decryptedFolder = existDecryptFolder;
+                                SelectedItem.IsEncrypted = false;
+                                SelectedItem.BackupPath = existDecryptFolder;
                             }
                         }
                     }
@@ -1078,12 +1081,13 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                         dlg.ShowDialog();
                         if (!dlg.IsDecrypted)
                         {
+                            KillDeviceTimer();
                             return;
                         }
                         SelectedItem.IsEncrypted = false;
                         SelectedItem.BackupPath = dlg.DecryptedFolder;
                         decryptedFolder = dlg.DecryptedFolder;
-                        IMBackRestoreVM.Instance.dicEncryptBackups.Add(folder, dlg.DecryptedFolder);
+                        IMBackRestoreVM.Instance.dicEncryptBackups[folder] = dlg.DecryptedFolder;
                     }
                 }
             }
@@ -1097,6 +1101,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                 RecoveryModeVM.Instance.IsShowBackBtn = true;
                 DisConnectState = 2;
                 MainViewModel.Instance.MainView = new DisConnectView() { DataContext = RecoveryModeVM.Instance };
+                KillDeviceTimer();
                 return;
             }
 
@@ -1133,6 +1138,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                 }
                 copy.GetShowUpgradeSource = ShowUpgradeSource.ClickRestore;
                 copy.ShowDialog();
+                KillDeviceTimer();
                 return;
             }
             if (ComRegisterHelper.IsExceedDeviceLimit(new[] { deviceUuid }, out var isNetWorkLimit))
@@ -1145,6 +1151,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                 {
                     ComRegisterHelper.ShowDeviceLimitDialog();
                 }
+                KillDeviceTimer();
                 return;
             }
 
@@ -1159,12 +1166,14 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                 SendGAManager.GetInstance().SendGAReportAsyn(GACategory.AppSituation, GAction.RestoreSituation, "RestoreUnder10");
                 SendGAManager.GetInstance().SendGAReportAsyn(GACategory.AppSituation, GAction.AppRestoreSituation, GALabel.GetInstance().AppFunctionSelect + "_RestoreUnder10");
                 OkMessageDialogCustom.ShowMessage(Components.LanSer.GetString("SocialApp_NotSupportIOS10Below"), "", Components.LanSer.GetString("btn_ok"), MessageBoxImage.Exclamation, App.Current.MainWindow);
+                KillDeviceTimer();
                 return;
             }
             else if (exVersion >= new Version(27, 0))
             {
                 Logger.Info("Recover " + IMIdentifyStr + " to device, iOS version equal or greater than 27.0: " + iOSVersion);
                 OkMessageDialogCustom.ShowMessage(Components.LanSer.GetString("text1051_ios27_not_support_im_to_device"), "", Components.LanSer.GetString("btn_ok"), MessageBoxImage.Exclamation, App.Current.MainWindow);
+                KillDeviceTimer();
                 return;
             }
             //备份和安装了目标应用的比较
@@ -1172,6 +1181,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
             MessageBoxResult result = YesNoMessageDialogCustom.ShowMessage(string.Format(Components.LanSer.GetString("SocialApp_RestoreRiskCover"), IMName), "", Components.LanSer.GetString("btn_yes"), Components.LanSer.GetString("btn_no"), MessageBoxImage.Question, App.Current.MainWindow);
             if (result != MessageBoxResult.Yes)
             {
+                KillDeviceTimer();
                 return;
             }
             SendGAManager.GetInstance().SendGAReportAsyn(GACategory.AppSituation, GAction.RestoreSituation, "ContinueRestore1");
@@ -1181,6 +1191,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                 SendGAManager.GetInstance().SendGAReportAsyn(GACategory.AppSituation, GAction.RestoreSituation, "DeviceHasNoInstallApp");
                 SendGAManager.GetInstance().SendGAReportAsyn(GACategory.AppSituation, GAction.AppRestoreSituation, GALabel.GetInstance().AppFunctionSelect + "_DeviceHasNoInstallApp");
                 OkMessageDialogCustom.ShowMessage(string.Format(Components.LanSer.GetString("SocialApp_NotInstallApp"), IMName), "", Components.LanSer.GetString("btn_ok"), MessageBoxImage.Exclamation, App.Current.MainWindow);
+                KillDeviceTimer();
                 return;
             }
 
@@ -1188,6 +1199,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
             {
                 if (OkMessageDialogCustom.ShowMessage(Components.LanSer.GetString("SocialApp_BesureLoginLine"), "", Components.LanSer.GetString("SocialApp_HasLogin"), MessageBoxImage.Exclamation, App.Current.MainWindow) != MessageBoxResult.OK)
                 {
+                    KillDeviceTimer();
                     return;
                 }
             }
@@ -1195,6 +1207,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
             {
                 if (OkMessageDialogCustom.ShowMessage(string.Format(Components.LanSer.GetString("SocialApp_MakeSureLogin"), IMName), "", Components.LanSer.GetString("SocialApp_HasLogin"), MessageBoxImage.Exclamation, App.Current.MainWindow) != MessageBoxResult.OK)
                 {
+                    KillDeviceTimer();
                     return;
                 }
 
@@ -1205,7 +1218,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
             var curInfo = SocialAppHelper.GetCurrentAppInfo(deviceId);
             BackupFileInfo backFileInfo = SocialAppHelper.AnalysisAppBackupInfo(IMBackRestoreVM.Instance.ReadyToRestoreFrom == 1 ? SelectedItem.BackupPath : CurrentBackModel.BackupPath);
             var curBundleVersion = curInfo.CFBundleVersion;
-            var backBundleVersion = backFileInfo.SocialAppVersion;
+            var backBundleVersion = backFileInfo?.SocialAppVersion;
             if (!string.IsNullOrEmpty(curBundleVersion) && !string.IsNullOrEmpty(backBundleVersion))
             {
                 Version beginVersion = new Version("0.0");
@@ -1220,6 +1233,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                         SendGAManager.GetInstance().SendGAReportAsyn(GACategory.AppSituation, GAction.RestoreSituation, "AppVersionIsLow");
                         SendGAManager.GetInstance().SendGAReportAsyn(GACategory.AppSituation, GAction.AppRestoreSituation, GALabel.GetInstance().AppFunctionSelect + "_AppVersionIsLow");
                         OkMessageDialogCustom.ShowMessage(string.Format(Components.LanSer.GetString("SocialApp_AppVersionTooLow"), IMName), "", Components.LanSer.GetString("btn_ok"), MessageBoxImage.Exclamation, App.Current.MainWindow);
+                        KillDeviceTimer();
                         return;
                     }
                 }
@@ -1243,17 +1257,19 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                     SendGAManager.GetInstance().SendGAReportAsyn(GACategory.AppSituation, GAction.RestoreSituation, "RestoreNoEnoughDeviceSpace");
                     SendGAManager.GetInstance().SendGAReportAsyn(GACategory.AppSituation, GAction.AppRestoreSituation, GALabel.GetInstance().AppFunctionSelect + "_RestoreNoEnoughDeviceSpace");
                     OkMessageDialogCustom.ShowMessage(string.Format(Components.LanSer.GetString("SocialApp_DeviceSpcaeNotEnougth"), 200), "", Components.LanSer.GetString("btn_ok"), MessageBoxImage.Exclamation, App.Current.MainWindow);
+                    KillDeviceTimer();
                     return;
                 }
             }
             else
             {
                 OkMessageDialogCustom.ShowMessage(string.Format(Components.LanSer.GetString("SocialApp_DeviceSpcaeNotEnougth"), 200), "", Components.LanSer.GetString("btn_ok"), MessageBoxImage.Exclamation, App.Current.MainWindow);
+                KillDeviceTimer();
                 return;
             }
 
             // If Find My iPhone is on, restore continues only after the dialog reports that it was
-            // turned off. If the dialog is closed, the device watch timer keeps running.
+            // turned off. The device watch timer is stopped once the dialog closes.
             if (DeviceManager.GetInstance().iCloudOpenStatus(TS.Foundation.Data.iCloud.iCloudType.findMyIphone))
             {
                 SendGAManager.GetInstance().SendGAReportAsyn(GACategory.AppSituation, GAction.RestoreSituation, "CloseFindiPhone");
@@ -1264,6 +1280,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 };
                 closefindphone.ShowDialog();
+                KillDeviceTimer();
                 if (closefindphone.IsSuccess)
                 {
                     KillDeviceTimer();
@@ -1614,7 +1631,7 @@ namespace UltData.ViewModels.Manager.IMBackRestore
                         }
                         Model.IsEncrypted = false;
                         decryptedFolder = dlg.DecryptedFolder;
-                        IMBackRestoreVM.Instance.dicEncryptBackups.Add(folder, dlg.DecryptedFolder);
+                        IMBackRestoreVM.Instance.dicEncryptBackups[folder] = dlg.DecryptedFolder;
                     }
                 }
                 else
