@@ -179,10 +179,10 @@ namespace UltData.ViewModels.Manager.Message
                 }
             }
 
-            // Unlike the dates parsed inside the try blocks, an unparseable send_date here throws
-            // out of the constructor.
+            // An unparseable send_date here sorts as the minimum DateTime, like the fallback used
+            // for SendTime below.
             var lastModel = data.messages
-                .OrderBy(x => DateTime.Parse(x.send_date, DateTimeFormatInfo.InvariantInfo))
+                .OrderBy(x => ParseSendDate(x.send_date))
                 .Last();
             // When the latest message has attachments, the preview describes the last one instead
             // of showing the message text.
@@ -232,7 +232,7 @@ namespace UltData.ViewModels.Manager.Message
             }
 
             var orderedMessages = data.messages
-                .OrderBy(x => DateTime.Parse(x.send_date, DateTimeFormatInfo.InvariantInfo));
+                .OrderBy(x => ParseSendDate(x.send_date));
             foreach (var item in orderedMessages)
             {
                 // A message with attachments produces one entry per attachment, followed by one
@@ -377,6 +377,14 @@ namespace UltData.ViewModels.Manager.Message
                     Messages.Add(model);
                 }
             }
+        }
+
+        private static DateTime ParseSendDate(string sendDate)
+        {
+            DateTime result;
+            return DateTime.TryParse(sendDate, DateTimeFormatInfo.InvariantInfo, DateTimeStyles.AllowWhiteSpaces, out result)
+                ? result
+                : DateTime.MinValue;
         }
     }
 }
