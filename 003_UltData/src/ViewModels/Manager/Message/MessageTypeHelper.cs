@@ -22,16 +22,16 @@ namespace UltData.ViewModels.Manager.Message
                 case "video":
                     return Enum.MessageContentType.Video;
                 case "text":
-                    // A "text" type with no '/' part throws IndexOutOfRangeException; every
-                    // subtype returns PersonCard.
+                    // A "text" type with no '/' part throws IndexOutOfRangeException; "vcard" returns
+                    // PersonCard, "x-vlocation" returns Location and any other subtype returns Text.
                     switch (typeStr.Split('/')[1].ToLower())
                     {
                         case "vcard":
                             return Enum.MessageContentType.PersonCard;
                         case "x-vlocation":
-                            return Enum.MessageContentType.PersonCard;
+                            return Enum.MessageContentType.Location;
                         default:
-                            return Enum.MessageContentType.PersonCard;
+                            return Enum.MessageContentType.Text;
                     }
                 case "application":
                     return Enum.MessageContentType.File;
