@@ -361,6 +361,13 @@ namespace UltData.ViewModels.Manager.Message
             }
             catch (Exception ex)
             {
+                Application.Current.Dispatcher.InvokeAsync(() =>
+                {
+                    DataManageVM.Instance.SelectedDataTypeView = new SearchWithNoResult
+                    {
+                        DataContext = Instance
+                    };
+                });
             }
         }
 
@@ -607,6 +614,13 @@ namespace UltData.ViewModels.Manager.Message
             }
             catch (Exception ex)
             {
+                Application.Current.Dispatcher.InvokeAsync(() =>
+                {
+                    DataManageVM.Instance.SelectedDataTypeView = new SearchWithNoResult
+                    {
+                        DataContext = Instance
+                    };
+                });
             }
         }
 
