@@ -211,14 +211,15 @@ namespace UltData.ViewModels.Manager.Music
 
 
         /// <summary>
-        /// Synchronized locks the instance, so overlapping filter runs take turns. The list is
-        /// cleared only before the task starts, so two quick runs can both append their results.
+        /// Synchronized locks the instance, so overlapping filter runs take turns. Each run
+        /// clears the list before appending, so only one run's results are shown.
         /// </summary>
         [MethodImpl(MethodImplOptions.Synchronized)]
         private void OnSelectionFilter(string filter, string searchKey)
         {
             try
             {
+                Musics.Clear();
                 if (string.IsNullOrEmpty(searchKey))
                 {
                     // Filter types are "0" for all, "1" for deleted only and "2" for existing
@@ -316,6 +317,7 @@ namespace UltData.ViewModels.Manager.Music
         {
             try
             {
+                Musics.Clear();
                 if (string.IsNullOrEmpty(searchKey))
                 {
                     if (filter.Equals("0"))
