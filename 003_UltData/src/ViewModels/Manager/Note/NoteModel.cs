@@ -226,9 +226,8 @@ namespace UltData.ViewModels.Manager.Note
                     item.FileSize = structItem.file_size;
                     if (structItem.duration > 0)
                     {
-                        // The TimeSpan(long) constructor counts ticks of 100 ns, so a duration
-                        // value of 10,000,000 shows as "00:01".
-                        item.Duration = new TimeSpan(Convert.ToInt32((structItem.duration))).ToString(@"mm\:ss");
+                        // The duration value is given in seconds.
+                        item.Duration = TimeSpan.FromSeconds(Convert.ToDouble(structItem.duration)).ToString(@"mm\:ss");
                     }
                     else if (File.Exists(structItem.backup_audio_path))
                     {
