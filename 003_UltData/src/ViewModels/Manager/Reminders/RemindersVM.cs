@@ -378,16 +378,16 @@ namespace UltData.ViewModels.Manager.Reminders
                 }
                 else
                 {
-                    // Every listed field is lowercased and searched. A null in any field (for
-                    // example a null URL or Note) throws inside the query, and the catch below
-                    // ends the whole refresh silently.
+                    // Every listed field is lowercased and searched. A null Priority, URL or Note
+                    // counts as no match; any other exception is caught below and ends the whole
+                    // refresh silently.
                     var datas = ReminderFilterList.Where(x => x.Title.ToLower().Contains(searchKey.ToLower()) || x.List.ToLower().Contains(searchKey.ToLower())
                     || x.Status.ToLower().Contains(searchKey.ToLower())
                     || x.Data.start_date.ToLower().Contains(searchKey.ToLower())
                     || x.Flag.ToLower().Contains(searchKey.ToLower())
-                    || x.Priority.ToLower().Contains(searchKey.ToLower())
+                    || x.Priority?.ToLower().Contains(searchKey.ToLower()) == true
                     || x.Location.ToLower().Contains(searchKey.ToLower())
-                    || x.URL.ToLower().Contains(searchKey.ToLower()) || x.Note.ToLower().Contains(searchKey.ToLower()));
+                    || x.URL?.ToLower().Contains(searchKey.ToLower()) == true || x.Note?.ToLower().Contains(searchKey.ToLower()) == true);
                     if (filter.Equals("0"))
                     {
                         count = datas.Count();
@@ -506,9 +506,9 @@ namespace UltData.ViewModels.Manager.Reminders
                     var datas = ReminderFilterList.Where(x => x.Title.ToLower().Contains(searchKey.ToLower()) || x.List.ToLower().Contains(searchKey.ToLower())
                     || x.Status.ToLower().Contains(searchKey.ToLower())
                     || Helper.TimeHelper.ToStr(x.ReminderTime, null).Contains(searchKey.ToLower())
-                    || x.Priority.ToLower().Contains(searchKey.ToLower())
+                    || x.Priority?.ToLower().Contains(searchKey.ToLower()) == true
                     || x.Location.ToLower().Contains(searchKey.ToLower())
-                    || x.Note.ToLower().Contains(searchKey.ToLower()));
+                    || x.Note?.ToLower().Contains(searchKey.ToLower()) == true);
                     if (filter.Equals("0"))
                     {
                         count = datas.Count();
