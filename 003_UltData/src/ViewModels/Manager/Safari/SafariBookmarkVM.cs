@@ -385,9 +385,8 @@ namespace UltData.ViewModels.Manager.Safari
                 else
                 {
                     // The match is case-insensitive across title, folder and address. A null
-                    // Title, Folder or URL throws here, and the empty catch below swallows it,
-                    // leaving the list empty.
-                    var datas = SafariBookmarkFilterList.Where(x => x.Title.ToLower().Contains(searchKey.ToLower()) || x.Folder.ToLower().Contains(searchKey.ToLower()) || x.URL.ToLower().Contains(searchKey.ToLower()));
+                    // Title, Folder or URL simply does not match.
+                    var datas = SafariBookmarkFilterList.Where(x => (x.Title?.ToLower().Contains(searchKey.ToLower()) ?? false) || (x.Folder?.ToLower().Contains(searchKey.ToLower()) ?? false) || (x.URL?.ToLower().Contains(searchKey.ToLower()) ?? false));
 
                     if (filter.Equals("0"))
                     {
@@ -522,7 +521,7 @@ namespace UltData.ViewModels.Manager.Safari
                 }
                 else
                 {
-                    var datas = SafariBookmarkFilterList.Where(x => x.Title.ToLower().Contains(searchKey.ToLower()) || x.Folder.ToLower().Contains(searchKey.ToLower()) || x.URL.ToLower().Contains(searchKey.ToLower()));
+                    var datas = SafariBookmarkFilterList.Where(x => (x.Title?.ToLower().Contains(searchKey.ToLower()) ?? false) || (x.Folder?.ToLower().Contains(searchKey.ToLower()) ?? false) || (x.URL?.ToLower().Contains(searchKey.ToLower()) ?? false));
 
                     if (filter.Equals("0"))
                     {
@@ -626,7 +625,7 @@ namespace UltData.ViewModels.Manager.Safari
         {
             Data = data;
             // Title, Folder and URL are filled in a later dispatcher pass, not in the constructor.
-            // Until that runs they are null, and the search in OnSelectionFilter would throw on
+            // Until that runs they are null, and the search in OnSelectionFilter does not match
             // them. IsDeleted and SortStr are set right away.
             System.Windows.Application.Current.Dispatcher.BeginInvoke(
            System.Windows.Threading.DispatcherPriority.Normal,
