@@ -231,14 +231,15 @@ namespace UltData.ViewModels.Manager.Videos
 
         /// <summary>
         /// Synchronized locks on this instance, so overlapping filter runs add their results one
-        /// after another rather than interleaved. Each run only appends, though; the clear happens
-        /// earlier, when the run is queued.
+        /// after another rather than interleaved. Each run clears Videos again under the lock
+        /// before it appends.
         /// </summary>
         [MethodImpl(MethodImplOptions.Synchronized)]
         private void OnSelectionFilter(string filter, string searchKey)
         {
             try
             {
+                Videos?.Clear();
                 // Filter codes match InitFilterList: "0" is all, "1" is deleted only and "2" is
                 // existing only. Any other code adds nothing.
                 if (string.IsNullOrEmpty(searchKey))
@@ -342,6 +343,7 @@ namespace UltData.ViewModels.Manager.Videos
         {
             try
             {
+                Videos?.Clear();
                 if (string.IsNullOrEmpty(searchKey))
                 {
                     if (filter.Equals("0"))
