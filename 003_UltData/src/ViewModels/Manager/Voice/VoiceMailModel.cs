@@ -38,9 +38,8 @@ namespace UltData.ViewModels.Manager.Voice
                  {
                  }
 
-                 // This is outside the try, so a duration that is not numeric throws inside the
-                 // dispatcher callback.
-                 Duration = TimeHelper.NumberToDuration(int.Parse(data.duration));
+                 // This is outside the try; a duration that is not numeric shows as 00:00:00.
+                 Duration = TimeHelper.NumberToDuration(data.duration);
              }));
             IsDeleted = false;
         }
