@@ -156,9 +156,8 @@ namespace UltData.ViewModels.Manager.Voice
             // passed from the view. Any other type would leave VM null here.
             VoiceMemoVM VM = para as VoiceMemoVM;
             // Acts as a toggle. A fully selected list becomes fully unselected, and a list that is
-            // unselected or None becomes fully selected. A PartSelect state falls through both
-            // branches, so no item changes, and the current state is still pushed to the data-type
-            // entry below.
+            // unselected, partly selected or None becomes fully selected. The resulting state is
+            // then pushed to the data-type entry below.
             if (VM.SelectedType == DataSelectedType.AllSelect)
             {
                 VM.SelectedType = DataSelectedType.UnSelect;
@@ -172,7 +171,7 @@ namespace UltData.ViewModels.Manager.Voice
                     }
                 }
             }
-            else if (VM.SelectedType == DataSelectedType.None || VM.SelectedType == DataSelectedType.UnSelect)
+            else if (VM.SelectedType == DataSelectedType.None || VM.SelectedType == DataSelectedType.UnSelect || VM.SelectedType == DataSelectedType.PartSelect)
             {
                 VM.SelectedType = DataSelectedType.AllSelect;
                 foreach (VoiceMemoModel model in VM.VoiceMemoFilterList)
