@@ -95,7 +95,10 @@ namespace UltData.ViewModels.Manager.WeChat
                 }
 
                 _info = value;
-                _info.PropertyChanged += FileInfo_PropertyChanged;
+                if (_info != null)
+                {
+                    _info.PropertyChanged += FileInfo_PropertyChanged;
+                }
                 RaisePropertyChanged("Info");
             }
         }
