@@ -208,7 +208,7 @@ namespace UltData.ViewModels.Manager.WeChat
             var model = para as NumberFilterModel;
             // Clears the previous account's list before switching, so its chats do not stay
             // visible under the new account.
-            SelectedChatListVM.Items?.Clear();
+            SelectedChatListVM?.Items?.Clear();
             if (model == null) return;
             string filter = SelectedFilter.FilterType;
             string filterNumber = model.SearchCode;
