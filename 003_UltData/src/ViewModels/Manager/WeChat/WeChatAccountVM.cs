@@ -272,19 +272,18 @@ namespace UltData.ViewModels.Manager.WeChat
                 else
                 {
                     // Search is case-insensitive on names and message fields; the last clause
-                    // matches the formatted time against the search text as typed. A data_time
-                    // that Convert.ToDateTime cannot parse throws, and the catch below ends the
-                    // run without switching the view.
+                    // matches the formatted time against the search text as typed. A missing
+                    // field or a data_time that cannot be parsed simply does not match.
                     var datas = SelectedChatListVM.FilterItems
                     .Where(x => x.DisplayName.ToLower().Contains(searchKey.ToLower()) ||
-                          x.Data.messages.Any(y => y.data_time.Contains(searchKey.ToLower())) ||
-                          x.Data.messages.Any(y => y.contact_name.ToLower().Contains(searchKey.ToLower())) ||
-                          x.Data.messages.Any(y => y.data_time.ToLower().Contains(searchKey.ToLower())) ||
-                          x.Data.messages.Any(y => y.media_backup.ToLower().Contains(searchKey.ToLower())) ||
-                          x.Data.messages.Any(y => y.sub_title.ToLower().Contains(searchKey.ToLower())) ||
-                          x.Data.messages.Any(y => y.text.ToLower().Contains(searchKey.ToLower())) ||
-                          x.Data.messages.Any(y => y.title.ToLower().Contains(searchKey.ToLower())) ||
-                          x.Data.messages.Any(y => Helper.TimeHelper.ToStr(Convert.ToDateTime(y.data_time, System.Globalization.DateTimeFormatInfo.InvariantInfo)).Contains(searchKey))
+                          x.Data.messages.Any(y => (y.data_time ?? string.Empty).Contains(searchKey.ToLower())) ||
+                          x.Data.messages.Any(y => (y.contact_name ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
+                          x.Data.messages.Any(y => (y.data_time ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
+                          x.Data.messages.Any(y => (y.media_backup ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
+                          x.Data.messages.Any(y => (y.sub_title ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
+                          x.Data.messages.Any(y => (y.text ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
+                          x.Data.messages.Any(y => (y.title ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
+                          x.Data.messages.Any(y => FormattedTimeContains(y.data_time, searchKey))
                           );
 
                     if (filter.Equals("0"))
@@ -335,6 +334,14 @@ namespace UltData.ViewModels.Manager.WeChat
             }
         }
 
+        private static bool FormattedTimeContains(string dataTime, string searchKey)
+        {
+            DateTime time;
+            if (!DateTime.TryParse(dataTime, System.Globalization.DateTimeFormatInfo.InvariantInfo, System.Globalization.DateTimeStyles.None, out time))
+                return false;
+            return Helper.TimeHelper.ToStr(time).Contains(searchKey);
+        }
+
         public RelayCommand TextChangeFilterCommand
         {
             get
@@ -369,6 +376,14 @@ namespace UltData.ViewModels.Manager.WeChat
         private void OnTextChangeFilter(string filter, string filterNumber, string searchKey)
         {
             int count = 0;
+            if (SelectedChatListVM == null)
+            {
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    UltData.ViewModels.RecoverFromDevice.DataManageVM.Instance.SelectedDataTypeView = new SearchWithNoResult();
+                });
+                return;
+            }
             if (string.IsNullOrEmpty(searchKey))
             {
                 if (filter.Equals("0"))
