@@ -484,8 +484,9 @@ namespace UltData.ViewModels
 			catch
 			{
 			}
-			// A single-item save always reports against a total of 1. InitData is not called here,
-			// so the flags keep their values from the last run.
+			// A single-item save always reports against a total of 1. InitData clears the flags
+			// left from the last run.
+			this.InitData();
 			int num = 0;
 			int total = 1;
 			Task.Run(delegate()
@@ -979,7 +980,7 @@ namespace UltData.ViewModels
 		/// </summary>
 		private bool JudgeNoDevice()
 		{
-			if (MainViewModel.Instance.DataRecoveryMode == DataRecoveryMode.FromDevice && Singleton<DeviceManager>.GetInstance().GetCurDeviceMode() != DeviceMode.None)
+			if (MainViewModel.Instance.DataRecoveryMode == DataRecoveryMode.FromDevice && Singleton<DeviceManager>.GetInstance().GetCurDeviceMode() == DeviceMode.None)
 			{
 				if (!this._bNoDeviceMsg)
 				{
