@@ -480,9 +480,7 @@ namespace UltData.ViewModels.RecoverFromDevice
                                     }
                                     break;
                                 case DataManageType.Kik:
-                                    // Kik walks every account, in the same way as WeChat. The
-                                    // unselect branch below has no Kik case, so Kik selections
-                                    // stay set after a clear-all.
+                                    // Kik walks every account, in the same way as WeChat.
                                     foreach (ChatListVM item in KikAccountVM.Instance.AccountItems.ToList())
                                     {
                                         foreach (ChatVM child in item.FilterItems.ToList())
@@ -885,9 +883,29 @@ namespace UltData.ViewModels.RecoverFromDevice
                                         item.IsSelected = false;
                                     }
                                     break;
-                                // DataManageType values with no case here, including Kik and
-                                // KikAttachment, leave their items untouched even though the row's
-                                // SelectedType has already been set to UnSelect.
+                                case DataManageType.Kik:
+                                    foreach (ChatListVM item in KikAccountVM.Instance.AccountItems.ToList())
+                                    {
+                                        foreach (ChatVM child in item.FilterItems.ToList())
+                                        {
+                                            child.SelectedType = DataSelectedType.UnSelect;
+                                            foreach (MsgModel mesitem in child.Messages.Where(x => x.MessageType != MsgType.Notify).ToList())
+                                            {
+                                                mesitem.IsSelected = false;
+                                            }
+                                        }
+                                    }
+                                    for (int index = 0; index < Common.IMMessageCheckedStateDic[IMType.Kik].Count; index++)
+                                    {
+                                        Common.IMMessageCheckedStateDic[IMType.Kik][index] = false;
+                                    }
+                                    break;
+                                case DataManageType.KikAttachment:
+                                    CheckedChanged(AttachmentsVM.Instance.KikAttachItems, false);
+                                    break;
+                                // DataManageType values with no case here leave their items
+                                // untouched even though the row's SelectedType has already been
+                                // set to UnSelect.
                                 default:
                                     break;
                             }
