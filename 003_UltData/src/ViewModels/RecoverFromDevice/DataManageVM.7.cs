@@ -847,6 +847,11 @@ namespace UltData.ViewModels.RecoverFromDevice
 
                         LineAccountVM.Instance.SearchKey = string.Empty;
                         LineAccountVM.Instance.SelectedFilterItem = LineAccountVM.Instance.FiltersItems.First();
+                        if (LineAccountVM.Instance.SelectedChatListVM == null)
+                        {
+                            LineAccountVM.Instance.SelectedChatListVM =
+                                LineAccountVM.Instance.AccountItems.FirstOrDefault();
+                        }
                         // The number filter entry whose SearchCode matches the selected account's
                         // code is chosen. First throws if none matches, and that skips the rest of
                         // this case.
@@ -863,9 +868,8 @@ namespace UltData.ViewModels.RecoverFromDevice
                         else
                         {
                             LineAccountVM.Instance.IsShowBusyAnimation = false;
-                            // The fallback to the first account runs only after the steps above
-                            // have already read SelectedChatListVM, so it only covers the state at
-                            // selection time.
+                            // The fallback to the first account is repeated here, so it also
+                            // covers the state at selection time.
                             if (LineAccountVM.Instance.SelectedChatListVM == null)
                             {
                                 LineAccountVM.Instance.SelectedChatListVM =
@@ -917,6 +921,11 @@ namespace UltData.ViewModels.RecoverFromDevice
 
                         KikAccountVM.Instance.SearchKey = string.Empty;
                         KikAccountVM.Instance.SelectedFilterItem = KikAccountVM.Instance.FiltersItems.First();
+                        if (KikAccountVM.Instance.SelectedChatListVM == null)
+                        {
+                            KikAccountVM.Instance.SelectedChatListVM =
+                                KikAccountVM.Instance.AccountItems.FirstOrDefault();
+                        }
                         // The number filter follows the selected account, as it does for Line. An
                         // unmatched code throws and is caught below.
                         KikAccountVM.Instance.NumberSelectedFilter =
@@ -993,6 +1002,11 @@ namespace UltData.ViewModels.RecoverFromDevice
 
                         WeChatAccountVM.Instance.SearchKey = string.Empty;
                         WeChatAccountVM.Instance.SelectedFilterItem = WeChatAccountVM.Instance.FiltersItems.First();
+                        if (WeChatAccountVM.Instance.SelectedChatListVM == null)
+                        {
+                            WeChatAccountVM.Instance.SelectedChatListVM =
+                                WeChatAccountVM.Instance.AccountItems.FirstOrDefault();
+                        }
                         // The number filter follows the selected account's SearchCode. An
                         // unmatched code throws and is caught below.
                         WeChatAccountVM.Instance.NumberSelectedFilter =
