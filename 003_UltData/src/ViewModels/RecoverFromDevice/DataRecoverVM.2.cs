@@ -389,16 +389,19 @@ namespace UltData.ViewModels.RecoverFromDevice
                     }
                     else
                     {
-                        // Deleted or custom-labelled social entries have no usable keys. The
+                        // Deleted social entries have no usable keys. The
                         // recovered text becomes the user name and Service is left empty.
                         iMInfoWrapper.Type = "other";
                         iMInfoWrapper.Label = item.label_name;
-                        iMInfoWrapper.Service = "";
-                        iMInfoWrapper.User = item.deleteStr;
-                        wrap.IMs.Add(iMInfoWrapper);
-                        continue;
+                        if (item.is_deleted != 0)
+                        {
+                            iMInfoWrapper.Service = "";
+                            iMInfoWrapper.User = item.deleteStr;
+                            wrap.IMs.Add(iMInfoWrapper);
+                            continue;
+                        }
                     }
-                    // Live system-labelled social entries read service and username from their
+                    // Live social entries read service and username from their
                     // keys, taking the first match and using "" when missing.
                     var keyIndex = item.keys.FirstOrDefault(x => x.keyName == "service");
                     iMInfoWrapper.Service = keyIndex == null ? "" : keyIndex.keyValue;
