@@ -630,9 +630,9 @@ namespace UltData.ViewModels.RecoverFromDevice
                             var wechatStruct = msg.Data;
                             string strMediaPath = wechatStruct.media_path;
 
-                            // Unlike images and videos, audio has no fallback for an empty media
-                            // path; the path is used as it stands.
-                            string strFileName = FilePathHelper.ReplaceInvalidChars(strMediaPath.Substring(strMediaPath.LastIndexOf("/") + 1), "_");
+                            // Like images and videos, an empty media path falls back to a
+                            // timestamp name, keeping the extension of the backup file.
+                            string strFileName = FilePathHelper.ReplaceInvalidChars(string.IsNullOrWhiteSpace(strMediaPath) ? TimeHelper.ToStr(DateTime.Now, "yyyy-MM-dd HH-mm-ss") + System.IO.Path.GetExtension(msg.Data.media_backup) : strMediaPath.Substring(strMediaPath.LastIndexOf("/") + 1), "_");
 
                             // The body is the encoded content followed by a single double-quote
                             // character.
