@@ -522,6 +522,7 @@ namespace UltData.ViewModels.RecoverFromDevice
                 // was queued.
                 if (SqliteHelperBase<InsFileRecordSqliteHelper>.Instance.DownloadRange(urls) > 0)
                     return true;
+                FileHelper.DownloadProgressChanged -= FileHelper_DownloadProgressChanged;
             }
             return false;
         }
