@@ -122,14 +122,13 @@ namespace UltData.ViewModels.RecoverFromDevice
 			var photosDataType = DataManageVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == BackupOptionType.Photos);
 			var phvosDataType = DataManageVM.Instance.DataTypeItems.FirstOrDefault(x => x.DataType == BackupOptionType.PhotoVideo);
 
-			// The Select is lazy, so each AddRange enumerates it again and builds new PhotoModel
-			// objects. Photos and ListPhotoFileter therefore hold separate instances for the same
-			// record.
-			var newModels = photos.Where(x => Equals(0, x.is_video)).Select(x => new PhotoModel(x));
+			// The models are built once, so Photos and ListPhotoFileter hold the same instances
+			// for each record.
+			var newModels = photos.Where(x => Equals(0, x.is_video)).Select(x => new PhotoModel(x)).ToList();
 			PhotoManagerVM.Instance.Photos.AddRange(newModels);
 			PhotoManagerVM.Instance.ListPhotoFileter.AddRange(newModels);
 
-			var vnewModels = photos.Where(x => Equals(1, x.is_video)).Select(x => new PhotoModel(x));
+			var vnewModels = photos.Where(x => Equals(1, x.is_video)).Select(x => new PhotoModel(x)).ToList();
 			PhotoVideoManageVM.Instance.VideosPhotos.AddRange(vnewModels);
 			PhotoVideoManageVM.Instance.ListPhotoVideoFileter.AddRange(vnewModels);
 
