@@ -540,8 +540,11 @@ namespace UltData.ViewModels.RecoverFromiCloud
                 DataManageVM.Instance.Title = UserName;
                 QueryDownload(iCloudPath);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Info("DownLoadiCloudData create folder exception: " + ex.ToString());
+                IsDownloadOrScanComplete = true;
+                DataSelectVM.Instance.BeginShowDataView();
             }
         }
 
