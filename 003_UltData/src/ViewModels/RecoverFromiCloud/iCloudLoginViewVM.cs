@@ -775,6 +775,11 @@ namespace UltData.ViewModels.RecoverFromiCloud
         private void OnImportHistory()
         {
             var item = ICloudHistoryHepler.Instance.ReadHistory();
+            if (item == null)
+            {
+                DisplayHistory = false;
+                return;
+            }
             NamedPipeiCloudScan.Instance.ScanTypes.Clear();
             foreach (var key in item.ScanTypes.Keys)
             {
