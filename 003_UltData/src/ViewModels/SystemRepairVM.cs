@@ -533,7 +533,7 @@ namespace UltData.ViewModels
             }
 
             RepairSystemHelper repairSysWrapper = sender as RepairSystemHelper;
-            if (repairSysWrapper != null)
+            if (repairSysWrapper != null && _fixDriveWatchSet == false)
             {
                 DetectFixDriveTimer(repairSysWrapper);
             }
@@ -541,6 +541,8 @@ namespace UltData.ViewModels
         }
 
         private int _num = 0;
+
+        private bool _fixDriveWatchSet = false;
 
         private Timer _dfuStuckTimer = null;
 
@@ -687,6 +689,7 @@ namespace UltData.ViewModels
                 return;
             }
 
+            _fixDriveWatchSet = true;
             Timer timer = null;
             timer = new Timer(150000);
             timer.AutoReset = false;
@@ -722,6 +725,7 @@ namespace UltData.ViewModels
             // events for this run do nothing.
             impl.RepairFinishedEvent += (p, q) =>
             {
+                _fixDriveWatchSet = false;
                 if (timer != null)
                 {
                     timer.Stop();
@@ -1420,6 +1424,7 @@ namespace UltData.ViewModels
                 else
                 {
                     IsRepairing = true;//判断是否正在修复
+                    _fixDriveWatchSet = false;
                     var mode = AppService.Core.Singleton<DeviceManager>.GetInstance().GetCurDeviceMode();
 
                     // Removing before adding keeps one handler on the shared helper across
@@ -2657,7 +2662,22 @@ namespace UltData.ViewModels
                         ExtractorFirmware(firmwarePath);
                     });
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    logger.Error(ex);
+                    Execute.OnUIThread(() =>
+                    {
+                        if (VerifyFirmwareTimer != null)
+                        {
+                            VerifyFirmwareTimer.Stop();
+                            VerifyFirmwareTimer.Dispose();
+                            VerifyFirmwareTimer = null;
+                        }
+                        IsVerifyFirmware = false;
+                        IsBackAndHomeEnable = true;
+                        RepairState = RepairSystemStatus.Failed;
+                    });
+                }
             });
 
         }
