@@ -115,6 +115,10 @@ namespace UltData.Views.Manager.Line
             if (e.Delta > 0 && sv.VerticalOffset == 0)
             {
                 ChatVM chat = ic_Chats.SelectedItem as ChatVM;
+                if (chat == null)
+                {
+                    return;
+                }
                 int loadedMsgCount = chat.Messages.Count;
                 // Chats with 20 messages or fewer never load more pages.
                 if (this.currentChatMsgCount <= 20)
