@@ -61,7 +61,7 @@ namespace UltData.Views.Manager.Message
             if (_types.Contains(msg.MsgType))
             {
                 // The gallery holds all previewable messages in the list. The clicked one is found
-                // below by matching Path against its Content.
+                // below by its position among them.
                 var resources = list.Items.Cast<MessageModel>().Where(x => _types.Contains(x.MsgType)).ToList();
                 List<IPreview> photos = new List<IPreview>();
                 foreach (var item in resources)
@@ -87,7 +87,7 @@ namespace UltData.Views.Manager.Message
 
                     photos.Add(photo);
                 }
-                PreviewWindow.Show(photos, photos.FirstOrDefault(x => x.Path == msg.Content), false);
+                PreviewWindow.Show(photos, photos.ElementAtOrDefault(resources.IndexOf(msg)), false);
             }
         }
 
