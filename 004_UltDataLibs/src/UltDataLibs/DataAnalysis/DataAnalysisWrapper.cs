@@ -65,6 +65,7 @@ namespace UltDataLibs.DataAnalysis
             m_iUniqueIdWhatsapp = -1;
             m_iUniqueIdKakaoTalk = -1;
             m_iUniqueIdInstagram = -1;
+            m_iUniqueIdKik = -1;
             m_iUniqueIdViber = -1;
             logDict = new Dictionary<Int32, Int32>();
             listVoiceMemoId = new List<string>();
@@ -82,6 +83,7 @@ namespace UltDataLibs.DataAnalysis
                 DataAnalysisWrapper.g_instance.m_iUniqueIdInstagram = -1;
                 DataAnalysisWrapper.g_instance.m_iUniqueIdViber = -1;
                 DataAnalysisWrapper.g_instance.m_iUniqueIdKakaoTalk = -1;
+                DataAnalysisWrapper.g_instance.m_iUniqueIdKik = -1;
             }
         }
 
