@@ -12,7 +12,7 @@ namespace CYSAREX.Implement
         /// <summary>
         /// Drops the callback and manager reference; repeat calls just reassign them.
         /// </summary>
-        private void cry()
+        private void ReleaseReferences()
         {
             m_callBack = 0;
             m_pRegisterManager = null;
@@ -25,7 +25,7 @@ namespace CYSAREX.Implement
         {
             if (bDisposeMarshal)
             {
-                cry();
+                ReleaseReferences();
             }
         }
 

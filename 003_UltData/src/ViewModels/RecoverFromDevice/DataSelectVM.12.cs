@@ -486,7 +486,7 @@ namespace UltData.ViewModels.RecoverFromDevice
                 bfi.IsEncrypted = true;
 
                 // The encrypted backup is decrypted with the user's password and then analysed.
-                Execute.OnUIThread(new jr { bfi = bfi, flt = new jq { flo = this, dbAnalysisRatio = dbAnalysisRatio } }.flu);
+                Execute.OnUIThread(new DecryptAndAnalyse { bfi = bfi, context = new AnalysisContext { owner = this, dbAnalysisRatio = dbAnalysisRatio } }.Run);
             }
             else if (BackupSolution == 3 || (EncryptMode && BackupSolution == 5))
             {

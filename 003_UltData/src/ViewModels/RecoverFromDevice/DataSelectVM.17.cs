@@ -21,18 +21,18 @@ namespace UltData.ViewModels.RecoverFromDevice
                                     IHandle<iTunesBackupDecryptProgressMessage>,
                                     IHandle<iTunesBackupDecryptErrorMessage>
     {
-        private sealed class jq
+        private sealed class AnalysisContext
         {
-            internal DataSelectVM flo;
+            internal DataSelectVM owner;
             internal double dbAnalysisRatio;
         }
 
-        private sealed partial class jr
+        private sealed partial class DecryptAndAnalyse
         {
             internal BackupFileInfo bfi;
-            internal jq flt;
+            internal AnalysisContext context;
 
-            internal void flu()
+            internal void Run()
             {
                 SendGAManager.GetInstance().SendGAReportAsyn(GACategory.RecoverFormDevice, GAction.BackupEncrypt, "");
 
@@ -45,30 +45,30 @@ namespace UltData.ViewModels.RecoverFromDevice
                 // folder and password below stay unchanged.
                 if (!dialog.IsDecrypted)
                 {
-                    flt.flo.BeginShowDataView();
+                    context.owner.BeginShowDataView();
                     return;
                 }
 
                 SendGAManager.GetInstance().SendGAReportAsyn(GACategory.RecoverFormDevice, GAction.BackupEncryptSuccess, "");
 
-                DataAnalysisHelper analysisHelper = new DataAnalysisHelper(DataAnalysisHelper.AnalysisMode.BackupFolder, flt.flo, flt.dbAnalysisRatio, false);
-                foreach (EnumScanType scanType in flt.flo.ScanDataTypeIOS13)
+                DataAnalysisHelper analysisHelper = new DataAnalysisHelper(DataAnalysisHelper.AnalysisMode.BackupFolder, context.owner, context.dbAnalysisRatio, false);
+                foreach (EnumScanType scanType in context.owner.ScanDataTypeIOS13)
                 {
                     analysisHelper.AddAnalysisType(scanType);
                 }
 
                 // Both finished flags are reset before analysis starts, so they read false for the
                 // whole of this run.
-                flt.flo.AnalysisFinished = false;
-                flt.flo.AnalysisFinished_Dll = false;
+                context.owner.AnalysisFinished = false;
+                context.owner.AnalysisFinished_Dll = false;
                 analysisHelper.StartAnalysis(dialog.DecryptedFolder);
-                flt.flo.FolderToAnalysis = dialog.DecryptedFolder;
+                context.owner.FolderToAnalysis = dialog.DecryptedFolder;
 
                 // The correct password is stored only when BackupSolution is 2; any other value
                 // leaves m_strPwd as it was.
-                if (flt.flo.BackupSolution == 2)
+                if (context.owner.BackupSolution == 2)
                 {
-                    flt.flo.m_strPwd = dialog.CorrectPassword;
+                    context.owner.m_strPwd = dialog.CorrectPassword;
                 }
             }
         }
