@@ -146,25 +146,25 @@ namespace UltData.Converters
 		public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
 		{
 			string text = values[0]?.ToString();
-			string text2 = string.IsNullOrEmpty(text) ? string.Empty : text.ToLower();
+			string lowerType = string.IsNullOrEmpty(text) ? string.Empty : text.ToLower();
 			// Checks use Contains on the lower-cased type and run in order, so the first match
 			// wins. For example, "x-skype-msn" gives the Skype label.
-			if (text2.Contains("skype"))
+			if (lowerType.Contains("skype"))
 			{
 				return Components.LanSer.GetString("ListView_InstantSocial_Skype");
 			}
-			if (text2.Contains("msn"))
+			if (lowerType.Contains("msn"))
 			{
 				return Components.LanSer.GetString("ListView_InstantSocial_MSN");
 			}
-			if (text2.Contains("googletalk"))
+			if (lowerType.Contains("googletalk"))
 			{
 				return Components.LanSer.GetString("ListView_InstantSocial_Google");
 			}
 			// A facebook type returns the instant-message label only when parameter is "im". For
 			// any other parameter, control skips the remaining checks and the raw type text is
 			// returned unchanged.
-			if (text2.Contains("facebook"))
+			if (lowerType.Contains("facebook"))
 			{
 				if (parameter.ToString().Equals("im"))
 				{
@@ -173,38 +173,38 @@ namespace UltData.Converters
 			}
 			else
 			{
-				if (text2.Contains("aim"))
+				if (lowerType.Contains("aim"))
 				{
 					return Components.LanSer.GetString("ListView_InstantSocial_AIM");
 				}
-				if (text2.Contains("yahoo"))
+				if (lowerType.Contains("yahoo"))
 				{
 					return Components.LanSer.GetString("ListView_InstantSocial_Yahoo");
 				}
-				if (text2.Contains("icq"))
+				if (lowerType.Contains("icq"))
 				{
 					return Components.LanSer.GetString("ListView_InstantSocial_ICQ");
 				}
-				if (text2.Contains("jabber"))
+				if (lowerType.Contains("jabber"))
 				{
 					return Components.LanSer.GetString("ListView_InstantSocial_Jabber");
 				}
-				if (text2.Contains("qq"))
+				if (lowerType.Contains("qq"))
 				{
 					return Components.LanSer.GetString("ListView_InstantSocial_QQ");
 				}
-				if (text2.Contains("gadugadu"))
+				if (lowerType.Contains("gadugadu"))
 				{
 					return Components.LanSer.GetString("ListView_InstantSocial_GaduGadu");
 				}
-				if (text2.Contains("twitter"))
+				if (lowerType.Contains("twitter"))
 				{
 					return Components.LanSer.GetString("ListView_PersonalSocial_Twitter");
 				}
-				// Because text2 is lower-cased, this check only succeeds where the shown code
+				// Because lowerType is lower-cased, this check only succeeds where the shown code
 				// makes it true; otherwise control goes to the checks for flickr, linkedin,
 				// myspace, sinaweibo and other.
-				if (text2.Contains("Facebook"))
+				if (lowerType.Contains("Facebook"))
 				{
 					if (parameter.ToString().Equals("social"))
 					{
@@ -213,25 +213,25 @@ namespace UltData.Converters
 				}
 				else
 				{
-					if (text2.Contains("flickr"))
+					if (lowerType.Contains("flickr"))
 					{
 						return Components.LanSer.GetString("ListView_PersonalSocial_Flicker");
 					}
-					if (text2.Contains("linkedin"))
+					if (lowerType.Contains("linkedin"))
 					{
 						return Components.LanSer.GetString("ListView_PersonalSocial_LinkedIn");
 					}
-					if (text2.Contains("myspace"))
+					if (lowerType.Contains("myspace"))
 					{
 						return Components.LanSer.GetString("ListView_PersonalSocial_MySpace");
 					}
-					if (text2.Contains("sinaweibo"))
+					if (lowerType.Contains("sinaweibo"))
 					{
 						return Components.LanSer.GetString("ListView_PersonalSocial_Weibo");
 					}
 					// An empty or null type reaches this point as an empty string and gets the
 					// "Other" label, as do types containing "other" or "default".
-					if (text2.Contains("other") || text2.Contains("default") || string.IsNullOrEmpty(text2))
+					if (lowerType.Contains("other") || lowerType.Contains("default") || string.IsNullOrEmpty(lowerType))
 					{
 						return Components.LanSer.GetString("ListView_InstantSocial_Other");
 					}

@@ -239,12 +239,11 @@ namespace UltData.Dialogs
                     // Null when no IM item is selected. The label is then sent as null.
                     text = ((selectedItem != null) ? selectedItem.IMType.ToString() : null);
                 }
-                string text2 = text;
                 SendGAManager.GetInstance().SendMultiCoreFuncLabelGAReportAsyn(GAHelper.GetAllCoreFuncSource(), null, 0, GACategory.BackupPassword, GAction.Click_ForgetPassword, new System.Collections.Generic.Dictionary<string, string>
                 {
                     {
                         "Label1",
-                        text2
+                        text
                     }
                 }, null);
                 base.Close();
