@@ -476,7 +476,11 @@ namespace UltData.ViewModels.RecoverFromDevice
             // branch. Every attempt therefore requests a fresh URL.
             item.Status = DownloadFileStatus.Downloading;
 
-            string downloadFilePath = Path.Combine(CommonVar.iColudSavePath, FileUtil.RemoveInvalidChar(item.Node.Name, "_")+"."+item.Node.Extension);
+            // Each file is stored in a folder named after its DownloadID, so files with the same
+            // cleaned name and extension keep separate local paths.
+            string downloadDir = Path.Combine(CommonVar.iColudSavePath, FileUtil.RemoveInvalidChar(item.Node.DownloadID, "_"));
+            Directory.CreateDirectory(downloadDir);
+            string downloadFilePath = Path.Combine(downloadDir, FileUtil.RemoveInvalidChar(item.Node.Name, "_")+"."+item.Node.Extension);
 
             using (WebClientPro downloader = new WebClientPro(item.Node.Size))
             {
