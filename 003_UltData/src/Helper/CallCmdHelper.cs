@@ -81,8 +81,9 @@ namespace UltData.Helper
             process.StartInfo.RedirectStandardError = true;
             process.Start();
 
+            var errorTask = process.StandardError.ReadToEndAsync();
             strOutput = process.StandardOutput.ReadToEnd();
-            strError = process.StandardError.ReadToEnd();
+            strError = errorTask.Result;
 
             process.WaitForExit();
 

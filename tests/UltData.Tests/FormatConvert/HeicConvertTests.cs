@@ -33,5 +33,26 @@ namespace UltData.Tests.FormatConvert
                 File.Delete(converter);
             }
         }
+
+        [Fact]
+        public void AConverterThatWritesMuchToItsErrorOutputStillEnds()
+        {
+            if (IoC.Get<ApplicationContext>() == null)
+                IoC.Register(new ApplicationContext());
+            string converter = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "magick.exe");
+            File.WriteAllText(converter, "#!/bin/sh\nhead -c 200000 /dev/zero >&2\nexit 3\n");
+            Process.Start("chmod", "+x \"" + converter + "\"").WaitForExit();
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            try
+            {
+                var conversion = System.Threading.Tasks.Task.Run(() => DeviceManager.GetInstance().ConverterHeicPhoto(Path.Combine(folder, "IMG_0001.HEIC"), Path.Combine(folder, "IMG_0001.jpg"), 100));
+                Assert.True(conversion.Wait(TimeSpan.FromSeconds(30)));
+                Assert.Equal(3, conversion.Result);
+            }
+            finally
+            {
+                File.Delete(converter);
+            }
+        }
     }
 }
