@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -89,6 +90,26 @@ namespace UltData.Tests.iCloud
 
                 Assert.Null(record);
                 Assert.False(File.Exists(SqliteHelperBase<InsFileRecordSqliteHelper>.Instance.FirstOrDefault(url).Path));
+            }
+        }
+
+        [Fact]
+        public void FilesListedMoreThanOnceInAnExportLeaveLaterDownloadsRunning()
+        {
+            using (Serve(HttpStatusCode.OK, out string prefix))
+            {
+                var records = SqliteHelperBase<InsFileRecordSqliteHelper>.Instance;
+                var photos = Enumerable.Range(0, 10).Select(i => prefix + Guid.NewGuid().ToString("N") + "/photo.jpg").ToList();
+                // Each photo is sent in three messages, so the export lists it three times.
+                Assert.Equal(30, records.DownloadRange(photos.Concat(photos).Concat(photos).ToList()));
+
+                string url = prefix + Guid.NewGuid().ToString("N") + "/later.jpg";
+                records.Insert(url, MediaType.Image);
+                DownloadCommand.DownloadInsFileCmd.Execute(url);
+                var record = WaitForRecord(url, f => f.Status == DownloadFileStatus.DownloadSuccess);
+
+                Assert.NotNull(record);
+                Assert.Equal(Photo, File.ReadAllBytes(record.Path));
             }
         }
     }
