@@ -39,10 +39,9 @@ namespace UltData.ViewModels.Manager.Attachments
             }
             catch (Exception)
             {
-                // With no dot in the path endIndex is -1 and Substring throws, so this fallback
-                // assumes a dot exists.
+                // With no dot in the path endIndex is -1, which yields an empty extension.
                 var endIndex = data.relative_path.LastIndexOf('.');
-                FileExtention = data.relative_path.Substring(endIndex);
+                FileExtention = endIndex >= 0 ? data.relative_path.Substring(endIndex) : string.Empty;
             }
 
             // Uses the on-disk size when the backup exists, otherwise the size from the scan data,
