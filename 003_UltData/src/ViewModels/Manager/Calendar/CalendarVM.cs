@@ -168,9 +168,9 @@ namespace UltData.ViewModels.Manager.Calendar
         }
 
         /// <summary>
-        /// Toggles between selecting all and unselecting all. PartSelect matches neither branch, so
-        /// from a partial selection only the shared Calendars entry and the select-all control are
-        /// updated. The parameter is expected to be this view model; CanExecute only rejects null.
+        /// Toggles between selecting all and unselecting all. PartSelect is handled like none, so a
+        /// partial selection becomes a full one. The parameter is expected to be this view model;
+        /// CanExecute only rejects null.
         /// </summary>
         private void SelectAll(object para)
         {
@@ -188,7 +188,7 @@ namespace UltData.ViewModels.Manager.Calendar
                     }
                 }
             }
-            else if (vm.SelectedType == DataSelectedType.None || vm.SelectedType == DataSelectedType.UnSelect)
+            else if (vm.SelectedType == DataSelectedType.None || vm.SelectedType == DataSelectedType.UnSelect || vm.SelectedType == DataSelectedType.PartSelect)
             {
                 vm.SelectedType = DataSelectedType.AllSelect;
                 foreach (var temp in vm.Items)
