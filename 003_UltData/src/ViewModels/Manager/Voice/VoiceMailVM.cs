@@ -164,9 +164,8 @@ namespace UltData.ViewModels.Manager.Voice
         void SelectAll(object para)
         {
             var vm = para as VoiceMailVM;
-            // Select-all works as a toggle. All selected clears everything, while none selected or
-            // the enum default selects everything. From a partial selection only the outer state
-            // is synced and the items stay as they are.
+            // Select-all works as a toggle. All selected clears everything, while none selected,
+            // a partial selection or the enum default selects everything.
             if (vm.SelectedType == DataSelectedType.AllSelect)
             {
                 //Now all the selections become non-selections
@@ -179,7 +178,7 @@ namespace UltData.ViewModels.Manager.Voice
                         item.IsSelected = false;
                 }
             }
-            else if (vm.SelectedType == default(DataSelectedType) || vm.SelectedType == DataSelectedType.UnSelect)
+            else if (vm.SelectedType == default(DataSelectedType) || vm.SelectedType == DataSelectedType.UnSelect || vm.SelectedType == DataSelectedType.PartSelect)
             {
                 //Now all the deselect becomes select
                 vm.SelectedType = DataSelectedType.AllSelect;
