@@ -365,15 +365,15 @@ namespace UltData.ViewModels.Manager.Contacts
                     // The key is lowered once per field, so matching is case-insensitive only
                     // where the field is lowered too. birthday, dates, AlternateBirthday, Tag1,
                     // Tag2, Nickname and PreviousFamilyName are compared as stored, so "ANN"
-                    // matches "Ann" in First but not in Nickname. Every field and list must be
-                    // non-null, or the exception ends up in the empty catch and the view is left
-                    // unchanged.
+                    // matches "Ann" in First but not in Nickname. A null name part or phone value
+                    // is treated as empty text; every other field and list must be non-null, or the
+                    // exception ends up in the empty catch and the view is left unchanged.
                     var datas = ContactsFileterList.Where
                         (x =>
                         x.Data.birthday.Contains(searchKey.ToLower()) ||
-                        x.Data.Last.ToLower().Contains(searchKey.ToLower()) ||
-                        x.Data.First.ToLower().Contains(searchKey.ToLower()) ||
-                        x.Data.Middle.ToLower().Contains(searchKey.ToLower()) ||
+                        (x.Data.Last ?? string.Empty).ToLower().Contains(searchKey.ToLower()) ||
+                        (x.Data.First ?? string.Empty).ToLower().Contains(searchKey.ToLower()) ||
+                        (x.Data.Middle ?? string.Empty).ToLower().Contains(searchKey.ToLower()) ||
                         x.Data.Note.ToLower().Contains(searchKey.ToLower()) ||
                         x.Data.Organization.ToLower().Contains(searchKey.ToLower()) ||
                         x.Data.tag.ToLower().Contains(searchKey.ToLower()) ||
@@ -384,9 +384,9 @@ namespace UltData.ViewModels.Manager.Contacts
                         x.Data.ims.Any(y => y.keys.Any(z => z.keyValue.ToLower().Contains(searchKey.ToLower()))) ||
                         x.Data.ims.Any(y => y.deleteStr.ToLower().Contains(searchKey.ToLower())) ||
                         x.Data.emails.Any(y => y.values.ToLower().Contains(searchKey.ToLower())) ||
-                        x.Data.phones.Any(y => y.values.ToLower().Contains(searchKey.ToLower())) ||
+                        x.Data.phones.Any(y => (y.values ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
                         x.Data.urls.Any(y => y.values.ToLower().Contains(searchKey.ToLower())) ||
-                        x.Data.phones.Any(y => y.values.ToLower().Contains(searchKey.ToLower())) ||
+                        x.Data.phones.Any(y => (y.values ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
                         x.Data.relatenames.Any(y => y.values.ToLower().Contains(searchKey.ToLower())) ||
                         x.Data.dates.Any(y => y.values.Contains(searchKey.ToLower())) ||
                         x.Data.AlternateBirthday.Contains(searchKey.ToLower()) ||
@@ -522,9 +522,9 @@ namespace UltData.ViewModels.Manager.Contacts
                     var datas = ContactsFileterList.Where
                         (x =>
                         x.Data.birthday.Contains(searchKey.ToLower()) ||
-                        x.Data.Last.ToLower().Contains(searchKey.ToLower()) ||
-                        x.Data.First.ToLower().Contains(searchKey.ToLower()) ||
-                        x.Data.Middle.ToLower().Contains(searchKey.ToLower()) ||
+                        (x.Data.Last ?? string.Empty).ToLower().Contains(searchKey.ToLower()) ||
+                        (x.Data.First ?? string.Empty).ToLower().Contains(searchKey.ToLower()) ||
+                        (x.Data.Middle ?? string.Empty).ToLower().Contains(searchKey.ToLower()) ||
                         x.Data.Note.ToLower().Contains(searchKey.ToLower()) ||
                         x.Data.Organization.ToLower().Contains(searchKey.ToLower()) ||
                         x.Data.tag.ToLower().Contains(searchKey.ToLower()) ||
@@ -535,7 +535,7 @@ namespace UltData.ViewModels.Manager.Contacts
                         x.Data.ims.Any(y => y.keys.Any(z => z.keyValue.ToLower().Contains(searchKey.ToLower()))) ||
                         x.Data.ims.Any(y => y.deleteStr.ToLower().Contains(searchKey.ToLower())) ||
                         x.Data.emails.Any(y => y.values.ToLower().Contains(searchKey.ToLower())) ||
-                        x.Data.phones.Any(y => y.values.ToLower().Contains(searchKey.ToLower())) ||
+                        x.Data.phones.Any(y => (y.values ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
                         x.Data.urls.Any(y => y.values.ToLower().Contains(searchKey.ToLower())) ||
                         x.Data.relatenames.Any(y => y.values.ToLower().Contains(searchKey.ToLower())) ||
                         x.Data.dates.Any(y => y.values.Contains(searchKey.ToLower())) ||
