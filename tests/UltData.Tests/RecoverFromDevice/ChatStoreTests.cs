@@ -77,5 +77,23 @@ namespace UltData.Tests.RecoverFromDevice
             Assert.Equal(0, db.InitDb(file));
             Assert.Equal(1, db.GetChatMessageCountByChatId("chat", typeof(WhatsAppMessageModel)));
         }
+
+        [Fact]
+        public void AMessageWithoutASendDateStillLetsItsChatLoad()
+        {
+            var chat = new UltData.ViewModels.Manager.Message.ChatModel(new StructSMSData
+            {
+                room_name = "Family",
+                members = new System.Collections.Generic.List<StructSMSMember> { new StructSMSMember { first = "Ann" }, new StructSMSMember { first = "Bob" } },
+                messages = new System.Collections.Generic.List<StructSMSItem>
+                {
+                    new StructSMSItem { send_date = "2024-01-01 10:00:00", text = "see you", service = "SMS", medias = new System.Collections.Generic.List<StructSMSItemMedia>() },
+                    new StructSMSItem { send_date = "", text = "hello", service = "SMS", medias = new System.Collections.Generic.List<StructSMSItemMedia>() }
+                }
+            });
+
+            Assert.Equal(new[] { "hello", "see you" }, chat.Messages.Select(x => x.Content));
+            Assert.Equal("see you", chat.LastMsgContent);
+        }
     }
 }
