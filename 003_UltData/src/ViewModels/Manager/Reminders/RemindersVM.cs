@@ -206,9 +206,8 @@ namespace UltData.ViewModels.Manager.Reminders
         {
             RemindersVM RemindersVM = para as RemindersVM;
 
-            // This toggles between AllSelect and UnSelect. When the state is PartSelect, neither
-            // branch runs, so item states stay as they are and only the category state below is
-            // synced.
+            // This toggles between AllSelect and UnSelect. A PartSelect state is handled like
+            // UnSelect, so every item gets selected.
             if (RemindersVM.SelectedType == Enum.DataSelectedType.AllSelect)/*全选*/
             {
                 RemindersVM.SelectedType = Enum.DataSelectedType.UnSelect;
@@ -222,7 +221,7 @@ namespace UltData.ViewModels.Manager.Reminders
                 }
             }
             // 若是未选，则设置为全选状态
-            else if (RemindersVM.SelectedType == default(Enum.DataSelectedType) || RemindersVM.SelectedType == Enum.DataSelectedType.UnSelect)
+            else if (RemindersVM.SelectedType == default(Enum.DataSelectedType) || RemindersVM.SelectedType == Enum.DataSelectedType.UnSelect || RemindersVM.SelectedType == Enum.DataSelectedType.PartSelect)
             {
                 RemindersVM.SelectedType = Enum.DataSelectedType.AllSelect;
                 //全选设置为全选
