@@ -193,8 +193,7 @@ namespace UltData.ViewModels.Manager.WeChat
         }
 
         /// <summary>
-        /// Handles a change of account. SelectedChatListVM and SelectedFilter must already be set,
-        /// because both are read before the null check on the parameter.
+        /// Handles a change of account. SelectedFilter must already be set.
         /// </summary>
         private void SelectNumberFilter(object para)
         {
@@ -204,7 +203,7 @@ namespace UltData.ViewModels.Manager.WeChat
             }
 
             var filterModel = para as Message.NumberFilterModel;
-            SelectedChatListVM.Items?.Clear();
+            SelectedChatListVM?.Items?.Clear();
             if (filterModel == null) return;
             var filter = SelectedFilter.FilterType;
             var filterNumber = filterModel.SearchCode;
