@@ -343,6 +343,11 @@ namespace UltData.ViewModels.Manager.WeChat
         private void OnTextChangeFilter(string filter, string filterNumber, string searchKey)
         {
             var count = 0;
+            if (SelectedChatListVM == null)
+            {
+                Application.Current.Dispatcher.Invoke(() => { DataManageVM.Instance.SelectedDataTypeView = new SearchWithNoResult { DataContext = Instance }; });
+                return;
+            }
             if (string.IsNullOrEmpty(searchKey))
             {
                 if (filter.Equals("0"))
