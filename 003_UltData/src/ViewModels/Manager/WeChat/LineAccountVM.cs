@@ -481,6 +481,11 @@ namespace UltData.ViewModels.Manager.WeChat
         void OnTextChangeFilter(string Filter, string FilterNumber, string searchKey)
         {
             int count = 0;
+            if (SelectedChatListVM == null)
+            {
+                Application.Current.Dispatcher.Invoke(() => { DataManageVM.Instance.SelectedDataTypeView = new SearchWithNoResult() { DataContext = Instance }; });
+                return;
+            }
             if (string.IsNullOrEmpty(searchKey))
             {
                 if (Filter.Equals("0"))
