@@ -265,17 +265,18 @@ namespace UltData.ViewModels.Manager.WeChat
                     // Matching is case-insensitive on the chat name and each message's fields.
                     // Dates match either the raw stored time text or the same time reformatted
                     // after parsing with invariant culture, so a key typed in the displayed format
-                    // also finds the chat.
+                    // also finds the chat. A missing field or a time that cannot be parsed simply
+                    // does not match.
                     var datas = SelectedChatListVM.FilterItems.Where(
                                 x => x.DisplayName.ToLower().Contains(searchKey.ToLower()) ||//昵称
-                                x.Data.messages.Any(y => y.data_time.Contains(searchKey.ToLower())) ||//时间
-                                x.Data.messages.Any(y => y.contact_name.ToLower().Contains(searchKey.ToLower())) ||//发送人
-                                x.Data.messages.Any(y => y.data_time.ToLower().Contains(searchKey.ToLower())) ||//时间
-                                x.Data.messages.Any(y => y.media_backup.ToLower().Contains(searchKey.ToLower())) ||
-                                x.Data.messages.Any(y => y.sub_title.ToLower().Contains(searchKey.ToLower())) ||//链接兼附件名称
-                                x.Data.messages.Any(y => y.text.ToLower().Contains(searchKey.ToLower())) ||
-                                x.Data.messages.Any(y => y.title.ToLower().Contains(searchKey.ToLower())) ||//分享主题
-                                x.Data.messages.Any(y => TimeHelper.ToStr(Convert.ToDateTime(y.data_time, System.Globalization.DateTimeFormatInfo.InvariantInfo), null).Contains(searchKey))//日期
+                                x.Data.messages.Any(y => (y.data_time ?? string.Empty).Contains(searchKey.ToLower())) ||//时间
+                                x.Data.messages.Any(y => (y.contact_name ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||//发送人
+                                x.Data.messages.Any(y => (y.data_time ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||//时间
+                                x.Data.messages.Any(y => (y.media_backup ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
+                                x.Data.messages.Any(y => (y.sub_title ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||//链接兼附件名称
+                                x.Data.messages.Any(y => (y.text ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
+                                x.Data.messages.Any(y => (y.title ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||//分享主题
+                                x.Data.messages.Any(y => FormattedTimeContains(y.data_time, searchKey))//日期
                             );//搜索框内容
                     if (filter.Equals("0"))
                     {
@@ -338,6 +339,14 @@ namespace UltData.ViewModels.Manager.WeChat
 
             string searchKey = SearchKey;
             Task.Factory.StartNew(() => OnTextChangeFilter(filter, filterNumber, searchKey), TaskCreationOptions.PreferFairness);
+        }
+
+        private static bool FormattedTimeContains(string dataTime, string searchKey)
+        {
+            DateTime time;
+            if (!DateTime.TryParse(dataTime, System.Globalization.DateTimeFormatInfo.InvariantInfo, System.Globalization.DateTimeStyles.None, out time))
+                return false;
+            return TimeHelper.ToStr(time, null).Contains(searchKey);
         }
 
         [MethodImpl(MethodImplOptions.Synchronized)]
