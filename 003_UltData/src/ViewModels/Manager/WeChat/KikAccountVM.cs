@@ -263,17 +263,18 @@ namespace UltData.ViewModels.Manager.WeChat
                     // A chat matches when its name or any field of any of its messages contains
                     // the key. Every field except the raw data_time is compared
                     // case-insensitively. The last clause matches the key against the time as
-                    // TimeHelper formats it.
+                    // TimeHelper formats it. A missing field or a time that cannot be parsed
+                    // simply does not match.
                     var datas = SelectedChatListVM.FilterItems.Where(x =>
                             x.DisplayName.ToLower().Contains(searchKey.ToLower()) ||
-                            x.Data.messages.Any(y => y.data_time.Contains(searchKey.ToLower())) ||
-                            x.Data.messages.Any(y => y.contact_name.ToLower().Contains(searchKey.ToLower())) ||
-                            x.Data.messages.Any(y => y.data_time.ToLower().Contains(searchKey.ToLower())) ||
-                            x.Data.messages.Any(y => y.media_backup.ToLower().Contains(searchKey.ToLower())) ||
-                            x.Data.messages.Any(y => y.sub_title.ToLower().Contains(searchKey.ToLower())) ||
-                            x.Data.messages.Any(y => y.text.ToLower().Contains(searchKey.ToLower())) ||
-                            x.Data.messages.Any(y => y.title.ToLower().Contains(searchKey.ToLower())) ||
-                            x.Data.messages.Any(y => Helper.TimeHelper.ToStr(Convert.ToDateTime(y.data_time, DateTimeFormatInfo.InvariantInfo)).Contains(searchKey)));
+                            x.Data.messages.Any(y => (y.data_time ?? string.Empty).Contains(searchKey.ToLower())) ||
+                            x.Data.messages.Any(y => (y.contact_name ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
+                            x.Data.messages.Any(y => (y.data_time ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
+                            x.Data.messages.Any(y => (y.media_backup ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
+                            x.Data.messages.Any(y => (y.sub_title ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
+                            x.Data.messages.Any(y => (y.text ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
+                            x.Data.messages.Any(y => (y.title ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
+                            x.Data.messages.Any(y => FormattedTimeContains(y.data_time, searchKey)));
                     if (filter.Equals("0"))
                     {
                         count = datas.Count();
@@ -334,6 +335,14 @@ namespace UltData.ViewModels.Manager.WeChat
             SelectedChatListVM?.Items?.Clear();
             var searchKey = SearchKey;
             Task.Factory.StartNew(() => OnTextChangeFilter(filter, filterNumber, searchKey), TaskCreationOptions.PreferFairness);
+        }
+
+        private static bool FormattedTimeContains(string dataTime, string searchKey)
+        {
+            DateTime time;
+            if (!DateTime.TryParse(dataTime, DateTimeFormatInfo.InvariantInfo, DateTimeStyles.None, out time))
+                return false;
+            return Helper.TimeHelper.ToStr(time).Contains(searchKey);
         }
 
         /// <summary>
