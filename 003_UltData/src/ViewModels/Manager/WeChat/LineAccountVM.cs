@@ -366,19 +366,17 @@ namespace UltData.ViewModels.Manager.WeChat
                     // A chat matches if its display name matches, or if any of its messages
                     // matches in any of the listed text fields. The comparison is case-insensitive
                     // through ToLower. The last test formats data_time, parsed with the invariant
-                    // culture, through TimeHelper and compares it to the key as typed. If
-                    // data_time does not parse, Convert throws and the catch below ends the run,
-                    // so the list stays as it was cleared.
+                    // culture, through TimeHelper and compares it to the key as typed. A missing
+                    // field or a data_time that cannot be parsed simply does not match.
                     var datas = SelectedChatListVM.FilterItems.Where(x => x.DisplayName.ToLower().Contains(searchKey.ToLower())
-                    || x.Data.messages.Any(y => y.data_time.Contains(searchKey.ToLower()))
-                    || x.Data.messages.Any(y => y.contact_name.ToLower().Contains(searchKey.ToLower()))
-                    || x.Data.messages.Any(y => y.data_time.ToLower().Contains(searchKey.ToLower()))
-                    || x.Data.messages.Any(y => y.media_backup.ToLower().Contains(searchKey.ToLower()))
-                    || x.Data.messages.Any(y => y.sub_title.ToLower().Contains(searchKey.ToLower()))
-                    || x.Data.messages.Any(y => y.text.ToLower().Contains(searchKey.ToLower()))
-                    || x.Data.messages.Any(y => y.title.ToLower().Contains(searchKey.ToLower()))
-                    || x.Data.messages.Any(y =>
-                    TimeHelper.ToStr(Convert.ToDateTime(y.data_time, DateTimeFormatInfo.InvariantInfo),null).Contains(searchKey)));
+                    || x.Data.messages.Any(y => (y.data_time ?? string.Empty).Contains(searchKey.ToLower()))
+                    || x.Data.messages.Any(y => (y.contact_name ?? string.Empty).ToLower().Contains(searchKey.ToLower()))
+                    || x.Data.messages.Any(y => (y.data_time ?? string.Empty).ToLower().Contains(searchKey.ToLower()))
+                    || x.Data.messages.Any(y => (y.media_backup ?? string.Empty).ToLower().Contains(searchKey.ToLower()))
+                    || x.Data.messages.Any(y => (y.sub_title ?? string.Empty).ToLower().Contains(searchKey.ToLower()))
+                    || x.Data.messages.Any(y => (y.text ?? string.Empty).ToLower().Contains(searchKey.ToLower()))
+                    || x.Data.messages.Any(y => (y.title ?? string.Empty).ToLower().Contains(searchKey.ToLower()))
+                    || x.Data.messages.Any(y => FormattedTimeContains(y.data_time, searchKey)));
                     if (filter.Equals("0"))
                     {
                         //显示所有数据
@@ -471,6 +469,14 @@ namespace UltData.ViewModels.Manager.WeChat
             {
                 OnTextChangeFilter(Filter, FilterNumber, searchKey);
             }, TaskCreationOptions.PreferFairness);
+        }
+
+        private static bool FormattedTimeContains(string dataTime, string searchKey)
+        {
+            DateTime time;
+            if (!DateTime.TryParse(dataTime, DateTimeFormatInfo.InvariantInfo, DateTimeStyles.None, out time))
+                return false;
+            return TimeHelper.ToStr(time, null).Contains(searchKey);
         }
         /// <summary>
         /// 文本过滤操作
