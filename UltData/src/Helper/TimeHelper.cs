@@ -30,6 +30,18 @@ namespace UltData.Helper
         }
 
         /// <summary>
+        /// Whether a stored message time, parsed with the invariant culture and formatted by ToStr,
+        /// contains the search text; a time that does not parse does not match.
+        /// </summary>
+        public static bool FormattedTimeContains(string dataTime, string searchKey)
+        {
+            DateTime time;
+            if (!DateTime.TryParse(dataTime, System.Globalization.DateTimeFormatInfo.InvariantInfo, System.Globalization.DateTimeStyles.None, out time))
+                return false;
+            return time.ToStr().Contains(searchKey);
+        }
+
+        /// <summary>
         /// A Unix time in seconds, as text, to local time in "yyyy-MM-dd HH:mm:ss".
         /// </summary>
         public static string TimeStampToDatetimeStr(string timestamp)

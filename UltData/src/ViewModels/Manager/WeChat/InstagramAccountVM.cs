@@ -276,7 +276,7 @@ namespace UltData.ViewModels.Manager.WeChat
                                 x.Data.messages.Any(y => (y.sub_title ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||//链接兼附件名称
                                 x.Data.messages.Any(y => (y.text ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
                                 x.Data.messages.Any(y => (y.title ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||//分享主题
-                                x.Data.messages.Any(y => FormattedTimeContains(y.data_time, searchKey))//日期
+                                x.Data.messages.Any(y => TimeHelper.FormattedTimeContains(y.data_time, searchKey))//日期
                             );//搜索框内容
                     if (filter.Equals("0"))
                     {
@@ -339,14 +339,6 @@ namespace UltData.ViewModels.Manager.WeChat
 
             string searchKey = SearchKey;
             Task.Factory.StartNew(() => OnTextChangeFilter(filter, filterNumber, searchKey), TaskCreationOptions.PreferFairness);
-        }
-
-        private static bool FormattedTimeContains(string dataTime, string searchKey)
-        {
-            DateTime time;
-            if (!DateTime.TryParse(dataTime, System.Globalization.DateTimeFormatInfo.InvariantInfo, System.Globalization.DateTimeStyles.None, out time))
-                return false;
-            return TimeHelper.ToStr(time, null).Contains(searchKey);
         }
 
         [MethodImpl(MethodImplOptions.Synchronized)]

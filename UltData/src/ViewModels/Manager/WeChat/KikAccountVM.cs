@@ -274,7 +274,7 @@ namespace UltData.ViewModels.Manager.WeChat
                             x.Data.messages.Any(y => (y.sub_title ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
                             x.Data.messages.Any(y => (y.text ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
                             x.Data.messages.Any(y => (y.title ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
-                            x.Data.messages.Any(y => FormattedTimeContains(y.data_time, searchKey)));
+                            x.Data.messages.Any(y => Helper.TimeHelper.FormattedTimeContains(y.data_time, searchKey)));
                     if (filter.Equals("0"))
                     {
                         count = datas.Count();
@@ -335,14 +335,6 @@ namespace UltData.ViewModels.Manager.WeChat
             SelectedChatListVM?.Items?.Clear();
             var searchKey = SearchKey;
             Task.Factory.StartNew(() => OnTextChangeFilter(filter, filterNumber, searchKey), TaskCreationOptions.PreferFairness);
-        }
-
-        private static bool FormattedTimeContains(string dataTime, string searchKey)
-        {
-            DateTime time;
-            if (!DateTime.TryParse(dataTime, DateTimeFormatInfo.InvariantInfo, DateTimeStyles.None, out time))
-                return false;
-            return Helper.TimeHelper.ToStr(time).Contains(searchKey);
         }
 
         /// <summary>

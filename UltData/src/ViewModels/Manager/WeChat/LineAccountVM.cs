@@ -376,7 +376,7 @@ namespace UltData.ViewModels.Manager.WeChat
                     || x.Data.messages.Any(y => (y.sub_title ?? string.Empty).ToLower().Contains(searchKey.ToLower()))
                     || x.Data.messages.Any(y => (y.text ?? string.Empty).ToLower().Contains(searchKey.ToLower()))
                     || x.Data.messages.Any(y => (y.title ?? string.Empty).ToLower().Contains(searchKey.ToLower()))
-                    || x.Data.messages.Any(y => FormattedTimeContains(y.data_time, searchKey)));
+                    || x.Data.messages.Any(y => TimeHelper.FormattedTimeContains(y.data_time, searchKey)));
                     if (filter.Equals("0"))
                     {
                         //显示所有数据
@@ -471,13 +471,6 @@ namespace UltData.ViewModels.Manager.WeChat
             }, TaskCreationOptions.PreferFairness);
         }
 
-        private static bool FormattedTimeContains(string dataTime, string searchKey)
-        {
-            DateTime time;
-            if (!DateTime.TryParse(dataTime, DateTimeFormatInfo.InvariantInfo, DateTimeStyles.None, out time))
-                return false;
-            return TimeHelper.ToStr(time, null).Contains(searchKey);
-        }
         /// <summary>
         /// 文本过滤操作
         /// </summary>

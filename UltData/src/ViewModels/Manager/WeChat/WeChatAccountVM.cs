@@ -283,7 +283,7 @@ namespace UltData.ViewModels.Manager.WeChat
                           x.Data.messages.Any(y => (y.sub_title ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
                           x.Data.messages.Any(y => (y.text ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
                           x.Data.messages.Any(y => (y.title ?? string.Empty).ToLower().Contains(searchKey.ToLower())) ||
-                          x.Data.messages.Any(y => FormattedTimeContains(y.data_time, searchKey))
+                          x.Data.messages.Any(y => Helper.TimeHelper.FormattedTimeContains(y.data_time, searchKey))
                           );
 
                     if (filter.Equals("0"))
@@ -332,14 +332,6 @@ namespace UltData.ViewModels.Manager.WeChat
             {
 
             }
-        }
-
-        private static bool FormattedTimeContains(string dataTime, string searchKey)
-        {
-            DateTime time;
-            if (!DateTime.TryParse(dataTime, System.Globalization.DateTimeFormatInfo.InvariantInfo, System.Globalization.DateTimeStyles.None, out time))
-                return false;
-            return Helper.TimeHelper.ToStr(time).Contains(searchKey);
         }
 
         public RelayCommand TextChangeFilterCommand
