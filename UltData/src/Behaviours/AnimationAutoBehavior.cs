@@ -151,9 +151,6 @@ public class AnimationAutoBehavior : Behavior<FrameworkElement>
         {
             _isLoaded = false;
             Storyboard?.Stop();
-            // Clears the storyboard on unload, so a later Loaded on the same behavior has no
-            // storyboard to run.
-            Storyboard = null;
         }
         catch
         {

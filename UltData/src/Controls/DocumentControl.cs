@@ -40,7 +40,7 @@ namespace UltData.Controls
 
         /// <summary>
         /// State goes to Loading first, and every branch below ends in Success or LoadFailed on the
-        /// UI thread.
+        /// UI thread, unless another file has been chosen by then.
         /// </summary>
         protected override void ReadFile(string path)
         {
@@ -63,6 +63,7 @@ namespace UltData.Controls
                     Thread.Sleep(200);
                     Dispatcher.Invoke(() =>
                      {
+                         if (FilePath != path) return;
                          SetValue(StatePropertyKey, FileLoadedState.Success);
                      });
                 });
@@ -124,6 +125,7 @@ namespace UltData.Controls
                     var content = sb.ToString();
                     Dispatcher.Invoke(() =>
                      {
+                         if (FilePath != path) return;
                          TS.ControlLibV2.Controls.TextBlock txt = new TS.ControlLibV2.Controls.TextBlock();
                          txt.Text = content;
                          txt.TextWrapping = TextWrapping.Wrap;
@@ -153,6 +155,7 @@ namespace UltData.Controls
                     Thread.Sleep(200);
                     Dispatcher.Invoke(() =>
                     {
+                        if (FilePath != path) return;
                         SetValue(StatePropertyKey, FileLoadedState.LoadFailed);
                     });
                 });
@@ -185,6 +188,7 @@ namespace UltData.Controls
                 {
                     Dispatcher.Invoke(() =>
                     {
+                        if (FilePath != path) return;
                         SetValue(StatePropertyKey, FileLoadedState.LoadFailed);
                         // Treated as a timeout only when elapsed time plus the one second startup
                         // wait exceeds the limit, so a quick failure does not trigger TimeoutCmd.
@@ -203,6 +207,7 @@ namespace UltData.Controls
                 DocumentHelper.AllDocs.TryAdd(path, outFile);
                 Dispatcher.Invoke(() =>
                 {
+                    if (FilePath != path) return;
                     _img.SourceImage = outFile;
                     Content = _img;
                     SetValue(StatePropertyKey, FileLoadedState.Success);

@@ -48,10 +48,6 @@ namespace UltData.Converters
                                 strBuilder.AppendLine(item.PostalCode);
                             if (!string.IsNullOrWhiteSpace(item.Street))
                                 strBuilder.AppendLine(item.Street);
-                            // Country is appended a second time, so it shows both first and last
-                            // when set.
-                            if (!string.IsNullOrWhiteSpace(item.Country))
-                                strBuilder.AppendLine(item.Country);
                             // AppendLine leaves a trailing newline after the last part.
                             return strBuilder.ToString();
                         }

@@ -50,17 +50,18 @@ namespace UltData.Helper
         /// <summary>
         /// Runs <paramref name="end"/> once the work is done, at once if it already is.
         /// </summary>
-        public void End(Action end)
+        public CancellableThread End(Action end)
         {
             lock (_lock)
             {
                 if (!_finished)
                 {
                     _end = end;
-                    return;
+                    return this;
                 }
             }
             end();
+            return this;
         }
 
         public void Stop()

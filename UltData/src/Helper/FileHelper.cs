@@ -138,9 +138,17 @@ namespace UltData.Helper
                 return;
             }
 
-            CancellableThread.Run(() =>
+            _treads.Add(CancellableThread.Run(() =>
             {
-                DownloadFile(item);
+                try
+                {
+                    DownloadFile(item);
+                }
+                catch (ThreadAbortException)
+                {
+                    // Stopped: the file can be queued again.
+                    item.Status = DownloadFileStatus.DownloadFailed;
+                }
             })
             .End(() =>
             {
@@ -213,7 +221,7 @@ namespace UltData.Helper
                 DownloadChanged?.Invoke(null, new DownloadChangedEventArgs() { Url = item.Url, Status = item.Status });
                 _isChanged = true;
 
-            });
+            }));
         }
 
         private static void Init()
@@ -282,7 +290,7 @@ namespace UltData.Helper
             _singleInsFileInfos.Clear();
             _batchInsFileInfos.Clear();
             _batchNum = 0;
-            foreach (var item in _treads)
+            foreach (var item in _treads.ToArray())
             {
                 item.Stop();
             }
@@ -291,7 +299,8 @@ namespace UltData.Helper
             {
                 _semaphore.Release();
             }
-            _isStop = false;
+            // The stopped and dropped files are never counted done, so the counts start again.
+            Init();
         }
 
         /// <summary>

@@ -20,8 +20,8 @@ namespace UltData.Tests.iCloud
     {
         private static readonly byte[] Photo = { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 4, 5 };
 
-        /// <summary>Answers every request with <paramref name="status"/> (and the photo when it is 200) until disposed.</summary>
-        private static HttpListener Serve(HttpStatusCode status, out string prefix)
+        /// <summary>Answers every request with <paramref name="status"/> (and the photo when it is 200), <paramref name="delay"/> ms late, until disposed.</summary>
+        private static HttpListener Serve(HttpStatusCode status, out string prefix, int delay = 0)
         {
             var port = new TcpListener(IPAddress.Loopback, 0);
             port.Start();
@@ -35,12 +35,17 @@ namespace UltData.Tests.iCloud
                 while (listener.IsListening)
                 {
                     var context = listener.GetContext();
-                    context.Response.StatusCode = (int)status;
-                    if (status == HttpStatusCode.OK)
+                    // Each answer on its own task, so one to a client that has gone stops no other.
+                    Task.Run(() =>
                     {
-                        context.Response.OutputStream.Write(Photo, 0, Photo.Length);
-                    }
-                    context.Response.Close();
+                        Thread.Sleep(delay);
+                        context.Response.StatusCode = (int)status;
+                        if (status == HttpStatusCode.OK)
+                        {
+                            context.Response.OutputStream.Write(Photo, 0, Photo.Length);
+                        }
+                        context.Response.Close();
+                    });
                 }
             });
             return listener;
@@ -90,6 +95,40 @@ namespace UltData.Tests.iCloud
 
                 Assert.Null(record);
                 Assert.False(File.Exists(SqliteHelperBase<InsFileRecordSqliteHelper>.Instance.FirstOrDefault(url).Path));
+            }
+        }
+
+        [Fact]
+        public void StoppingTheDownloadsCancelsOneUnderWayAndLetsItBeFetchedAgain()
+        {
+            using (Serve(HttpStatusCode.OK, out string prefix, 2000))
+            {
+                var records = SqliteHelperBase<InsFileRecordSqliteHelper>.Instance;
+                string url = prefix + Guid.NewGuid().ToString("N") + "/slow.jpg";
+                records.Insert(url, MediaType.Image);
+                DownloadCommand.DownloadInsFileCmd.Execute(url);
+                for (int i = 0; i < 50 && records.FirstOrDefault(url).Status != DownloadFileStatus.Downloading; i++)
+                {
+                    Thread.Sleep(100);
+                }
+
+                FileHelper.Stop();
+                // Unstopped, the file would be fetched within about four seconds.
+                Thread.Sleep(6000);
+
+                Assert.False(File.Exists(records.FirstOrDefault(url).Path));
+                Assert.True(DownloadCommand.DownloadInsFileCmd.CanExecute(url));
+
+                UltData.CustomizeEventArgs.DownloadProgressChangedEventArgs progress = null;
+                FileHelper.DownloadProgressChanged += (sender, e) => progress = e;
+                Assert.Equal(1, records.DownloadRange(new System.Collections.Generic.List<string> { url }));
+                for (int i = 0; i < 100 && !(progress.CurrentProgress > 0 && progress.CurrentProgress == progress.TotalProgress); i++)
+                {
+                    Thread.Sleep(100);
+                }
+                Assert.Equal(1, progress.TotalProgress);
+                Assert.Equal(1, progress.CurrentProgress);
+                Assert.True(File.Exists(records.FirstOrDefault(url).Path));
             }
         }
 

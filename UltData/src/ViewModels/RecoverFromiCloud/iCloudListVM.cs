@@ -608,10 +608,12 @@ namespace UltData.ViewModels.RecoverFromiCloud
             string dirPath = Path.Combine(Path.Combine(Path.GetPathRoot(DiskSpaceHelper.GetUltdataSavePath()), "Peldabex UltData"), "iCloud");
             if (!Directory.Exists(dirPath))
                 return;
-            // A folder belongs to the account when its name contains the user name anywhere in it.
+            // A folder belongs to the account when its name is the account's folder name and a
+            // yyyyMMdd_HHmmss download time, as the download names it.
             // The query is lazy, so it is evaluated again by Count and again inside the task.
+            var folderPrefix = FileUtil.RemoveInvalidChar(iCloudDataSelectVM.Instance.UserName, "_") + "_";
             var directorys = Directory.GetDirectories(dirPath)
-                            .Where(x => x.Contains(iCloudDataSelectVM.Instance.UserName));
+                            .Where(x => Path.GetFileName(x).StartsWith(folderPrefix, StringComparison.Ordinal) && Path.GetFileName(x).Length == folderPrefix.Length + 15);
             if (directorys.Count() > 0)
             {
                 var task = new Task(() =>

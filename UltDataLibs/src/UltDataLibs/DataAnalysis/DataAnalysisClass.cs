@@ -421,8 +421,8 @@ namespace UltDataLibs.DataAnalysis
         public string profile_thumb_path { get { return _profile_thumb_path; } set { _profile_thumb_path = value; } }
     }
     /// <summary>
-    /// Message record. ZMESSAGEDATE and send_date are floats, which hold about 7 significant
-    /// digits. A timestamp of 9 digits or more therefore loses its last units when stored here.
+    /// Message record. ZMESSAGEDATE and send_date are doubles, so a timestamp in seconds keeps
+    /// its last units.
     /// </summary>
     public class StructWhatsappMessage
     {
@@ -443,8 +443,8 @@ namespace UltDataLibs.DataAnalysis
         public string ZMEDIALOCALPATH { get { return _ZMEDIALOCALPATH; } set { _ZMEDIALOCALPATH = value; } }
         private string _ZMEDIAURL;
         public string ZMEDIAURL { get { return _ZMEDIAURL; } set { _ZMEDIAURL = value; } }
-        private float _ZMESSAGEDATE;
-        public float ZMESSAGEDATE { get { return _ZMESSAGEDATE; } set { _ZMESSAGEDATE = value; } }
+        private double _ZMESSAGEDATE;
+        public double ZMESSAGEDATE { get { return _ZMESSAGEDATE; } set { _ZMESSAGEDATE = value; } }
         private int _ZMESSAGEERRORSTATUS;
         public int ZMESSAGEERRORSTATUS { get { return _ZMESSAGEERRORSTATUS; } set { _ZMESSAGEERRORSTATUS = value; } }
         private int _ZMESSAGESTATUS;
@@ -467,8 +467,8 @@ namespace UltDataLibs.DataAnalysis
         public string media_thumb_backup { get { return _media_thumb_backup; } set { _media_thumb_backup = value; } }
         private string _media_thumb_path;
         public string media_thumb_path { get { return _media_thumb_path; } set { _media_thumb_path = value; } }
-        private float _send_date;
-        public float send_date { get { return _send_date; } set { _send_date = value; } }
+        private double _send_date;
+        public double send_date { get { return _send_date; } set { _send_date = value; } }
         private string _text;
         public string text { get { return _text; } set { _text = value; } }
         private string _from_id;

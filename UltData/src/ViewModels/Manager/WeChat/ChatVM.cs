@@ -33,6 +33,12 @@ namespace UltData.ViewModels.Manager.WeChat
         private DataSelectedType _selectedType = DataSelectedType.Valid;
 
         /// <summary>
+        /// The SocialAppType code of each IMType, in the enum's order: WhatsApp, WeChat, Line,
+        /// Viber, KakaoTalk, Kik, Instagram.
+        /// </summary>
+        private static readonly int[] _socialAppTypes = { 3, 1, 2, 4, 6, 7, 5 };
+
+        /// <summary>
         /// The finalizer detaches the handler so the info object no longer calls back into this
         /// view model.
         /// </summary>
@@ -402,6 +408,12 @@ namespace UltData.ViewModels.Manager.WeChat
             foreach (StructWechatMessage sw in wsmL2)
             {
                 MsgModel message = null;
+                // A code outside 1 to 7, such as the unset -1, is taken from the chat's own app,
+                // so the message is still made and stored with the rest of its chat.
+                if (sw.SocialAppType < 1 || sw.SocialAppType > 7)
+                {
+                    sw.SocialAppType = _socialAppTypes[(int)ImType];
+                }
                 switch (sw.SocialAppType)
                 {
                     case 1:
